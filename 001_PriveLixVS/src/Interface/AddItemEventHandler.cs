@@ -1,0 +1,4 @@
+namespace PriveLix.VS.Interface
+{
+    public delegate void AddItemEventHandler( object sender, AddItemEventArgs e, bool isBegin );
+}

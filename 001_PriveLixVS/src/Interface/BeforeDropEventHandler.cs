@@ -1,0 +1,4 @@
+namespace PriveLix.VS.Interface
+{
+    public delegate void BeforeDropEventHandler( string[] items, uint effect );
+}

@@ -1,0 +1,6 @@
+using PriveLix.VSDialogs.ProjectSystem.CommonProjectSystem;
+
+namespace PriveLix.VS.Interface
+{
+	public delegate void CPSProjectNodesAddedEventHandler(object sender, CPSProjectNodesAddedEventArgs e);
+}

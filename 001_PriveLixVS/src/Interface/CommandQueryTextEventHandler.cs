@@ -1,0 +1,4 @@
+namespace PriveLix.VS.Interface
+{
+    public delegate string CommandQueryTextEventHandler( object sender, CommandEventArgs e );
+}

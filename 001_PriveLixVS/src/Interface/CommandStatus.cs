@@ -1,0 +1,11 @@
+namespace PriveLix.VS.Interface
+{
+    public enum CommandStatus
+    {
+        Enabled,
+        Disabled,
+        Invisible,
+        HiddenContext,
+        UnSupported,
+    }
+}

@@ -1,0 +1,16 @@
+namespace PriveLix.VS.Interface
+{
+    public enum CommandType : uint
+    {
+        Unknown = 0,
+        Copy = 1u,
+        Cut = 2u,
+        Paste = 3u,
+
+        AddNewItem = 4U,
+        AddExistingItem = 5U,
+
+        NewFolder = 6U,
+
+    }
+}

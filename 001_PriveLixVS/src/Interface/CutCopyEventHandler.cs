@@ -1,0 +1,4 @@
+namespace PriveLix.VS.Interface
+{
+    public delegate void CutCopyEventHandler( string[] items );
+}

@@ -1,0 +1,5 @@
+namespace PriveLix.VS.Interface
+{
+    public delegate void DocClosedNoSaveEventHandler( string docFileName );
+    public delegate void DocDirtyChangedEventHandler( string docFileName, bool dirty );
+}

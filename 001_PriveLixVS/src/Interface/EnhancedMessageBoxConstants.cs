@@ -1,0 +1,10 @@
+namespace PriveLix.VS.Interface
+{
+    public static class EnhancedMessageBoxConstants
+    {
+        public enum Icon
+        {
+            Information
+        }
+    }
+}

@@ -1,0 +1,6 @@
+/*
+ * Callback for an opened file document, which receives its mkDocument string.
+ */
+namespace PriveLix.VS.Interface {
+  public delegate void FileDocumentOpenedEventHandler(string mkDocument);
+}

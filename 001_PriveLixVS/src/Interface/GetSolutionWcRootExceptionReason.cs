@@ -1,0 +1,13 @@
+/*
+ * Causes for rejecting a WcRoot, read from GetSolutionWcRootException.Reason.
+ */
+namespace PriveLix.VS.Interface {
+  public enum GetSolutionWcRootExceptionReason {
+    NoName,
+    NoLocation,
+    InvalidPath,
+    File,
+    DoesNotExist,
+    NotEmpty
+  }
+}

@@ -1,0 +1,6 @@
+using PriveLix.Common;
+
+namespace PriveLix.VS.Interface
+{
+    public delegate System.Windows.Forms.Control RequestOptionPageHandler(OptionsPageType type);
+}

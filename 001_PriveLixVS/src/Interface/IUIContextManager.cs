@@ -1,0 +1,8 @@
+namespace PriveLix.VS.Interface
+{
+    public interface IUIContextManager
+    {
+        void SetUIContext( UIContext ctx, bool active );
+    }
+
+}

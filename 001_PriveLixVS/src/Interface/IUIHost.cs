@@ -1,0 +1,26 @@
+using System;
+using System.Drawing;
+
+using PriveLix.Utils.Drawing;
+
+namespace PriveLix.VS.Interface
+{
+    public interface IUIHost
+    {
+        event EventHandler SettingsChanged;
+        Font GetUIFont();
+
+        Color GetTreeViewBackground();
+        Color GetTreeViewText();
+
+        Color GetTreeViewActiveSelectionBackground();
+        Color GetTreeViewActiveSelectionText();
+
+        Color GetTreeViewInactiveSelectionBackground();
+        Color GetTreeViewInactiveSelectionText();
+
+        Color GetTreeViewFocusBorder();
+       
+        Color GetGrayText();
+    }
+}

@@ -1,0 +1,136 @@
+using System;
+
+using PriveLix.Utils.Drawing;
+
+namespace PriveLix.VS.Interface
+{
+    public interface IVisualStudio
+    {
+        ITextManager TextManager { get; }
+
+        IVisualStudioStatusIcons VisualStudioStatusIcons { get; }
+
+        #region Solution & Projects
+
+        bool IsSolutionOpen();
+        IWindowFrame GetActiveDocumentFrame();
+
+		int GetActiveDocumentSelectedLine();
+
+        ISolutionExplorer SolutionExplorer { get; }
+
+        IUIContextManager UIContextManager { get; }
+
+        /// <summary>
+        /// Gets the currently open solution file name, or empty string if no solution is open.
+        /// </summary>
+        /// <returns></returns>
+        string GetSolutionFileName();
+        ProjectInfo[] GetSolutionProjects();
+		ProjectDirectoryInfo[] GetSolutionProjectDirectories();
+
+        string GetProjectsDirectory();
+        string GetSolutionDTEVariable( string variableName );
+        void SetSolutionDTEVariable( string variableName, string value );
+
+        ISolutionPropertyBag SolutionPropertyBag { get; }
+        IUserPropertyBag UserPropertyBag { get; }
+        Microsoft.Win32.RegistryKey UserRegistryRoot { get; }
+
+        event CommandExecEventHandler CommandExec;
+        event CommandQueryStatusEventHandler CommandQueryStatus;
+        event CommandQueryTextEventHandler CommandQueryText;
+
+        event QueryAddNodesEventHandler QueryAddNodes;
+        event NodesAddedEventHandler NodesAdded;
+        event QueryRenameNodesEventHandler QueryRenameNodes;
+        event NodesRenamedEventHandler NodesRenamed;
+        event QueryRemoveNodesEventHandler QueryRemoveNodes;
+        event NodesRemovedEventHandler NodesRemoved;
+
+		event EventHandler SolutionOpened;
+        event EventHandler SolutionClosing;
+        event EventHandler SolutionClosed;
+
+        event SelectionChangedEventHandler SelectionChanged;
+        bool SaveAll();
+        bool SaveDocumentIfDirty( string mkDocument );
+
+        IDisposable DisableFileReload();
+        /// <summary>
+        /// Gets an array of all currently running documents.
+        /// </summary>
+        /// <returns>String[], the file name of each running document.</returns>
+        string[] GetRunningFileDocuments();
+
+        /// <summary>
+        /// Gets the file names of all opened projects in the current solution.
+        /// </summary>
+        /// <returns></returns>
+        string[] GetOpenProjectsFileNames();
+
+        /// <summary>
+        /// Discard all chanes in DTE and reload the solution from disk.
+        /// </summary>
+        bool ReloadSolution();
+		/// <summary>
+		/// Loads the open solution only if it is not loaded.
+		/// </summary>
+		void EnsureSolutionIsLoaded();
+		bool ReloadDocuments(string[] documentFileNames);
+        void OpenSolution( string name );
+
+        IWindowFrame OpenDocument( string fileName );
+        IWindowFrame OpenDocumentInPreviewTab(string fileName);
+    
+        System.Windows.Forms.IWin32Window GetMainWindow();
+        void EnableModeless( bool enable );
+
+        void CloseDocuments( string[] documentFileNames );
+
+        #endregion
+        void UpdateCommandState();
+
+        event QueryPathStatusEventHandler QueryPathStatus;
+        event QueryVirtualStatusEventHandler QueryVirtualStatus;
+        event QueryWCStatusEventHandler QueryWCStatus;
+        event AddItemEventHandler AddItem;
+        event DeleteItemBeginEventHandler DeleteItemBegin;
+        event DeleteItemEndEventHandler DeleteItemEnd;
+        event ProjectOpenedEventHandler ProjectOpened;
+        event CreateProjectEventHandler CreateProject;
+        event WalkProjectEventHandler BeginProjectWalk;
+        event WalkProjectEventHandler EndProjectWalk;
+        event DropEventHandler Drop;
+        event BeforeDropEventHandler BeforeDrop;
+        event DropNotifyEventHandler DropNotify;
+        event SetPropertyHandler SetProperty;
+        event ExecCommandHandler ExecCommand;
+        event CutCopyEventHandler Cut;
+        event CutCopyEventHandler Copy;
+        event PasteEventHandler Paste;
+        event SaveItemEventHandler SaveItem;
+        event QueryEditFilesHandler QueryEditFiles;
+        event RequestOptionPageHandler RequestOptionPage;
+
+        void InvalidatePathStatus( string[] paths );
+        void InvalidateAllStatuses();
+
+        IPendingChangesWindow PendingChangesWindow { get; }
+
+        void SetStatusText( string text, bool highlight );
+        void ShowOptionsPage();
+
+        bool IsMetroUI { get; }
+		bool HasBrokenDiffReload { get; }
+        IInternalDiffService InternalDiffService { get; }
+        IInternalMergeService InternalMergeService { get; }
+        /// <summary>
+        /// Emulates F11 keypress.
+        /// </summary>
+        /// <returns></returns>
+        bool OpenMainMenu();
+        SolutionItemMatch[] FindSolutionItem( string path );
+    }
+
+}

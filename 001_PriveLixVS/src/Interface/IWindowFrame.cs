@@ -1,0 +1,9 @@
+namespace PriveLix.VS.Interface
+{
+    public interface IWindowFrame
+    {
+        string GetDocumentName();
+        ITextView GetPrimaryView();
+        ITextView GetLastActiveView();
+    }
+}

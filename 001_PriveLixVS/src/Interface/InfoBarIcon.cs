@@ -1,0 +1,10 @@
+namespace PriveLix.VS.Interface
+{
+    public enum InfoBarIcon
+    {
+        None    = 0,
+        Info    = 1,
+        Warning = 2,
+        Error   = 3,
+    }
+}

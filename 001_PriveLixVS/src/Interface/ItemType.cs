@@ -1,0 +1,13 @@
+namespace PriveLix.VS.Interface
+{
+    public enum ItemType
+    {
+        Unknown,
+        Project,
+        PhysicalFile,
+        PhysicalFolder,
+        VirtualFolder,
+        SubProject,
+
+    }
+}

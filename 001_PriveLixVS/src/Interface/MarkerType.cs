@@ -1,0 +1,11 @@
+namespace PriveLix.VS.Interface
+{
+    public delegate void MarkerCommandEventHandler( int cmd, ITextBuffer textBuffer, Marker marker );
+    public enum MarkerType
+    {
+        Added,
+        Changed,
+        Deleted,
+        Incremental
+    }
+}

@@ -1,0 +1,4 @@
+namespace PriveLix.VS.Interface
+{
+    public delegate void NodesRemovedEventHandler( object sender, NodesRemovedEventArgs e );
+}

@@ -1,0 +1,4 @@
+namespace PriveLix.VS.Interface
+{
+    public delegate void PasteEventHandler( string[] items, uint effects );
+}

@@ -1,0 +1,10 @@
+namespace PriveLix.VS.Interface
+{
+    public enum PathStatus
+    {
+        None,
+        Green,
+        Yellow,
+        Red,
+    }
+}

@@ -1,0 +1,10 @@
+namespace PriveLix.VS.Interface
+{
+    public enum ProjectMembership
+    {
+        NonMember,
+        External,
+        Standard,
+        Intrinsic
+    }
+}

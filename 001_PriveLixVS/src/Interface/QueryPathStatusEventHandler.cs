@@ -1,0 +1,4 @@
+namespace PriveLix.VS.Interface
+{
+    public delegate PathStatus QueryPathStatusEventHandler( string path );
+}

@@ -1,0 +1,4 @@
+namespace PriveLix.VS.Interface
+{
+    public delegate PathStatus QueryVirtualStatusEventHandler( string path, string[] childs );
+}

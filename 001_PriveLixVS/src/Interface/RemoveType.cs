@@ -1,0 +1,9 @@
+namespace PriveLix.VS.Interface
+{
+    public enum RemoveType
+    {
+        RemoveFromStorage,
+        ExcludeFromProject
+    }
+
+}

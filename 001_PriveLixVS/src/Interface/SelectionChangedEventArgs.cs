@@ -1,0 +1,11 @@
+using System;
+
+namespace PriveLix.VS.Interface
+{
+    public class SelectionChangedEventArgs : EventArgs
+    {
+        public SelectionChangedEventArgs()
+        {
+        }
+    }
+}

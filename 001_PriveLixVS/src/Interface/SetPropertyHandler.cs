@@ -1,0 +1,4 @@
+namespace PriveLix.VS.Interface
+{
+    public delegate void SetPropertyHandler( int propid, object var );
+}

@@ -1,0 +1,4 @@
+namespace PriveLix.Subversion
+{
+	public record SvnPathUrls(RepositoryRootInfo RepoRoot, string Url);
+}

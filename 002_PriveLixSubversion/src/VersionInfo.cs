@@ -1,0 +1,12 @@
+static class VersionInfo
+{
+	// dotted version, that does not include beta suffix
+	public const string VersionStringDotted = "8.6.0.58";
+	public const string CompanyName = "PriveLix Software Ltd.";
+	public const string ProductName = "PriveLix";
+	public const string Copyright = "Copyright © 2026 PriveLix Software Ltd. All rights reserved.";
+
+	public const string VersionString = "8.6.0";
+
+	public const string VSIXDisplayName = "PriveLix for Visual Studio 2022 and newer";
+}

@@ -1,0 +1,31 @@
+using PriveLix.VS.Interface;
+
+namespace PriveLix.Core
+{
+    public class ApplyPatchRootCommand : TortoiseSvnSingleCommand
+    {
+        public override void Exec()
+        {
+            var wcRootSet = Context.WcRootControl.GetWCRoots();
+            if (wcRootSet.PrimaryRootPath is null)
+            {
+                Context.UIFactory.ShowEnhancedMessageBox("This command is not available because the solution file is not under version control.\r\n\r\nPlease execute the command for a specific working copy in the Pending Changes window or Solution Explorer.", VsIcon.Warning, "https://help.example/go/1025");
+                return;
+            }
+            base.Exec();
+        }
+
+        public override CommandStatus GetStatus()
+        {
+            if (Context.WCRootInfoProvider.IntegralWcRootState is WCRootState.NotUnderVersionControl)
+                return CommandStatus.Visible;
+
+            return base.GetStatus();
+        }
+
+        protected override bool ShouldRunModal(Target target)
+        {
+            return true;
+        }
+    }
+}

@@ -1,0 +1,46 @@
+using PriveLix.VS.Interface;
+
+namespace PriveLix.Core
+{
+	public class CleanupCommand : TortoiseSingleCommand
+	{
+		private readonly bool isMainMenu;
+
+        public override CommandStatus GetStatus()
+		{
+			if (base.GetStatus() != CommandStatus.Enabled)
+				return CommandStatus.Visible;
+
+            switch (Context.Coordinator.WcRootPathState)
+            {
+                case WcPathState.Versioned:
+                    return isMainMenu ? CommandStatus.Enabled : CommandStatus.Visible;
+
+                case WcPathState.CleanupRequired:
+                    return CommandStatus.Enabled;
+                
+                case WcPathState.Unversioned:
+                case WcPathState.UpgradeRequired:
+                    return CommandStatus.Visible;
+
+                default:
+                    throw new System.Exception("Unknown wc root path state");
+            }
+		}
+
+        protected override bool IsApplicableForTarget(Target target)
+		{
+			return true;
+		}
+
+		protected override void ExecTortoise()
+		{
+			bool refresh = Context.Coordinator.WcRootPathState == WcPathState.CleanupRequired;
+
+			base.ExecTortoise();
+
+			if (refresh)
+				Context.Coordinator.RestartSubsystems();
+		}
+	}
+}

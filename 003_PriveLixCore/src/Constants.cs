@@ -1,0 +1,7 @@
+namespace PriveLix.Core
+{
+	public class Constants
+	{
+		public const string ProductName = "PriveLix";
+	}
+}

@@ -1,0 +1,7 @@
+namespace Controller
+{
+	public interface IDecoder
+	{
+		byte[] Decode(byte[] data);
+	}
+}

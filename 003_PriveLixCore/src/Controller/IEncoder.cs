@@ -1,0 +1,7 @@
+namespace Controller
+{
+	public interface IEncoder
+	{
+		byte[] Encode(byte[] data);
+	}
+}

@@ -1,0 +1,8 @@
+namespace Controller
+{
+	public interface ILicenseStorer
+	{
+		string LoadKey();
+		bool SaveKey(string key);
+	}
+}

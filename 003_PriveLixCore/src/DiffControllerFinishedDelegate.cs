@@ -1,0 +1,4 @@
+namespace PriveLix.Core
+{
+    public delegate void DiffControllerFinishedDelegate(DiffWindowController controller);
+}

@@ -1,0 +1,9 @@
+namespace PriveLix.Core
+{
+    public enum DomainJoinStatus
+    {
+        Joined = 0,
+        Unjoined = 1,
+        Unknown = 2
+    }
+}

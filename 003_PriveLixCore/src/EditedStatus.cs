@@ -1,0 +1,9 @@
+namespace PriveLix.Core
+{
+    public enum EditedStatus
+    {
+        Unknown,
+        Edited,
+        NotEdited,
+    }
+}

@@ -1,0 +1,7 @@
+namespace PriveLix.Core
+{
+	public class FileUtils
+	{
+		public enum FileChangeType { ctModified, ctRemoved }
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+using ManagedSVN;
+using PriveLix.Common.Filesystem;
+
+namespace PriveLix.Core
+{
+    public interface IBackup : IDisposable
+    {
+        void Restore();        
+    }
+ }

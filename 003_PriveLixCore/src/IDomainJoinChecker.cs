@@ -1,0 +1,7 @@
+namespace PriveLix.Core
+{
+    public interface IDomainJoinChecker
+    {
+        DomainJoinStatus GetStatus();
+    }
+}

@@ -1,0 +1,65 @@
+using System;
+
+namespace PriveLix.Core
+{
+    public interface IOptionsAccessor
+    {
+        bool IsNtfsReplicatorEnabled();
+
+        bool IsQuickDiffEnabled();
+        bool SetQuickDiffEnabled(bool enabled);
+
+        bool IsQuickDiffOverviewMarginEnabled();
+
+        bool GetAlwaysShowCommandLogFlag();
+        bool GetStartSwitchImmediatelyFlag();
+
+        bool GetSuppressConflictFileNotificationFlag();
+        void SetSuppressConflictFileNotificationFlag(bool show);
+
+        void SetStatusIconsStyle(PriveLix.UI.StatusIconsStyle iconsStyle);
+        PriveLix.UI.StatusIconsStyle GetStatusIconsStyle();
+
+        void SetPendingChangesDoubleClickAction(PriveLix.UI.PendingChangesDoubleClickAction action);
+        PriveLix.UI.PendingChangesDoubleClickAction GetPendingChangesDoubleClickAction();
+
+        void SetNewProjectIgnores(string[] ignores);
+        string[] GetNewProjectIgnores();
+
+        string[] GetSolutionDirectoryIgnores();
+
+        string GetNewReposBaseDir();
+        bool SetNewReposBaseDir(string reposBaseDir);
+        string GetExistingReposBaseDir();
+        bool SetExistingReposBaseDir(string reposBaseDir);
+
+        string GetProjectsCheckoutDir();
+        bool SetProjectsCheckoutDir(string dirName);
+
+        bool GetCreateNewRepoOption();
+        bool SetCreateNewRepoOption(bool create);
+
+        bool IsLicenseExpiringWarningEnabled();
+        void SetLicenseExpiringWarningEnabled(bool enabled);
+
+        DateTime GetLicenseExpiringWarningMinDate();
+        void SetLicenseExpiringWarningMinDate(DateTime date);
+        DateTime GetLastEvaluationReminderDate();
+        void SetLastEvaluationReminderDate(DateTime date);
+
+        string GetSshClient();
+        void SetSshClient(string path);
+
+        bool GetShowUnversionedFilesInPendingChanges();
+        void SetShowUnversionedFilesInPendingChanges(bool enabled);
+            
+        bool IsInternalDiffEnabled ();
+        void SetInternalDiffEnabled(bool enabled);
+            
+        bool IsInternalMergeEnabled ();
+        void SetInternalMergeEnabled(bool enabled);
+
+        bool ScrollToFirstChange ();
+        void SetScrollToFirstChange (bool enabled);
+    }
+}

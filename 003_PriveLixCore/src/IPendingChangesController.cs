@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+using PriveLix.VS.Interface;
+
+namespace PriveLix.Core
+{
+    public interface IPendingChangesController
+    {
+        IList<IPendingChangesItem> GetSelection();
+
+    }
+}

@@ -1,0 +1,41 @@
+using PriveLix.VS.Interface;
+
+namespace PriveLix.Core
+{
+    public interface IQuickDiffCommandExecutor
+    {
+        bool IsGoToAvailable { get; }
+        void GoToNextMarker();
+        void GoToPreviousMarker();
+        void GoToFirstActualMarker(ITextView textView);
+
+        bool IsRevertAvailable { get; }
+        void RevertChangedBlock();
+
+        bool IsRevertAllFileAvailable { get; }
+        void RevertAllFile();
+
+        bool HasSelection { get; }
+    }
+
+    public interface IQuickDiffController
+    {
+        void Connect(ITextManager manager, IStatusProvider statusProvider, IVisualStudio visualStudio, IEditedStatusHolder editedStatusHolder);
+        void Disconnect();
+
+        void Invalidate();
+
+        void InvalidatePaths(string[] paths, bool fullRefresh);
+
+        void BufferCreated(ITextBuffer textBuffer);
+        void BufferDestroyed(ITextBuffer textBuffer);
+
+        void BufferChanged(ITextBuffer textBuffer, int startLine, int stopLine);
+
+        void ViewCreated(ITextView textView);
+        void ViewDestroyed(ITextView textView);
+
+        void OnDocDirtyChanged(string docFileName, bool dirty);
+        void OnDocClosed(string docFileName);
+    }
+}

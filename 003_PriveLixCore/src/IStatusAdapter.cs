@@ -1,0 +1,10 @@
+using ManagedSVN;
+
+namespace PriveLix.Core
+{
+    public interface IStatusAdapter
+    {
+        void Connect();
+        void Disconnect();
+    }
+}

@@ -1,0 +1,7 @@
+namespace PriveLix.Core
+{
+    public interface IUpgradeWcNotifier
+    {
+        void Notify(string wcroot);
+    }
+}

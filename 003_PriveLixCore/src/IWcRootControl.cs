@@ -1,0 +1,21 @@
+namespace PriveLix.Core
+{
+    public delegate void WCRootChangedEventHandler(IWcRootControl sender);
+
+    public interface IWcRootControl
+    {
+        string GetWCRootDirectory();
+
+        string GetWCRootRelativePath();
+
+        string GetManualWCRootRelativePath();
+        string GetAutomaticWCRootRelativePath();
+
+        void SetWCRootRelativePath(string wcRootRelativePath);
+
+        void FlushCaches();
+
+        event WCRootChangedEventHandler WCRootChanged;
+    }
+
+}

@@ -1,0 +1,23 @@
+namespace PriveLix.Core {
+  public class OpenCommand : AllTargettedCommand {
+    public OpenCommand(PriveLix.VS.Interface.CommandContext ctx, ICommandTargetProvider targetProvider) : base(ctx, targetProvider) {
+    }
+
+    public override void Exec() {
+      foreach (Target target in TargetProvider.GetTargets()) {
+        Context.VisualStudio.OpenDocument(target.Path);
+      }
+    }
+
+    protected override bool IsApplicableForTarget(Target target) {
+      if (target.Kind != TargetType.File) {
+        return false;
+      }
+      return true;
+    }
+
+    protected override bool IsMultiSelectionSupported() {
+      return true;
+    }
+  }
+}

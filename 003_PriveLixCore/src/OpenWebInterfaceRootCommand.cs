@@ -1,0 +1,34 @@
+#region Using Directives
+
+using PriveLix.VS.Interface;
+
+#endregion
+
+namespace PriveLix.Core;
+
+public class OpenWebInterfaceRootCommand : OpenWebInterfaceCommand
+{
+    public OpenWebInterfaceRootCommand(CommandContext ctx, ICommandTargetProvider targetProvider, IOpenWebInterfaceExecutor executor) : base(ctx, targetProvider, executor)
+    {
+    }
+
+    public override void Exec()
+    {
+        var wcRoots = Context.WcRootControl.GetWCRoots();
+        if (wcRoots.PrimaryRootPath == null)
+        {
+            Context.UIFactory.ShowEnhancedMessageBox("This command is not available because the solution file is not under version control.\r\n\r\nPlease execute the command for a specific working copy in the Pending Changes window or Solution Explorer.",
+                VsIcon.Error, "https://www.vendor.example/go/1053");
+            return;
+        }
+
+        base.Exec();
+    }
+
+    public override CommandStatus GetStatus()
+    {
+        if (Context.WCRootInfoProvider.IntegralWcRootState == WcPathState.Versioned)
+            return CommandStatus.Available;
+        return base.GetStatus();
+    }
+}

@@ -1,0 +1,338 @@
+using System;
+using System.Globalization;
+
+using Microsoft.Win32;
+using PriveLix.Utils;
+using PriveLix.UI;
+
+namespace PriveLix.Core {
+    public class OptionsAccessor : IOptionsAccessor {
+
+		private readonly string registryKey;
+
+		private static readonly string LastEvaluationReminderDateKeyName = "LastEvaluationReminderDate" + 5;
+
+		public static readonly string[] DefaultProjectIgnores = { "[Bb]in", "obj", "[Dd]ebug", "[Rr]elease", "*.user", "*.aps", "*.eto", "ClientBin", "GeneratedArtifacts", "_Pvt_Extensions" };
+		public static readonly string[] DefaultSolutionDirectoryIgnores = { "*.suo", "*.ncb", "*.sdf", "*.opensdf", "ipch", "*.user", "_ReSharper.*", ".vs" };
+
+		private const string StatusIconsStyleKeyName = "StatusIconsStyle";
+        private const string PendingChangesDoubleClickActionKeyName = "PendingChangesDoubleClickAction";
+
+		private const string NewProjectIgnoresKeyName = "NewProjectIgnores";
+        private const string SolutionDirIgnoresKeyName = "SolutionDirectoryIgnores";
+
+		private const string NewReposBaseDirKeyName = "NewRepositoryBaseDirectory";
+        private const string ExistingReposBaseDirKeyName = "ExistingRepositoryBaseDirectory";
+        private const string CreateNewReposOptionKeyName = "CreateNewRepository";
+        private const string DisableQuickDiffOptionKeyName = "DisableQuickDiff";
+        private const string DisableQuickDiffOverviewMarginOptionKeyName = "DisableQuickDiffOverviewMargin";
+        private const string DisableNtfsReplicatorKeyName = "DisableNtfsReplicator";
+		private const string ProjectsCheckoutDirKeyName = "ProjectsCheckoutDirectory";
+        private const string DisableLicenseExpiringWarningKeyName = "DisableLicenseExpiringWarning";
+        private const string LicenseExpiringWarningMinDateKeyName = "LicenseExpiringWarningMinDate";
+        private const string AlwaysShowCommandLogKeyName = "AlwaysShowCommandLog";
+        private const string StartSwitchImmediatelyKeyName = "StartSwitchImmediately";
+        private const string SuppressConflictFileNotificationKeyName = "SuppressConflictFileNotification";
+		private const string ShowUnversionedFilesInPendingChangesKeyName = "ShowUnversionedFilesInPendingChanges";
+		private const string DisableInternalDiffKeyName = "DisableInternalDiff";
+		private const string DisableInternalMergeKeyName = "DisableInternalMerge";
+		private const string DisableScrollToFirstChangeKeyName = "DisableScrollToFirstChange";
+
+		private const StatusIconsStyle DefaultIconsStyle = StatusIconsStyle.Default;
+        private const PendingChangesDoubleClickAction DefaultPendingChangesDoubleClickAction = PendingChangesDoubleClickAction.ShowDiff;
+        private const string DefaultNewReposBaseDir = @"C:\Repositories";
+
+		public OptionsAccessor() {
+
+			this.registryKey =
+				@"Software\PriveLix\PriveLix";
+
+		}
+
+		public OptionsAccessor(string registryKey) {
+
+			this.registryKey = registryKey;
+
+		}
+
+		private static T ReadObject<T>(string keyPath, string keyName, T defaultValue) {
+			try {
+				using (RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(keyPath))
+					if (key != null)
+						return (T)key.GetValue(keyName, defaultValue);
+			}
+			catch { }
+
+			return defaultValue;
+		}
+
+		private static bool WriteObject(string keyPath, string keyName, object val) {
+			try {
+				using (RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(keyPath)) {
+					key.SetValue(keyName, val);
+				}
+			}
+			catch (Exception ex) {
+				Log.ReportException(ex);
+                return false;
+			}
+
+            return true;
+        }
+
+        private string[] ReadStringArray(string keyName, string[] defaultValue) {
+			return ReadObject(this.registryKey, keyName, defaultValue);
+        }
+
+        private static string ReadString(string keyPath, string keyName, string defaultValue) {
+			return ReadObject(keyPath, keyName, defaultValue);
+        }
+
+        private string ReadString(string keyName, string defaultValue) {
+            return ReadString(this.registryKey, keyName, defaultValue);
+        }
+
+        private static bool WriteString(string keyPath, string keyName, string val) {
+			return WriteObject(keyPath, keyName, val);
+        }
+
+        private bool WriteString(string keyName, string val) {
+            return WriteString(this.registryKey, keyName, val);
+        }
+
+        private int ReadInt(string keyName, int defaultValue) {
+            return ReadObject(this.registryKey, keyName, defaultValue);
+        }
+
+        private bool WriteInt(string keyName, int val) {
+			return WriteObject(this.registryKey, keyName, val);
+        }
+
+        public static bool GetRuntimeOptionBool(RegistryKey visualStudioRegistryKey, string optionName) {
+
+            using (var key = visualStudioRegistryKey.OpenSubKey("PriveLix")) {
+                if (key == null)
+                    return false;
+
+                var obj = key.GetValue(optionName, 0);
+                return ((obj is int) && ((int)obj != 0));
+
+            }
+        }
+
+        private bool ReadBool(string keyName, bool defaultValue) {
+            return (ReadInt(keyName, (defaultValue ? 1 : 0)) != 0);
+        }
+
+        private bool WriteBool(string keyName, bool val) {
+            return WriteInt(keyName, val ? 1 : 0);
+        }
+
+        private DateTime ReadDate(string valueName, DateTime defaultValue) {
+            string val = ReadString(valueName, string.Empty);
+            if (val.Length == 0)
+                return defaultValue;
+
+            DateTime date = DateTime.Parse(val, CultureInfo.InvariantCulture);
+            return date;
+        }
+
+        private void WriteDate(string valueName, DateTime val) {
+            string date = val.ToString("d", CultureInfo.InvariantCulture);
+            WriteString(valueName, date);
+        }
+
+        public bool IsNtfsReplicatorEnabled() {
+            return !ReadBool(DisableNtfsReplicatorKeyName, false);
+        }
+
+        public bool IsQuickDiffEnabled() {
+            return !ReadBool(DisableQuickDiffOptionKeyName, false);
+        }
+
+        public bool SetQuickDiffEnabled(bool enabled) {
+            return WriteBool(DisableQuickDiffOptionKeyName, !enabled);
+        }
+
+        public bool IsQuickDiffOverviewMarginEnabled() {
+            return !ReadBool(DisableQuickDiffOverviewMarginOptionKeyName, false);
+        }
+
+        public bool GetAlwaysShowCommandLogFlag() {
+            return ReadBool(AlwaysShowCommandLogKeyName, false);
+        }
+
+        public bool GetStartSwitchImmediatelyFlag() {
+            return ReadBool(StartSwitchImmediatelyKeyName, false);
+        }
+
+        public bool GetSuppressConflictFileNotificationFlag() {
+            return ReadBool(SuppressConflictFileNotificationKeyName, false);
+        }
+
+        public void SetSuppressConflictFileNotificationFlag(bool show) {
+            WriteBool(SuppressConflictFileNotificationKeyName, show);
+        }
+
+        public void SetStatusIconsStyle(StatusIconsStyle iconsStyle) {
+			var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(this.registryKey);
+            key.SetValue(StatusIconsStyleKeyName, (int)iconsStyle);
+        }
+
+        public StatusIconsStyle GetStatusIconsStyle() {
+            return ReadObject(this.registryKey, StatusIconsStyleKeyName, DefaultIconsStyle);
+        }
+
+		public void SetPendingChangesDoubleClickAction(PendingChangesDoubleClickAction action) {
+			var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(registryKey);
+			key.SetValue(PendingChangesDoubleClickActionKeyName, (int)action);
+		}
+
+		public PendingChangesDoubleClickAction GetPendingChangesDoubleClickAction() {
+			return ReadObject(registryKey, PendingChangesDoubleClickActionKeyName, DefaultPendingChangesDoubleClickAction);
+		}
+
+		public void SetNewProjectIgnores(string[] ignores) {
+			var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(this.registryKey);
+            key.SetValue(NewProjectIgnoresKeyName, ignores);
+        }
+
+        public string[] GetNewProjectIgnores() {
+			return ReadStringArray(NewProjectIgnoresKeyName, DefaultProjectIgnores);
+        }
+
+        public string[] GetSolutionDirectoryIgnores() {
+			return ReadStringArray(SolutionDirIgnoresKeyName, DefaultSolutionDirectoryIgnores);
+		}
+
+		public string GetNewReposBaseDir() {
+            return ReadString(NewReposBaseDirKeyName, OptionsAccessor.DefaultNewReposBaseDir);
+        }
+
+        public bool SetNewReposBaseDir(string reposBaseDir) {
+            return WriteString(NewReposBaseDirKeyName, reposBaseDir);
+        }
+
+        public string GetExistingReposBaseDir() {
+            return ReadString(ExistingReposBaseDirKeyName, String.Empty);
+        }
+
+        public bool SetExistingReposBaseDir(string reposBaseDir) {
+            return WriteString(ExistingReposBaseDirKeyName, reposBaseDir);
+        }
+
+		public string GetProjectsCheckoutDir() {
+			return this.ReadString(ProjectsCheckoutDirKeyName, "");
+		}
+
+		public bool SetProjectsCheckoutDir(string dirName) {
+			return this.WriteString(ProjectsCheckoutDirKeyName, dirName);
+		}
+
+		public bool GetCreateNewRepoOption() {
+            return ReadBool(CreateNewReposOptionKeyName, true);
+        }
+
+        public bool SetCreateNewRepoOption(bool create) {
+            return WriteBool(CreateNewReposOptionKeyName, create);
+        }
+
+        public bool IsLicenseExpiringWarningEnabled() {
+            return !ReadBool(DisableLicenseExpiringWarningKeyName, false);
+        }
+
+        public void SetLicenseExpiringWarningEnabled(bool enabled) {
+            WriteBool(DisableLicenseExpiringWarningKeyName, !enabled);
+        }
+
+        public DateTime GetLicenseExpiringWarningMinDate() {
+            return ReadDate(LicenseExpiringWarningMinDateKeyName, DateTime.MinValue);
+        }
+
+        public void SetLicenseExpiringWarningMinDate(DateTime date) {
+            WriteDate(LicenseExpiringWarningMinDateKeyName, date);
+        }
+
+        public DateTime GetLastEvaluationReminderDate() {
+            return ReadDate(LastEvaluationReminderDateKeyName, DateTime.MinValue);
+        }
+
+        public void SetLastEvaluationReminderDate(DateTime date) {
+            WriteDate(LastEvaluationReminderDateKeyName, date);
+        }
+
+        public string GetSshClient() {
+
+            const string subKeyPath = @"Software\Tigris.org\Subversion\Config\tunnels";
+            const string valueName = "ssh";
+
+            string val = ReadString(subKeyPath, valueName, string.Empty);
+            return val.Replace('/', '\\');
+        }
+
+        public void SetSshClient(string path) {
+
+            path = path.Replace('\\', '/').Trim();
+
+            const string subKeyPath = @"Software\Tigris.org\Subversion\Config\tunnels";
+            const string valueName = "ssh";
+
+            if (path.Length > 0) {
+                WriteString(subKeyPath, valueName, path);
+                return;
+            }
+
+            RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(subKeyPath);
+            key.DeleteValue(valueName, false);
+            key.Close();
+
+        }
+
+        public bool GetShowUnversionedFilesInPendingChanges() {
+            return ReadBool(ShowUnversionedFilesInPendingChangesKeyName, false);
+        }
+
+        public void SetShowUnversionedFilesInPendingChanges(bool enabled) {
+            WriteBool(ShowUnversionedFilesInPendingChangesKeyName, enabled);
+        }
+
+		public bool IsInternalDiffEnabled() {
+
+			return !ReadBool(DisableInternalDiffKeyName, false);
+
+		}
+
+		public void SetInternalDiffEnabled(bool enabled) {
+
+			WriteBool(DisableInternalDiffKeyName, !enabled);
+
+		}
+
+		public bool IsInternalMergeEnabled() {
+
+			return !ReadBool(DisableInternalMergeKeyName, false);
+
+		}
+
+		public void SetInternalMergeEnabled(bool enabled) {
+
+			WriteBool(DisableInternalMergeKeyName, !enabled);
+
+		}
+
+		public bool ScrollToFirstChange() {
+
+			return !ReadBool(DisableScrollToFirstChangeKeyName, false);
+
+		}
+
+		public void SetScrollToFirstChange(bool enabled) {
+
+			WriteBool(DisableScrollToFirstChangeKeyName, !enabled);
+
+		}
+
+		
+	}
+
+}

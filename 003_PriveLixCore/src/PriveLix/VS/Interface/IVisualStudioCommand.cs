@@ -1,0 +1,9 @@
+namespace PriveLix.VS.Interface {
+	public interface IVisualStudioCommand {
+		void Exec();
+		CommandStatus GetStatus();
+		bool IsLatched();
+		bool IsLicensed();
+		string GetText();
+	}
+}

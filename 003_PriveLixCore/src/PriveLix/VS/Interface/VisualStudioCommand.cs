@@ -1,0 +1,39 @@
+using System;
+namespace PriveLix.VS.Interface{
+	public abstract class VisualStudioCommand:PriveLix.Core.IVisualStudioCommand
+	{
+        private CommandContext context;
+
+		public CommandContext Context {
+            get { return context; }
+		}
+		
+		public VisualStudioCommand(CommandContext ctx)
+		{
+            context = ctx;
+		}
+		
+	
+		public abstract void Exec();
+		
+        public virtual CommandStatus GetStatus() {
+            if (!Context.VisualStudio.IsSolutionOpen()) return CommandStatus.Disabled;
+            return CommandStatus.Normal;
+        }
+		
+		public virtual bool IsLatched()
+		{
+			return false;
+		}
+		
+		public virtual bool IsLicensed()
+		{
+			return true;
+		}
+
+		public virtual string GetText()
+		{
+			return String.Empty;
+		}
+    }
+} // PriveLix.VS.Interface

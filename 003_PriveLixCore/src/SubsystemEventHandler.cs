@@ -1,0 +1,13 @@
+namespace PriveLix.Core
+{
+    #region Using Directives
+
+
+    #endregion
+
+    #region SubsystemEventHandler delegate
+
+    public delegate void SubsystemEventHandler();
+
+    #endregion
+}

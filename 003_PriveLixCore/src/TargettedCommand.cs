@@ -1,0 +1,36 @@
+using PriveLix.Core;
+using PriveLix.VS.Interface;
+
+namespace PriveLix.Core
+{
+	public abstract class TargettedCommand : VisualStudioCommand
+	{
+        private readonly ICommandTargetProvider targetProvider;
+
+        protected abstract bool IsApplicableForTarget(Target target);
+	    protected abstract bool IsMultiSelectionSupported();
+
+        protected TargettedCommand(CommandContext ctx, ICommandTargetProvider targetProvider)
+            : base(ctx) 
+        {
+            this.targetProvider =
+                new FilteredCommandTargetProvider(targetProvider,
+                            new IsApplicableForTargetPredicate(IsApplicableForTarget));
+        }
+
+        protected ICommandTargetProvider TargetProvider
+        {
+            get { return targetProvider; }
+        }
+
+	    
+		public override CommandStatus GetStatus() 
+        {
+		    if (base.GetStatus() != CommandStatus.Normal) return CommandStatus.Unsupported;
+            Target[] targets = TargetProvider.GetTargets();
+            if (targets.Length == 0) return CommandStatus.Unsupported;
+            if (targets.Length == 1 || IsMultiSelectionSupported()) return CommandStatus.Normal;
+            return CommandStatus.Disabled;
+		}
+	}
+}

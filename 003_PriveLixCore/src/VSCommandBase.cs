@@ -1,0 +1,44 @@
+using PriveLix.Core;
+using PriveLix.VS.Interface;
+using System.IO;
+
+namespace PriveLix.Core
+{
+    public class VirtualSingleHelper
+    {
+        public static CommandStatus GetStatus(Target[] targets)
+        {
+            if (targets.Length == 0) return CommandStatus.Unsupported;
+            if (targets.Length == 1) return CommandStatus.Normal;
+            if (IsSingleMainElement(targets)) return CommandStatus.Normal;
+            return CommandStatus.Disabled;
+        }
+
+        private static bool IsSingleMainElement(Target[] targets)
+        {
+            if (targets.Length <= 1) return false;
+            if (targets[0].Kind != TargetKind.Solution || !targets[0].IsMain) return false;
+            for (int i = 1; i < targets.Length; i++)
+            {
+                if (targets[i].Kind != TargetKind.Solution || targets[i].IsMain) return false;
+            }
+            return true;
+        }
+
+        public static string GetVirtualSingleCommandName(Target[] targets, string namePattern)
+        {
+            string name = string.Empty;
+            if (IsSingleMainElement(targets))
+            {
+                name = " for " + Path.GetFileName(targets[0].Path);
+            }
+
+            string text = string.Format(namePattern, name);
+            return text;
+        }
+    }
+
+
+    public delegate bool IsApplicableForTargetPredicate(Target target);
+
+}

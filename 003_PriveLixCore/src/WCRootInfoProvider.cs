@@ -1,0 +1,41 @@
+using System;
+using PriveLix.Subversion;
+using PriveLix.VS.Interface;
+
+namespace PriveLix.Core
+{
+    public class WCRootInfoProvider : IWCRootInfoProvider, IDisposable
+    {
+        private readonly SubsystemsCoordinator subsystemsCoordinator;
+        private bool disposed;
+
+        public WCRootInfoProvider(SubsystemsCoordinator subsystemsCoordinator)
+        {
+            this.subsystemsCoordinator = subsystemsCoordinator;
+            this.disposed = false;
+
+            this.subsystemsCoordinator.WCURLChanged += OnWcUrlChanged;
+        }
+
+        public WcPathState IntegralWcRootState => this.subsystemsCoordinator.IntegralWcRootState;
+        public string WCRootURL => this.subsystemsCoordinator.WCRootURL;
+        public string ReposRootURL => this.subsystemsCoordinator.ReposRootURL;
+
+        public event Action? WCURLChanged;
+
+        private void OnWcUrlChanged()
+        {
+            this.WCURLChanged?.Invoke();
+        }
+
+        public void Dispose()
+        {
+            if (this.disposed)
+                return;
+
+            this.disposed = true;
+
+            this.subsystemsCoordinator.WCURLChanged -= OnWcUrlChanged;
+        }
+    }
+}

@@ -1,0 +1,5 @@
+namespace PriveLix.Core {
+    public interface IDecoder {
+        byte[] Decode(byte[] data);
+    }
+}

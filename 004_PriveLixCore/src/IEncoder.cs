@@ -1,0 +1,5 @@
+namespace PriveLix.Core {
+    public interface IEncoder {
+        byte[] Encode(byte[] data);
+    }
+}

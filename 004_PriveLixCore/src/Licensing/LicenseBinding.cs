@@ -1,0 +1,7 @@
+namespace PriveLix.Core.Licensing {
+    public enum LicenseBinding {
+        User,
+        Seat,
+        Site
+    }
+}

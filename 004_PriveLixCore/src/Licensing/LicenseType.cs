@@ -1,0 +1,13 @@
+namespace PriveLix.Core.Licensing {
+    public enum LicenseType {
+        Evaluation,
+        Personal,
+        Corporate,
+        Classroom,
+        OpenSource,
+        Student,
+        Professional,
+        Site,
+        Community
+    }
+}

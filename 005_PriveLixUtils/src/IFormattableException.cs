@@ -1,0 +1,7 @@
+namespace PriveLix.Utils
+{
+    public interface IFormattableException
+    {
+        string GetLogMessage();
+    }
+}

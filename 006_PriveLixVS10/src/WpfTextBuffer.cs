@@ -1,0 +1,4 @@
+namespace PriveLix.VS10
+{
+    public delegate void WpfTextBufferUpdatedHandler(WpfTextBuffer buffer);
+}

@@ -1,0 +1,7 @@
+namespace PriveLix.TSVN
+{
+	public interface IExecutorFactory
+	{
+		ITortoiseExecutor Create(string path, string arguments);
+	}
+}

@@ -1,0 +1,7 @@
+namespace PriveLix.TSVN
+{
+    public interface ITortoiseExecutorFactory
+    {
+        ITortoiseExecutor Create(string path, string arguments);
+    }
+}

@@ -1,0 +1,126 @@
+/*
+ * Wraps a shell window frame so callers can read its document moniker, reach the code window's
+ * text views, subscribe to frame notifications, and show, close or retitle the frame. The frame is
+ * held both as IVsWindowFrame and as IVsWindowFrame2 for the wrapper's whole life. Every shell
+ * call that returns an HRESULT goes through ThrowOnFailure, so failures reach callers as
+ * exceptions rather than return codes. Two wrappers compare equal when their frame objects do.
+ */
+using System;
+using Microsoft.VisualStudio;
+using Microsoft.VisualStudio.Shell.Interop;
+using Microsoft.VisualStudio.TextManager.Interop;
+using Microsoft.VisualStudio.VSIP;
+using PriveLix.VS.Interface;
+
+namespace PriveLix.VS
+{
+    public class WindowFrame : IWindowFrame, IEquatable<WindowFrame>
+    {
+        private readonly IVsWindowFrame frame;
+        private readonly IVsWindowFrame2 frame2;
+
+        public WindowFrame(IVsWindowFrame frame)
+        {
+            this.frame = frame;
+            // The cast throws InvalidCastException when the frame does not also implement
+            // IVsWindowFrame2, so a bad frame fails at construction rather than later at Advise or
+            // Unadvise.
+            this.frame2 = (IVsWindowFrame2) frame;
+        }
+
+        public string GetDocumentName()
+        {
+            object result;
+            int hr = frame.GetProperty((int)__VSFPROPID.VSFPROPID_pszMkDocument, out result);
+            NativeMethods.ThrowOnFailure(hr);
+            // Yields null when the property value is not a string.
+            return result as string;
+        }
+
+        public ITextView GetPrimaryView()
+        {
+            // Returns null when no code window can be obtained from the frame; each successful
+            // call builds a new TextView wrapper, so two calls give distinct objects.
+            IVsCodeWindow codeWindow = VsWindowFrameHelpers.GetCodeWindow(frame);
+            if (codeWindow == null)
+                return null;
+            IVsTextView primaryView;
+            if (codeWindow.GetPrimaryView(out primaryView) == VSConstants.S_OK && primaryView != null) {
+                return new TextView(primaryView);
+            }
+            return null;
+        }
+
+        public ITextView GetLastActiveView()
+        {
+            IVsCodeWindow codeWindow = VsWindowFrameHelpers.GetCodeWindow(frame);
+            if (codeWindow == null)
+                return null;
+            IVsTextView lastActiveView;
+            if (codeWindow.GetLastActiveView(out lastActiveView) == VSConstants.S_OK && lastActiveView != null) {
+                return new TextView(lastActiveView);
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The cookie returned here is the only handle Unadvise accepts, so callers keep it until
+        /// they unsubscribe.
+        /// </summary>
+        public void Advise(IVsWindowFrameNotify notify, out uint cookie)
+        {
+            int result = frame2.Advise(notify, out cookie);
+            NativeMethods.ThrowOnFailure(result);
+        }
+
+        public void Unadvise(uint cookie)
+        {
+            int result = frame2.Unadvise(cookie);
+            NativeMethods.ThrowOnFailure(result);
+        }
+
+        public void Show()
+        {
+            int result = frame.Show();
+            NativeMethods.ThrowOnFailure(result);
+        }
+
+        public void CloseNoSave()
+        {
+            int result = frame.CloseFrame(0x10100u);
+            NativeMethods.ThrowOnFailure(result);
+        }
+
+        public void SetOwnerCaption(string caption)
+        {
+            int result = frame.SetProperty((int) __VSFPROPID.VSFPROPID_OwnerCaption, caption);
+            NativeMethods.ThrowOnFailure(result);
+        }
+
+        public bool Equals(WindowFrame other)
+        {
+            if (ReferenceEquals(null, other))
+                return false;
+            if (ReferenceEquals(this, other))
+                return true;
+            // Compares the wrapped frame objects with object.Equals; GetHashCode uses the same
+            // frame, so equal wrappers hash alike.
+            return Equals(other.frame, frame);
+        }
+
+        public override bool Equals(object obj)
+        {
+            if (ReferenceEquals(null, obj))
+                return false;
+            if (ReferenceEquals(this, obj))
+                return true;
+            if (obj.GetType() != typeof (WindowFrame)) return false;
+            return Equals((WindowFrame) obj);
+        }
+
+        public override int GetHashCode()
+        {
+            return frame.GetHashCode();
+        }
+    }
+}

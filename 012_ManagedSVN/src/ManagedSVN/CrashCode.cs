@@ -1,0 +1,15 @@
+namespace ManagedSVN
+{
+    public enum CrashCode
+    {
+        Null,
+
+        Abort,
+
+        SvnAssert,
+        SvnAssertNoRet,
+
+        SvnErrMalfunction,
+        SvnErrMalfunctionNoRet
+    }
+}
