@@ -1,4 +1,5 @@
 using System.IO;
+using PriveLix.Subversion.IPC;
 
 namespace PriveLix.Subversion
 {

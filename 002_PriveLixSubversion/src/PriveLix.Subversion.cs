@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Threading;
 using PriveLix.Utils;
+using PriveLix.Subversion.IPC;
 
 namespace PriveLix.Subversion
 {

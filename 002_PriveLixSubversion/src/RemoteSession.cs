@@ -1,4 +1,5 @@
 using System;
+using PriveLix.Subversion.IPC;
 
 namespace PriveLix.Subversion
 {

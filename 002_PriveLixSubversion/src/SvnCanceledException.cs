@@ -10,7 +10,7 @@ namespace PriveLix.Subversion
 
         public SvnCanceledException(string message, Exception child, string logFilePath) : base(message, child)
         {
-            this.ErrorCode = Subversion.ErrorCode.CANCELLED;
+            this.ErrorCode = ErrorCode.CANCELLED;
 
             LogFilePath = logFilePath;
         }

@@ -1,6 +1,5 @@
 using PriveLix.VS.Interface;
 using PriveLix.Core.UI.Commit;
-using PriveLix.Core.Resources;
 
 namespace PriveLix.Core
 {

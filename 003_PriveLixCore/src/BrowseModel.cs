@@ -4,7 +4,6 @@ using PriveLix.Utils;
 
 namespace PriveLix.Core
 {
-    using PriveLix.Core.Properties;
 
     public class BrowseModel : IBrowseModel, IDisposable
     {

@@ -23,5 +23,16 @@ namespace PriveLix.Core
         IThreadHelper ThreadHelper,
         IQuickDiffCommandExecutor QuickDiffCommandExecutor,
         IOutputWindow OutputWindow,
-        System.TimeProvider TimeProvider);
+        System.TimeProvider TimeProvider)
+    {
+        public CommandContext(IVisualStudio visualStudio, ITortoiseSvnClient tortoiseSvn, IShowMessageLogger logger, ICoordinator coordinator,
+            IStatusProvider statusProvider, IWcRootControl wcRootControl, IProtector protector, IIgnoresProvider ignoresProvider,
+            IOptionsAccessor optionsAccessor, IInternalDiffController internalDiffController,
+            IInternalDiffCommandExecutor internalDiffCommandExecutor, IRepositoryConfigurator repositoryConfigurator)
+            : this(visualStudio, tortoiseSvn, logger, coordinator, null, statusProvider, wcRootControl, protector, ignoresProvider,
+                  optionsAccessor, internalDiffController, internalDiffCommandExecutor, repositoryConfigurator, null, null, null, null,
+                  coordinator.OutputWindow, System.TimeProvider.System)
+        {
+        }
+    }
 }

@@ -5,7 +5,6 @@ using PriveLix.VS.Interface;
 
 namespace PriveLix.Core
 {
-    using PriveLix.Core.Properties;
 
     public class CommandsHandler
     {

@@ -8,9 +8,9 @@ namespace PriveLix.Core
 {
     public class Configurator
 	{
-		private readonly ITortoiseSVNClient tortoiseSvnClient;
+		private readonly ITortoiseSvnClient tortoiseSvnClient;
 		private readonly IVisualStudio visualStudio;
-		private readonly ILogger logger;
+		private readonly IShowMessageLogger logger;
 		private readonly CommandsHandler commandsHandler;
 		private readonly Protector protector;
 		private readonly ICoordinator coordinator;
@@ -27,7 +27,7 @@ namespace PriveLix.Core
 		private readonly IOptionsAccessor optionsAccessor;
 		private readonly IRepositoryConfigurator repositoryConfigurator;
 
-		public Configurator(ITortoiseSVNClient tortoiseSvnClient, IVisualStudio visualStudio, ILogger logger,
+		public Configurator(ITortoiseSvnClient tortoiseSvnClient, IVisualStudio visualStudio, IShowMessageLogger logger,
 			CommandsHandler commandsHandler, Protector protector, ICoordinator coordinator,
 			IStatusProvider statusProvider, IWcRootControl wcRootControl, IIgnoresProvider ignoresProvider,
 			IQuickDiffCommandExecutor quickDiffExecutor, IInternalDiffCommandExecutor internalDiffExecutor,

@@ -197,7 +197,7 @@ namespace PriveLix.Core {
             this.fileSystemNotifier = new FileSystemNotifier();
             this.fileSystemNotifier.PathsChanged += this.statusManager.UpdatePaths;
 
-            this.statusSubsystem = new StatusSubsystem(this.statusManager, this.fileSystemNotifier, this.statusAdapter, this.visualStudioStatusIcons);
+            this.statusSubsystem = new StatusSubsystem(this.statusManager, this.fileSystemNotifier, this.statusAdapter, this.visualStudioStatusIcons, this.visualStudio);
             return this.statusSubsystem;
         }
 
@@ -482,7 +482,7 @@ namespace PriveLix.Core {
         private readonly TortoiseSVNClient tortoiseSvnClient;
 
         private readonly IOutputWindow outputWindow;
-        private readonly ILogger logger;
+        private readonly IShowMessageLogger logger;
         private readonly IIgnoresProvider ignoresProvider;
 
         private Protector protector;

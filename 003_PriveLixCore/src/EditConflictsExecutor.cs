@@ -1,4 +1,3 @@
-using PriveLix.Core.TSvn;
 
 namespace PriveLix.Core
 {

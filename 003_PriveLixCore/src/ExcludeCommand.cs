@@ -25,22 +25,22 @@ namespace PriveLix.Core
             {
                 // We explicitly skip "deleted" case - can't exclude deleted items 
 
-                case WcStatusKind.modified:
-                case WcStatusKind.conflicted:
-                case WcStatusKind.merged:
-                case WcStatusKind.replaced:
-                case WcStatusKind.added:
-                case WcStatusKind.normal:
-                case WcStatusKind.obstructed:
-                case WcStatusKind.external:
-                case WcStatusKind.incomplete:
+                case WcStatusKind.Modified:
+                case WcStatusKind.Conflicted:
+                case WcStatusKind.Merged:
+                case WcStatusKind.Replaced:
+                case WcStatusKind.Added:
+                case WcStatusKind.Normal:
+                case WcStatusKind.Obstructed:
+                case WcStatusKind.External:
+                case WcStatusKind.Incomplete:
                     return true;
 
-                case WcStatusKind.none:
-                case WcStatusKind.missing:
-                case WcStatusKind.unversioned:
-                case WcStatusKind.deleted:
-                case WcStatusKind.ignored:
+                case WcStatusKind.None:
+                case WcStatusKind.Missing:
+                case WcStatusKind.Unversioned:
+                case WcStatusKind.Deleted:
+                case WcStatusKind.Ignored:
                     return false;
             }
 
@@ -59,10 +59,10 @@ namespace PriveLix.Core
                 foreach (string path in paths)
                 {
                     string normalizedPath = FileNameCaseResolver.CorrectPath(path);
-                    RawStatus status = FileStatusReceiver.GetStatus(client, normalizedPath);
+                    Status status = FileStatusReceiver.GetStatus(client, normalizedPath);
 
                     // Skip removed from repository items
-                    if (status.CompatTextStatus == WcStatusKind.deleted)
+                    if (status.CompatTextStatus == WcStatusKind.Deleted)
                     {
                         Context.Logger.LogOutput(FileOpPrompts.AlreadyRemoved(normalizedPath, Directory.Exists(normalizedPath)));
                         continue;

@@ -309,5 +309,52 @@ namespace PriveLix.Core
 		}
 
 		#endregion
+			public QueryAddExMessage QueryAddEx
+		{
+			get
+			{
+				return message as QueryAddExMessage;
+			}
+		}
+
+		public QueryRemoveExMessage QueryRemoveEx
+		{
+			get
+			{
+				return message as QueryRemoveExMessage;
+			}
+		}
+
+		public AfterRemoveExMessage AfterRemoveEx
+		{
+			get
+			{
+				return message as AfterRemoveExMessage;
+			}
+		}
+
+		public BeginRemoveItemMessage BeginRemoveItem
+		{
+			get
+			{
+				return message as BeginRemoveItemMessage;
+			}
+		}
+
+		public EndRemoveItemMessage EndRemoveItem
+		{
+			get
+			{
+				return message as EndRemoveItemMessage;
+			}
+		}
+
+		public EndRemoveItemsMessage EndRemoveItems
+		{
+			get
+			{
+				return message as EndRemoveItemsMessage;
+			}
+		}
 	}
 }

@@ -1,9 +1,7 @@
 using System;
 using System.IO;
 
-using PriveLix.Constants;
 using PriveLix.Utils;
-using PriveLix.Resources;
 using PriveLix.VS.Interface;
 using System.Threading;
 

@@ -4,7 +4,6 @@ using PriveLix.VS.Interface;
 
 namespace PriveLix.Core
 {
-    using PriveLix.Core.Properties;
 
     public abstract class FileOpAutomaton : IFileOperationsController, IDisposable
     {

@@ -5,7 +5,6 @@ using System.IO;
 using System.Text;
 using System.Reflection;
 using PriveLix.Utils;
-using PriveLix.Resources;
 
 namespace PriveLix.Core
 {

@@ -31,5 +31,11 @@ namespace PriveLix.Core
         CreateProjectMessage CreateProject { get; }
         BeginProjectWalkMessage BeginProjectWalk { get; }
         EndProjectWalkMessage EndProjectWalk { get; }
+        QueryAddExMessage QueryAddEx { get; }
+        QueryRemoveExMessage QueryRemoveEx { get; }
+        AfterRemoveExMessage AfterRemoveEx { get; }
+        BeginRemoveItemMessage BeginRemoveItem { get; }
+        EndRemoveItemMessage EndRemoveItem { get; }
+        EndRemoveItemsMessage EndRemoveItems { get; }
     }
 }

@@ -6,7 +6,6 @@ using PriveLix.VS.Interface;
 
 namespace PriveLix.Core
 {
-    using PriveLix.Core.Properties;
 
     public class ModalUI : IDisposable, IModalUI
     {

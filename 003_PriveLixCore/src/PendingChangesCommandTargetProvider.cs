@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using PriveLix.VS.Interface;
 
-using PriveLix.Core.Properties;
 
 namespace PriveLix.Core
 {

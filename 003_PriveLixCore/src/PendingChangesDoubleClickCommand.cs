@@ -3,7 +3,6 @@ using PriveLix.VS.Interface;
 
 namespace PriveLix.Core
 {
-    using PriveLix.Core.Properties;
     using PriveLix.UI;
     using PriveLix.Utils;
 
@@ -86,7 +85,7 @@ namespace PriveLix.Core
             foreach (Target target in targets)
             {
                 RawStatus rawStatus = ctx.StatusProvider.GetStatus(target.Path).RawStatus;
-                if (rawStatus.NodeStatus != WcStatusKind.unversioned)
+                if (rawStatus.NodeStatus != WcStatusKind.Unversioned)
                 {
                     return false;
                 }

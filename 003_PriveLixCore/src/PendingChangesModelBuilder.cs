@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using PriveLix.Core.L;
 using PriveLix.Utils;
 using PriveLix.VS.Interface;
 

@@ -1,6 +1,6 @@
 namespace PriveLix.Core
 {
-    public class ProjectWalkingInInitialState : AbstractProjectWalkingState
+    public class ProjectWalkingInInitialState : ProjectWalkingState
     {
         public ProjectWalkingInInitialState(FileOperationsController context)
             : base(context)

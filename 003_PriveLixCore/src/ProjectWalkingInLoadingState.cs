@@ -6,7 +6,7 @@ namespace PriveLix.Core
     /// Class represents state of walking in Loading state.
     /// The proper event recommends to pretend as loading state for a moment.
     /// </summary>
-    public class ProjectWalkingInLoadingState : AbstractProjectWalkingState
+    public class ProjectWalkingInLoadingState : ProjectWalkingState
     {
         /// <summary>
         /// Initializes a new instance of the <see cref="ProjectWalkingInLoadingState"/> class.

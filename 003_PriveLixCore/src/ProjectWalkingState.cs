@@ -23,7 +23,7 @@ public class ProjectWalkingState : StateBase
         // let's just do our best and process message assuming we are at top level
         else if (msg.EndProjectWalk != null && level == 0)
         {
-            Context.ToInitialState();
+            RestorePreviousState();
         }
         else if (msg.EndProjectWalk != null && level != 0)
         {
@@ -33,5 +33,10 @@ public class ProjectWalkingState : StateBase
         {
             Utils.Log.Error("Unexpected message: {0}", msg.Message.GetType().Name);
         }
+    }
+
+    protected virtual void RestorePreviousState()
+    {
+        Context.ToInitialState();
     }
 }

@@ -6,9 +6,9 @@ namespace PriveLix.Core
         {
             switch (status.TextStatus)
             {
-                case ManagedSVN.WcStatusKind.none:
-                case ManagedSVN.WcStatusKind.unversioned:
-                case ManagedSVN.WcStatusKind.ignored:
+                case ManagedSVN.WcStatusKind.None:
+                case ManagedSVN.WcStatusKind.Unversioned:
+                case ManagedSVN.WcStatusKind.Ignored:
                     return false;
             }
 

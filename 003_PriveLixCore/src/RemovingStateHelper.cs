@@ -12,7 +12,7 @@ namespace PriveLix.Core
 
 		public RemovingStateHelper(IOptionsAccessor optionsAccessor)
 		{
-			this.backupSet= new PriveLix.Core.BackupSet(optionsAccessor);
+			this.backupSet= new PriveLix.Core.BackupSet();
 		}
 
 		public void Dispose()

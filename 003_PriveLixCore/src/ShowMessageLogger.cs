@@ -3,7 +3,7 @@ namespace PriveLix.Core {
     using PriveLix.VS.Interface;
     using PriveLix.Utils;
 
-    public class ShowMessageLogger : ILogger {
+    public class ShowMessageLogger : IShowMessageLogger {
         private readonly IOutputWindow outputWindow;
 
         public ShowMessageLogger(IOutputWindow outputWindow) {

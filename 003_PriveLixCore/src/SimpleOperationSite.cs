@@ -1,7 +1,6 @@
 using System;
 using PriveLix.VS.Interface;
 using System.Windows.Forms;
-using PriveLix.Core.Resources;
 
 namespace PriveLix.Core
 {

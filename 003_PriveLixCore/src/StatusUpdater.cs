@@ -14,7 +14,6 @@ using System.Diagnostics;
 using System.Threading;
 
 using PriveLix.Utils;
-using PriveLix.Core.L;
 
 namespace PriveLix.Core
 {

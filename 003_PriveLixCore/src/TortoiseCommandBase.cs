@@ -2,7 +2,6 @@ using System.Windows.Forms;
 using ManagedSVN;
 using PriveLix;
 using PriveLix.Core;
-using PriveLix.Core.L;
 using PriveLix.TSVN;
 using PriveLix.UI;
 using PriveLix.Utils;

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using PriveLix.VS.Interface;
 
-using PriveLix.ResourceAccess;
 using PriveLix.Utils;
 
 namespace PriveLix.Core

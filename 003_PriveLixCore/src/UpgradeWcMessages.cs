@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 
-using PriveLix.ResourceAccess;
 
 namespace PriveLix.Core
 {

@@ -1,6 +1,5 @@
 using PriveLix.VS.Interface;
 
-using PriveLix.ResourceAccess;
 
 namespace PriveLix.Core
 {

@@ -39,6 +39,4 @@ namespace PriveLix.Core
     }
 
 
-    public delegate bool IsApplicableForTargetPredicate(Target target);
-
 }

@@ -8,7 +8,6 @@ using System.Collections.Generic;
 
 namespace PriveLix.Core
 {
-    using PriveLix.Core.Properties;
 
     public class WCRootComboCommand : IVisualStudioCombobox
     {

@@ -3,7 +3,6 @@ using PriveLix.VS.Interface;
 using PriveLix.Utils;
 using PriveLix;
 
-using PriveLix.VSUI.Interop;
 
 namespace PriveLix.Core
 {

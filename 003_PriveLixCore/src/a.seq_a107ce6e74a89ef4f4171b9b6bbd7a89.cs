@@ -17,8 +17,6 @@ using PriveLix.VS.Interface;
 using PriveLix.Utils;
 using Ankh.Diff;
 using PriveLix;
-using PriveLix.Core.Resources;
-using PriveLix.Settings;
 using ManagedSVN;
 using Message = ManagedSVN.Message;
 

@@ -7,12 +7,9 @@
  */
 using System.Windows.Forms;
 using PriveLix.VS.Interface;
-using PriveLix.VSUI.Interop;
 using PriveLix.Utils;
 using PriveLix.UI;
 using PriveLix;
-using PriveLix.Core.Resources;
-using PriveLix.Settings;
 using PriveLix.TSVN;
 using ManagedSVN;
 

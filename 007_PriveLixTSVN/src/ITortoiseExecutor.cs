@@ -2,9 +2,8 @@ namespace PriveLix.TSVN
 {
     public delegate void TortoiseExecutorFinishedDelegate();
 
-    public interface ITortoiseExecutor
+    public interface ITortoiseExecutor : ITortoiseSvnExecutor
     {
-        void Start();
         void Start(TortoiseExecutorFinishedDelegate executorFinished);
         bool TryFocus();
     }

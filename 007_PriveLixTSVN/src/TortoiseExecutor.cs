@@ -1,11 +1,14 @@
 using System;
 using System.Diagnostics;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
+using PriveLix.Utils;
 using PriveLix.VS.Interop;
 
 namespace PriveLix.TSVN
 {
-    public class TortoiseExecutor : ITortoiseExecutor
+    public class TortoiseExecutor : ITortoiseExecutor, ITortoiseSvnProcess
     {
         private string exePath;
         private string arguments;
@@ -19,9 +22,10 @@ namespace PriveLix.TSVN
             this.arguments = arguments;
         }
 
-        public void Start()
+        public ITortoiseSvnProcess Start()
         {
             Start(null);
+            return this;
         }
 
         public void Start(TortoiseExecutorFinishedDelegate executorFinished)
@@ -44,6 +48,12 @@ namespace PriveLix.TSVN
         public bool TryFocus()
         {
             return process != null && WindowsUtils.TryFocusMainWindow(process.Id);
+        }
+
+        public Task WaitForExitAsync(CancellationToken cancellationToken)
+        {
+            Process started = process;
+            return started == null ? Task.FromResult(0) : started.WaitForExitAsync(cancellationToken: cancellationToken);
         }
 
         private void OnProcessExited(object sender, EventArgs e)

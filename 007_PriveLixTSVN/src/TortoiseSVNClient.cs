@@ -8,7 +8,7 @@ using Path=System.IO.Path;
 
 namespace PriveLix.TSVN
 {
-    public class TortoiseSVNClient : ITortoiseSVNClient
+    public class TortoiseSVNClient : ITortoiseSvnClient
     {
         private const int closeonend = -1;
 
@@ -107,7 +107,7 @@ namespace PriveLix.TSVN
             argument += AddIntParameter("hwnd", (long)mainWnd.Handle);
             string path = tsvnRegistry.GetTortoiseProcPath();
             if (path == null)
-                throw new CorruptedTortoiseSVNException();
+                throw new CorruptedTortoiseSvnException();
             return execFactory.Create(path, argument);
         }
 
@@ -115,11 +115,11 @@ namespace PriveLix.TSVN
         {
             string path = tsvnRegistry.GetTortoiseMergePath();
             if (path == null)
-                throw new CorruptedTortoiseSVNException();
+                throw new CorruptedTortoiseSvnException();
             return execFactory.Create(path, arguments);
         }
 
-        #region ITortoiseSVNClient Members
+        #region ITortoiseSvnClient Members
 
         public ITortoiseExecutor ShowSettings()
         {
@@ -214,6 +214,11 @@ namespace PriveLix.TSVN
         public ITortoiseExecutor ShowLocks(string[] path)
         {
             return PrepareTortoiseProc("repostatus", AddPathList(path));
+        }
+
+        public ITortoiseExecutor Checkout(string path)
+        {
+            return PrepareTortoiseProc("checkout", AddPath(path));
         }
 
         public ITortoiseExecutor LockSync(string[] pathList)

@@ -5,5 +5,10 @@ namespace PriveLix.VS.Interface
         None,
         ShowNoActivate,
         ShowAndActivate,
+
+        // Other names the output window uses for the same choices.
+        DoNot = None,
+        NoFocus = ShowNoActivate,
+        Focus = ShowAndActivate,
     }
 }

@@ -4,5 +4,8 @@ namespace PriveLix.VS.Interface
     {
         AddExistingFile,
         AddNewFile,
+
+        AddNewItem = AddNewFile,
+        CloneFile = AddExistingFile,
     }
 }

@@ -1,5 +1,3 @@
-using PriveLix.VSDialogs.ProjectSystem.CommonProjectSystem;
-
 namespace PriveLix.VS.Interface
 {
 	public delegate void CPSProjectNodesAddedEventHandler(object sender, CPSProjectNodesAddedEventArgs e);

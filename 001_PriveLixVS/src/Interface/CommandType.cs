@@ -12,5 +12,11 @@ namespace PriveLix.VS.Interface
 
         NewFolder = 6U,
 
+        // Other names the host uses for the same commands.
+        None = Unknown,
+        CreateItem = AddNewItem,
+        AddItems = AddExistingItem,
+        CreateFolder = NewFolder,
+
     }
 }

@@ -6,6 +6,15 @@ namespace PriveLix.VS.Interface {
     Text,
     Prop,
     Tree,
-    Generic
+    Generic,
+
+    // Other names the callers use for the same kinds.
+    TextConflict = Text,
+    Property = Prop,
+    PropertyConflict = Prop,
+    TreeConflict = Tree,
+
+    // A conflict of a deprecated kind; the host shows its default bar for it.
+    Disabled = 4
   }
 }

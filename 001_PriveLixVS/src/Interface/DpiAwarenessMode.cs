@@ -13,5 +13,10 @@ namespace PriveLix.VS.Interface {
     SystemAware = 1,
     PerMonitorAware = 2,
     PerMonitorAwareV2 = 3,
+
+    // Other names the host uses for the same modes.
+    System = SystemAware,
+    PerMonitor = PerMonitorAware,
+    PerMonitorV2 = PerMonitorAwareV2,
   };
 }

@@ -14,5 +14,13 @@ namespace PriveLix.VS.Interface
         EOF,
         NONE,
 
+        // Other names the callers use for the same line ends.
+        CrLf = CRLF,
+        Cr = CR,
+        Lf = LF,
+        LineSeparator = UNI_LINESEP,
+        ParagraphSeparator = UNI_PARASEP,
+        Eof = EOF,
+        None = NONE,
     }
 }

@@ -5,7 +5,7 @@ namespace PriveLix.VS.Interface
         General,
 
         PendingChanges,
-    }
 
-    public delegate void RequestOptionPageHandler( out OptionsPageType page );
+        CodeReview,
+    }
 }

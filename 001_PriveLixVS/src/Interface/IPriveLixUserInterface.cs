@@ -1,5 +1,3 @@
-using PriveLix.Common;
-
 namespace PriveLix.VS.Interface
 {
     public delegate System.Windows.Forms.Control RequestOptionPageHandler(OptionsPageType type);

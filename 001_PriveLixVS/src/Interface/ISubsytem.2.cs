@@ -4,7 +4,9 @@ namespace PriveLix.VS.Interface
 {
     public enum UIContext : int
     {
-        SubsystemsConnected = 0
+        SubsystemsConnected = 0,
+        SingleSolution = SubsystemsConnected,
+        VersionControlSubsystemsConnected = SubsystemsConnected
     }
     public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);
     public delegate void WalkProjectEventHandler();
@@ -25,16 +27,22 @@ namespace PriveLix.VS.Interface
         QEF_CheckoutLocalVersion = 0x100,
         QEF_CheckoutLatestVersion = 0x200,
         QEF_DetectAnyChangedFile = 0x400,
+        // Not a Visual Studio flag: the next free bit after the __VSQueryEditFlags2 values.
+        QEF_SuppressNotifications = 0x800,
     }
     public enum VSQueryEditResult
     {
         QER_EditOK = 0,
         QER_NoEdit_UserCanceled = 1,
-        QER_EditNotOK = 1
+        QER_EditNotOK = 1,
+        // Not a Visual Studio value: the verdict before a QueryEditFiles handler has set one.
+        QER_Unknown = -1
     }
     [Flags]
     public enum VSQueryEditResultFlags
     {
+        // No flag: the state before a QueryEditFiles handler has set any.
+        QER_Unknown = 0,
         QER_MaybeCheckedout = 0x0001,
         QER_MaybeChanged = 0x0002,
         QER_InMemoryEdit = 0x0004,
@@ -48,4 +56,5 @@ namespace PriveLix.VS.Interface
         QER_Reloaded = 0x0200,
         QER_Changed = 0x0400,
     }
+    public delegate void QueryEditFilesHandler( VSQueryEditFlags rgfQueryEdit, string[] rgpszMkDocuments, ref VSQueryEditResult editVerdict, ref VSQueryEditResultFlags moreInfo, out bool skipOriginal );
 }

@@ -1,8 +1,6 @@
 using System;
 using System.Drawing;
 
-using PriveLix.Utils.Drawing;
-
 namespace PriveLix.VS.Interface
 {
     public interface IUIHost

@@ -1,7 +1,5 @@
 using System;
 
-using PriveLix.Utils.Drawing;
-
 namespace PriveLix.VS.Interface
 {
     public interface IVisualStudio

@@ -1,8 +1,6 @@
 using System.Drawing;
 using System.Windows.Forms;
 
-using PriveLix.Utils.Drawing;
-
 namespace PriveLix.VS.Interface
 {
     public interface IVisualStudioStatusIcons

@@ -6,5 +6,9 @@ namespace PriveLix.VS.Interface
         Info    = 1,
         Warning = 2,
         Error   = 3,
+
+        StatusInformation = Info,
+        StatusWarning     = Warning,
+        StatusError       = Error,
     }
 }

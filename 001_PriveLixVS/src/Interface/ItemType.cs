@@ -9,5 +9,11 @@ namespace PriveLix.VS.Interface
         VirtualFolder,
         SubProject,
 
+        // Other names the host and the commands use for the same kinds.
+        Undefined = Unknown,
+        File = PhysicalFile,
+        Directory = PhysicalFolder,
+        Folder = PhysicalFolder,
+
     }
 }

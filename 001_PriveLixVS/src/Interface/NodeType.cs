@@ -3,6 +3,8 @@ namespace PriveLix.VS.Interface
     public enum NodeType
     {
         Directory,
-        File
+        File,
+
+        Folder = Directory,
     }
 }

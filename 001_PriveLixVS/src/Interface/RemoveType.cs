@@ -3,7 +3,10 @@ namespace PriveLix.VS.Interface
     public enum RemoveType
     {
         RemoveFromStorage,
-        ExcludeFromProject
+        ExcludeFromProject,
+
+        DeleteItem = RemoveFromStorage,
+        RemoveFromProject = ExcludeFromProject,
     }
 
 }

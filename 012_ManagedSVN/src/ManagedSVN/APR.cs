@@ -2,18 +2,17 @@ namespace ManagedSVN
 {
 	/// <summary>
 	/// APR is a class that provides access to apr initialization
-	/// and termination functions.
+	/// and termination functions. APR is loaded by the worker process only, so there is
+	/// nothing to initialize or terminate in this process.
 	/// </summary>
 	public class APR
 	{
 		public static void Initialize()
 		{
-			Module1.apr_initialize();
 		}
 
 		public static void Terminate()
 		{
-			Module1.apr_terminate();
 		}
 	}
 }

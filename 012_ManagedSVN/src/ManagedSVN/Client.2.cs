@@ -2480,6 +2480,67 @@ namespace ManagedSVN
 
 
         /// <summary>
+        /// Opens a session on a repository URL. The worker stays out of the pool, locked to the
+        /// session, until the session is disposed.
+        /// </summary>
+        /// <param name="url">URL inside the repository</param>
+        [HandleProcessCorruptedStateExceptions]
+        public RemoteSession OpenRemoteSession(string url)
+        {
+            WorkerProcess worker = null;
+            SvnException throwException = null;
+            RemoteSession session = null;
+
+            ObjectPoolHandle<WorkerProcess> handle = WorkerProcessPool.GlobalPool.Acquire();
+
+            try
+            {
+                worker = handle.Obj;
+
+                worker.WriteInt32(36);
+                worker.WriteString(m_configDir);
+                worker.WriteString(url);
+                worker.Flush();
+
+                while (true)
+                {
+                    int resp = worker.ReadInt32();
+                    if (resp == 0)
+                    {
+                        // The repository root URL, then the path of url relative to it. No
+                        // terminator follows: the worker now serves this session only.
+                        string repositoryRootUrl = worker.ReadString();
+                        string relativePath = worker.ReadString();
+                        session = new RemoteSession(handle, repositoryRootUrl, relativePath);
+                        handle = null;
+                        break;
+                    }
+                    else if (resp == 2)
+                    {
+                        throwException = worker.ReadException();
+                        handle.Release();
+                        break;
+                    }
+                    else
+                    {
+                        DefaultResponseHandler(resp, worker);
+                    }
+                }
+            }
+            finally
+            {
+                if (handle != null)
+                    handle.Dispose();
+            }
+
+            if (throwException != null)
+                throw throwException;
+
+            GC.KeepAlive(this);
+            return session;
+        }
+
+        /// <summary>
         /// Retrieves directories from remote HEAD (with progress callback).
         /// </summary>
         /// <param name="session">svn session</param>
@@ -2656,6 +2717,39 @@ namespace ManagedSVN
 
             GC.KeepAlive(this);
             return ability;
+        }
+
+        /// <summary>
+        /// Determines whether a file can be renamed (moved) to dst; when it cannot, reason tells why.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool CanRenameFile(string src, string dst, ref string reason)
+        {
+            return IsCopyMoveAllowed(CheckCopyMoveAbility(src, dst, true, ref reason), false);
+        }
+
+        /// <summary>
+        /// Determines whether a directory can be renamed (moved) to dst; when it cannot, reason
+        /// tells why.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool CanRenameDir(string src, string dst, ref string reason)
+        {
+            return IsCopyMoveAllowed(CheckCopyMoveAbility(src, dst, true, ref reason), true);
+        }
+
+        /// <summary>
+        /// Ok allows the operation; a conflicted source or a missing destination forbids it, and so
+        /// does a mixed-revision subtree for a directory. Any other verdict is an unknown answer.
+        /// </summary>
+        private static bool IsCopyMoveAllowed(CopyMoveAbility ability, bool isDir)
+        {
+            if (ability == CopyMoveAbility.Ok)
+                return true;
+            if (ability == CopyMoveAbility.DestinationMissing || ability == CopyMoveAbility.SourceConflicted
+                || (isDir && ability == CopyMoveAbility.SourceMixedRevisionSubtree))
+                return false;
+            throw new Exception(string.Format("Unknown response code from IpcCommand.ipc_cmd_can_copymove request: {0}", (int)ability));
         }
 
         /// <summary>

@@ -76,6 +76,36 @@ namespace ManagedSVN
 			return m_RelativePath;
 		}
 
+        /// <summary>
+        /// Ends the session on the worker (close_ra_session, 37; the worker answers one Int32) and
+        /// gives the worker back to the pool. While a request still holds the worker locked it is
+        /// disposed without the exchange, so the pool terminates it.
+        /// </summary>
+        private void ReleaseLockedWorker()
+        {
+            if (m_LockedWorker == null)
+                return;
+
+            if (m_LockCount == 0)
+            {
+                try
+                {
+                    WorkerProcess worker = m_LockedWorker.Obj;
+                    worker.WriteInt32(37);
+                    worker.Flush();
+                    worker.ReadInt32();
+
+                    m_LockedWorker.Release();
+                }
+                catch (Exception)
+                {
+                }
+            }
+
+            m_LockedWorker.Dispose();
+            m_LockedWorker = null;
+        }
+
         protected virtual void Dispose(bool A_0)
         {
             if (A_0)

@@ -28,10 +28,20 @@ namespace ManagedSVN {
     public class MSVN {
         public static bool IsAspNetHackEnabled = false;
 
-        public static unsafe void Terminate() {
-            Module1.apr_pool_destroy(Module1.bs);
-            Module1.bs = 0;
+        /// <summary>
+        /// Sets up the global pool of worker processes: it keeps at most two idle workers, each
+        /// serving up to 1000 requests.
+        /// </summary>
+        public static void Initialize() {
+            IsAspNetHackEnabled = Environment.GetEnvironmentVariable("SVN_ASP_DOT_NET_HACK") != null;
 
+            WorkerProcessPool.GlobalPool = new WorkerProcessPool() {
+                ObjectsLimit = 2,
+                ReuseLimit = 1000,
+            };
+        }
+
+        public static unsafe void Terminate() {
             if (WorkerProcessPool.GlobalPool != null) {
                 WorkerProcessPool.GlobalPool.Deactivate();
                 WorkerProcessPool.GlobalPool = null;

@@ -123,7 +123,7 @@ namespace ManagedSVN
         Other = 1 << 30 /* all other failures */
     }
 
-    public unsafe delegate void LogMessageCallback([Out] String* msg);
+    public delegate void LogMessageCallback(out String msg);
     public delegate void GetStatusCallback(String path, Status status);
     public delegate void ProgressCallback(Int64 progress);
     public delegate void ItemOperationCallback(WcNotify notify);

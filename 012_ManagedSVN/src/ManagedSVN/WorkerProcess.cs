@@ -29,6 +29,43 @@ namespace ManagedSVN
         private string                  tmpDir;
 
         /// <summary>
+        /// Starts the worker: x64\vsvnvswrk.exe (ARM64\vsvnvswrk.exe on Arm) beside this assembly,
+        /// with the run arguments and this assembly's folder as working directory.
+        /// </summary>
+        public WorkerProcess()
+        {
+            proc=new PriveLix.Utils.ChildProcess();
+
+            string  dir=GetAssemblyLocation();
+            string  path;
+            switch(RuntimeInformation.ProcessArchitecture)
+            {
+                case Architecture.X64:
+                    path=Path.Combine(dir,"x64","vsvnvswrk.exe");
+                    break;
+                case Architecture.Arm64:
+                    path=Path.Combine(dir,"ARM64","vsvnvswrk.exe");
+                    break;
+                default:
+                    throw new Exception(String.Format("Cannot start the worker process for an unsupported platform architecture ('{0}').",RuntimeInformation.ProcessArchitecture));
+            }
+
+            proc.Start(path,GetRunArguments(),dir);
+
+            try
+            {
+                tmpDir=Path.GetTempPath();
+            }
+            catch(Exception)
+            {
+                // A misconfigured TEMP or TMP leaves tmpDir null, so errors carry no log path.
+            }
+
+            writer=new BinaryWriter(proc.StdIn);
+            reader=new BinaryReader(new BufferedStream(proc.StdOut,4096));
+        }
+
+        /// <summary>
         /// Copies a handle of this process into the worker's handle table, so the returned value is
         /// only meaningful inside the worker and is meant to be sent with WriteHandle. Any failure
         /// is rethrown with a fixed message and the cause as inner exception.

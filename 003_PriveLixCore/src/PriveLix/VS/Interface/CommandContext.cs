@@ -4,7 +4,7 @@ using PriveLix.TSVN;
 namespace PriveLix.VS.Interface {
   public class CommandContext {
     public readonly IVisualStudio VisualStudio;
-    public readonly ITortoiseSVNClient TortoiseSvn;
+    public readonly ITortoiseSvnClient TortoiseSvn;
     public readonly ILogger Logger;
     public readonly ICoordinator Coordinator;
     public readonly IStatusProvider StatusProvider;
@@ -16,7 +16,7 @@ namespace PriveLix.VS.Interface {
     public readonly IInternalDiffCommandExecutor InternalDiffCommandExecutor;
     public readonly IRepositoryConfigurator RepositoryConfigurator;
 
-    public CommandContext(IVisualStudio visualStudio, ITortoiseSVNClient tortoiseSVNClient, ILogger logger,
+    public CommandContext(IVisualStudio visualStudio, ITortoiseSvnClient tortoiseSVNClient, ILogger logger,
       ICoordinator coordinator, IStatusProvider statusProvider, IWcRootControl wcRootControl, IProtector protector, IIgnoresProvider ignoresProvider,
       IOptionsAccessor optionsAccessor, IInternalDiffController internalDiffController, IInternalDiffCommandExecutor internalDiffCommandExecutor,
       IRepositoryConfigurator repositoryConfigurator) {

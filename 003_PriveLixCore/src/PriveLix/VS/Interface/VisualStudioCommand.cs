@@ -2,13 +2,13 @@ using System;
 namespace PriveLix.VS.Interface{
 	public abstract class VisualStudioCommand:PriveLix.Core.IVisualStudioCommand
 	{
-        private CommandContext context;
+        private PriveLix.Core.CommandContext context;
 
-		public CommandContext Context {
+		public PriveLix.Core.CommandContext Context {
             get { return context; }
 		}
 		
-		public VisualStudioCommand(CommandContext ctx)
+		public VisualStudioCommand(PriveLix.Core.CommandContext ctx)
 		{
             context = ctx;
 		}

@@ -1,6 +1,6 @@
 namespace ManagedSVN
 {
-    public enum TextStatus
+    public enum WcStatusKind
     {
                                 Incomplete  = 14,
                                 External    = 13,

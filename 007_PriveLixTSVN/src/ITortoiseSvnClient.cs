@@ -1,6 +1,6 @@
 namespace PriveLix.TSVN
 {
-    public interface ITortoiseSVNClient
+    public interface ITortoiseSvnClient
     {
         ITortoiseExecutor ShowSettings();
 
@@ -53,6 +53,8 @@ namespace PriveLix.TSVN
         ITortoiseExecutor Switch(string path);
 
         ITortoiseExecutor ShowLocks(string[] path);
+
+        ITortoiseExecutor Checkout(string path);
 
         System.Version GetMinimalVersion();
 

@@ -1,0 +1,4 @@
+namespace PriveLix.Subversion
+{
+	public delegate void GetStatusCallback(string path, Status status);
+}

@@ -1,0 +1,7 @@
+namespace PriveLix.Subversion.IPC
+{
+    internal enum RemoteCode
+    {
+        CLOSE_SESSION = 37
+    }
+}

@@ -1,0 +1,4 @@
+namespace PriveLix.Subversion
+{
+	public delegate ConflictOption ResolveTreeConflictCallback(ConflictOption option);
+}

@@ -1,0 +1,7 @@
+namespace PriveLix.TSVN
+{
+    public interface ITortoiseSvnExecutor
+    {
+        ITortoiseSvnProcess Start();
+    }
+}
