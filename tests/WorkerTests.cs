@@ -14,7 +14,7 @@ namespace PriveLix.Tests
     // A repository made through the worker (create local repository, mkdir), seeded with the svn command line:
     // trunk/a.txt (svn:keywords "Rev Id", svn:eol-style native), trunk/b.txt, branches/b1 (a copy of trunk),
     // and big/ with many files for the cancel test.
-    public sealed class WorkerFixture
+    public sealed class WorkerFixture : IDisposable
     {
         public readonly string Dir, RepoUrl;
 
@@ -47,6 +47,11 @@ namespace PriveLix.Tests
             for (int i = 0; i < 2000; i++)
                 File.WriteAllText(Path.Combine(big, "f" + i + ".txt"), i + "\n");
             Svn("import", "-m", "many files", big, RepoUrl + "/big");
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(Dir, true);
         }
 
         public static string Svn(params string[] args)

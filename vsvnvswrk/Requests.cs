@@ -112,6 +112,13 @@ namespace PriveLix.Worker
             return file;
         }
 
+        // NotifyAction of svn's "Verb 'path'" lines.
+        static readonly Dictionary<string, int> lineActions = new Dictionary<string, int>
+        {
+            ["Restored"] = 3, ["Reverted"] = 4, ["Resolved conflicted state of"] = 6, ["Skipped"] = 7,
+            ["Fetching external item into"] = 12, ["Upgraded"] = 50,
+        };
+
         /// <summary>Turns svn's output lines into notifications (5): "A    path", "Reverted 'path'", "Checked out revision 3." ...</summary>
         static Action<string> Notifier(string target, bool update)
         {
@@ -121,12 +128,7 @@ namespace PriveLix.Worker
                 if ((m = Regex.Match(line, @"^(?:Checked out|Updated to|At) revision (\d+)\.$")).Success)
                     Ipc.SendNotify(target, 11, DiskKind(target), 1, 1, int.Parse(m.Groups[1].Value));
                 else if ((m = Regex.Match(line, @"^(Reverted|Restored|Upgraded|Resolved conflicted state of|Skipped|Fetching external item into) '(.*)'")).Success)
-                {
-                    int action = Array.IndexOf(new[] { "Restored", "Reverted", "", "Resolved conflicted state of", "Skipped" }, m.Groups[1].Value) + 3;
-                    if (m.Groups[1].Value == "Upgraded") action = 50;
-                    if (m.Groups[1].Value.StartsWith("Fetching")) action = 12;
-                    Ipc.SendNotify(m.Groups[2].Value, action, DiskKind(m.Groups[2].Value), 0, 0, -1);
-                }
+                    Ipc.SendNotify(m.Groups[2].Value, lineActions[m.Groups[1].Value], DiskKind(m.Groups[2].Value), 0, 0, -1);
                 else if (update && (m = Regex.Match(line, @"^([ADUCGER ])([ UCG])([ B])([ C]) (.+)$")).Success && line.Substring(0, 4).Trim().Length > 0)
                 {
                     string content = m.Groups[1].Value, props = m.Groups[2].Value, path = m.Groups[5].Value;
@@ -137,7 +139,7 @@ namespace PriveLix.Worker
                     Ipc.SendNotify(path, action, kind, state(props), state(content), -1);
                 }
                 else if (!update && (m = Regex.Match(line, @"^([AD])\s+(?:\(bin\)\s+)?(.+)$")).Success)
-                    Ipc.SendNotify(m.Groups[2].Value, m.Groups[1].Value == "A" ? 0 : 2, DiskKind(m.Groups[2].Value), 0, 0, -1);
+                    Ipc.SendNotify(m.Groups[2].Value, m.Groups[1].Value == "A" ? 0 : 2, m.Groups[1].Value == "D" ? DiskKind(m.Groups[2].Value) : Directory.Exists(m.Groups[2].Value) ? 2 : 1, 0, 0, -1);
             };
         }
 

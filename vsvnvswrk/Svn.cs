@@ -27,6 +27,7 @@ namespace PriveLix.Worker
         public static string ConfigDir;
         public static long CancelHandle;
         static readonly List<string> login = new List<string>(), trust = new List<string>();
+        static string password;
 
         public static void Reset(string configDir = null, long cancelHandle = 0)
         {
@@ -61,7 +62,7 @@ namespace PriveLix.Worker
                 var common = new List<string> { "--non-interactive" };
                 if (ConfigDir != null)
                     common.AddRange(new[] { "--config-dir", ConfigDir });
-                var res = Exec("svn", common.Concat(trust).Concat(login).Concat(args), onLine);
+                var res = Exec("svn", common.Concat(trust).Concat(login).Concat(args), onLine, login.Count > 0 ? password : null);
                 Warnings = res.Errors;
                 if (res.ExitCode == 0)
                     return res.Bytes;
@@ -81,7 +82,7 @@ namespace PriveLix.Worker
                 throw new SvnFailure(res.Errors);
         }
 
-        public static Result Exec(string exe, IEnumerable<string> args, Action<string> onLine)
+        public static Result Exec(string exe, IEnumerable<string> args, Action<string> onLine, string input = null)
         {
             if (CancelHandle != 0 && Cancel.IsSet(CancelHandle))
                 throw new SvnFailure(Cancelled, "Operation cancelled");
@@ -98,6 +99,8 @@ namespace PriveLix.Worker
             var res = new Result();
             using (var proc = Process.Start(psi))
             {
+                if (input != null)
+                    proc.StandardInput.Write(input);
                 proc.StandardInput.Close();
                 var stderr = proc.StandardError.ReadToEndAsync();
                 int signalled = 0;
@@ -159,10 +162,11 @@ namespace PriveLix.Worker
             Ipc.Flush();
             if (Ipc.Int() != Ipc.AuthAccepted)
                 return false;
-            string user = Ipc.Str(), pass = Ipc.Str();
+            string user = Ipc.Str();
+            password = Ipc.Str();
             bool maySave = Ipc.Bool();
             login.Clear();
-            login.AddRange(new[] { "--username", user, "--password", pass });
+            login.AddRange(new[] { "--username", user, "--password-from-stdin" });
             if (!maySave)
                 login.Add("--no-auth-cache");
             return true;

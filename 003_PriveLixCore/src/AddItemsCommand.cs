@@ -1,5 +1,4 @@
 using PriveLix.VS.Interface;
-using PriveLix.Core.UI.Commit;
 
 namespace PriveLix.Core
 {

@@ -1,7 +1,6 @@
 using System;
 using PriveLix.Utils;
 using PriveLix.VS.Interface;
-using WizardForm = PriveLix.UI.WizardForm;
 
 namespace PriveLix.Core
 {

@@ -323,7 +323,7 @@ namespace PriveLix.Core {
         }
 
         private ISubsystem InitializePendingChangesWindowSubsystem() {
-            IconsProvider iconsProvider = new PendingChangesIconsProvider(this.visualStudio.IsMetroUI);
+            PendingChangesIconsProvider iconsProvider = new PendingChangesIconsProvider(this.visualStudio.IsMetroUI);
 
             this.pendingChangesController = new PendingChangesController(this.visualStudio, this.visualStudio.PendingChangesWindow,
                 this.statusManager, iconsProvider, this.optionsAccessor, this.quickDiffController);

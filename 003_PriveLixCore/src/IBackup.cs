@@ -1,6 +1,5 @@
 using System;
 using ManagedSVN;
-using PriveLix.Common.Filesystem;
 
 namespace PriveLix.Core
 {

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.IO;
 using Microsoft.Win32;
 using PriveLix;
-using PriveLix.UI.Dialogs;
 using ManagedSVN;
 
 namespace PriveLix.Core

@@ -38,8 +38,8 @@ namespace PriveLix.Core {
 		private const string DisableInternalMergeKeyName = "DisableInternalMerge";
 		private const string DisableScrollToFirstChangeKeyName = "DisableScrollToFirstChange";
 
-		private const StatusIconsStyle DefaultIconsStyle = StatusIconsStyle.Default;
-        private const PendingChangesDoubleClickAction DefaultPendingChangesDoubleClickAction = PendingChangesDoubleClickAction.ShowDiff;
+		private const StatusIconsStyle DefaultIconsStyle = StatusIconsStyle.TrafficLights;
+        private const PendingChangesDoubleClickAction DefaultPendingChangesDoubleClickAction = PendingChangesDoubleClickAction.ShowChanges;
         private const string DefaultNewReposBaseDir = @"C:\Repositories";
 
 		public OptionsAccessor() {

@@ -70,7 +70,7 @@ namespace PriveLix.Core
         {
             switch (optionsAccessor.GetPendingChangesDoubleClickAction())
             {
-                case PendingChangesDoubleClickAction.Open:
+                case PendingChangesDoubleClickAction.OpenFile:
                     return isPrimaryAction ? openCommand : showChangesCommand;
                 case PendingChangesDoubleClickAction.ShowChanges:
                     return isPrimaryAction ? showChangesCommand : openCommand;

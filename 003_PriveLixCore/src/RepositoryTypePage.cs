@@ -1,6 +1,5 @@
 using System.Drawing;
 using System.Windows.Forms;
-using PriveLix.UI.Controls;
 
 namespace PriveLix.Core
 {

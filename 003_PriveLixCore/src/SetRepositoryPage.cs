@@ -13,7 +13,7 @@ using System.Windows.Forms;
 
 namespace PriveLix.Core
 {
-	public class SetRepositoryPage : PriveLix.Core.BasePage, PriveLix.UI.IWizardPage
+	public class SetRepositoryPage : PriveLix.Core.BasePage, IWizardPage
 	{
         #region Interface Implementation
         #region IWizardPage

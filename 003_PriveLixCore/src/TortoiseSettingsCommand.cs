@@ -12,7 +12,7 @@ namespace PriveLix.Core {
 			return CommandStatus.Enabled;
 		}
 
-		protected override bool IsSupportMultiSelection() {
+		protected override bool IsMultiSelectionSupported() {
 			return false;
 		}
 

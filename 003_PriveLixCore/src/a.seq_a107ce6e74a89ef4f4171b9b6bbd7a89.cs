@@ -15,10 +15,8 @@ using System.Text;
 using System.Windows.Forms;
 using PriveLix.VS.Interface;
 using PriveLix.Utils;
-using Ankh.Diff;
 using PriveLix;
 using ManagedSVN;
-using Message = ManagedSVN.Message;
 
 namespace PriveLix.Core {
     public class QuickDiffController : IQuickDiffController, IQuickDiffCommandExecutor {

@@ -1,6 +1,8 @@
 /*
  * Combines IEncoder and IDecoder so one object both encodes and decodes license bytes.
  */
+using PriveLix.Core;
+
 namespace Controller
 {    
     public abstract class BasicLicenseCodec: IEncoder, IDecoder

@@ -14,7 +14,7 @@ namespace Controller
         public override void Exec()
         {
             Context.VisualStudio.SaveAll();
-            TortoiseIntegration.IExecutor2 blame =
+            PriveLix.TSVN.ITortoiseExecutor blame =
                 Context.TortoiseSvn.BlameSync(Context.VisualStudio.GetActiveDocumentFileName());
             blame.Start();
         }

@@ -9,12 +9,12 @@ namespace Controller
 {
     public class DiskBrowserEditorCommand : VisualStudioIntegration.VisualStudioCommand
     {
-        public TortoiseIntegration.IExecutor executor;
+        public PriveLix.Utils.IExternalCommandExecutor executor;
 
         public DiskBrowserEditorCommand(VisualStudioIntegration.CommandContext ctx)
             : base(ctx)
         {
-            executor = new TortoiseIntegration.Executor("explorer");
+            executor = new PriveLix.Utils.ExternalCommandExecutor("explorer");
         }
 
         public override void Exec()

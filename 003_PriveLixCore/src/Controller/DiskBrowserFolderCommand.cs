@@ -4,7 +4,8 @@
  * file nor a directory.
  */
 using System.IO;
-using TortoiseIntegration;
+using IExecutor = PriveLix.Utils.IExternalCommandExecutor;
+using Executor = PriveLix.Utils.ExternalCommandExecutor;
 using VisualStudioIntegration;
 
 namespace Controller

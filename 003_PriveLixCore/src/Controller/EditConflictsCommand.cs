@@ -16,7 +16,7 @@ namespace Controller
         {
             Context.VisualStudio.SaveAll();
 
-            TortoiseIntegration.IExecutor2 editConf =
+            PriveLix.TSVN.ITortoiseExecutor editConf =
                 Context.TortoiseSvn.ConflictEditorSync(Context.VisualStudio.GetActiveDocumentFileName());
             editConf.Start();
         }

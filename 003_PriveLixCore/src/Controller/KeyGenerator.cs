@@ -1,4 +1,5 @@
 using Controller.Licensing;
+using PriveLix.Core;
 
 namespace Controller
 {

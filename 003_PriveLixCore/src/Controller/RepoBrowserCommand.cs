@@ -15,8 +15,8 @@ namespace Controller
         {
             Context.VisualStudio.SaveAll();
 
-            TortoiseIntegration.IExecutor2 showRepoBrowser =
-                Context.TortoiseSvn.RepoBrowser(Context.VisualStudio.GetActiveDocumentFileName());
+            PriveLix.TSVN.ITortoiseExecutor showRepoBrowser =
+                Context.TortoiseSvn.RepoBrowserPath(Context.VisualStudio.GetActiveDocumentFileName());
 
             showRepoBrowser.Start();
         }

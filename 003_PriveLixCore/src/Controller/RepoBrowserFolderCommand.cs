@@ -17,7 +17,7 @@ namespace Controller
 
             // A name ending in a separator, like C:\a\b\, yields the folder itself, C:\a\b;
             // without the separator GetDirectoryName yields the parent.
-            TortoiseIntegration.IExecutor2 showRepoBrowser = Context.TortoiseSvn.RepoBrowser(
+            PriveLix.TSVN.ITortoiseExecutor showRepoBrowser = Context.TortoiseSvn.RepoBrowserPath(
                 System.IO.Path.GetDirectoryName(Context.VisualStudio.GetSelectedItemFullName()));
 
             showRepoBrowser.Start();

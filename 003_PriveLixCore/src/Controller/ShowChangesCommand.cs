@@ -15,7 +15,7 @@ namespace Controller
         {
             Context.VisualStudio.SaveAll();
 
-            TortoiseIntegration.IExecutor2 diff =
+            PriveLix.TSVN.ITortoiseExecutor diff =
                 Context.TortoiseSvn.Diff(Context.VisualStudio.GetActiveDocumentFileName());
 
             diff.Start();

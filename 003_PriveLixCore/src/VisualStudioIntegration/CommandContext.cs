@@ -1,5 +1,5 @@
 using System.Windows.Forms;
-using TortoiseIntegration;
+using PriveLix.TSVN;
 using Controller;
 
 namespace VisualStudioIntegration
@@ -10,10 +10,10 @@ namespace VisualStudioIntegration
 	public class CommandContext
 	{
 		public IVisualStudio VisualStudio;
-		public ITortoiseSVNClient TortoiseSvn;
+		public ITortoiseSvnClient TortoiseSvn;
 		public ILogger Logger;
 
-		public CommandContext(IVisualStudio visualStudio, ITortoiseSVNClient tortoiseSVNClient, ILogger logger)
+		public CommandContext(IVisualStudio visualStudio, ITortoiseSvnClient tortoiseSVNClient, ILogger logger)
 		{
 			VisualStudio = visualStudio;
 			TortoiseSvn = tortoiseSVNClient;

@@ -8,6 +8,10 @@ namespace PriveLix.Core.Licensing {
         Student,
         Professional,
         Site,
-        Community
+        Community,
+        Academic,
+        CommunityTrial,
+        EnterpriseSubscription,
+        EnterpriseSubscriptionEvaluation
     }
 }

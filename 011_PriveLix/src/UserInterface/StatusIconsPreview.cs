@@ -7,7 +7,7 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 
-namespace UserInterface
+namespace PriveLix.UI
 {
 	public class StatusIconsPreview : System.Windows.Forms.UserControl
 	{
@@ -134,4 +134,4 @@ namespace UserInterface
 		
 	}  // class StatusIconsPreview
 
-}  // namespace UserInterface
+}  // namespace PriveLix.UI

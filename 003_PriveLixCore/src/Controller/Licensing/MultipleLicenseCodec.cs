@@ -3,6 +3,8 @@
  * previous output, and Decode runs the decoders in reverse order, so matching pairs are undone
  * last step first.
  */
+using PriveLix.Core;
+
 namespace Controller.Licensing
 {   
     public class MultipleLicenseCodec : BasicLicenseCodec

@@ -7,6 +7,7 @@ namespace PriveLix.UI
   {
     TrafficLights,
     HighContrast,
+    Default = TrafficLights,
   }
 
   public interface IGeneralOptionsPage : IOptionsPage

@@ -11,6 +11,10 @@ using System.ComponentModel;
 using System.Windows.Forms; 
 
 namespace PriveLix.UI {
+	public enum OptionsDialogField {
+		ProjectIgnores,
+	}
+
 	public class OptionsDialog : System.Windows.Forms.Form {
 		private System.Windows.Forms.Button btnCancel;
 		private System.Windows.Forms.Button btnOk;
@@ -265,7 +269,7 @@ namespace PriveLix.UI {
          }
          // The preview is refreshed here directly, because CheckedChanged does not fire when the
          // requested style is already checked.
-         statusIconsPreview.IconsStyle = GetSelectedIconsStyle();
+         statusIconsPreview.SetIconsStyle(GetSelectedIconsStyle());
       }
 
       /// <summary>
@@ -273,7 +277,7 @@ namespace PriveLix.UI {
       /// call rereads the current state, so the order does not matter.
       /// </summary>
       private void OnIconsStyleChanged(object sender, EventArgs e) {
-         statusIconsPreview.IconsStyle = GetSelectedIconsStyle();
+         statusIconsPreview.SetIconsStyle(GetSelectedIconsStyle());
       }
 
       private void lnkTortoiseSvnSettings_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e) {

@@ -34,7 +34,7 @@ namespace PriveLix.UI {
             wcRootPath = dlg.SelectedPath;
             return true;
         }
-        public static bool Browse(string solutionDirectory, ref string wcRootRelPath) {
+        public static bool Browse(string solutionDirectory, ref string wcRootRelPath, IWin32Window owner) {
             FolderBrowserDialog dlg = new FolderBrowserDialog();
             dlg.ShowNewFolderButton = false;
             dlg.Description = "Please select working copy root folder.";
@@ -42,7 +42,7 @@ namespace PriveLix.UI {
             // opens at the current root.
             string fullPath = Path.GetFullPath(Path.Combine(solutionDirectory, GetNotNullString(wcRootRelPath)));
             dlg.SelectedPath = fullPath;
-            if (dlg.ShowDialog() != DialogResult.OK) {
+            if (dlg.ShowDialog(owner) != DialogResult.OK) {
                 return false;
             }
             try {

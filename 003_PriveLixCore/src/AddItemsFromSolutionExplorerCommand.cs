@@ -7,12 +7,12 @@ using PriveLix.VS.Interface;
 
 namespace PriveLix.Core
 {
-    public class AddCommand : VisualStudioCommand
+    public class AddItemsFromSolutionExplorerCommand : VisualStudioCommand
     {
         private ICommandTargetProvider targetProvider;
         private IIgnoresProvider ignoresProvider;
 
-        public AddCommand(CommandContext ctx, ICommandTargetProvider targetProvider, IIgnoresProvider ignoresProvider)
+        public AddItemsFromSolutionExplorerCommand(CommandContext ctx, ICommandTargetProvider targetProvider, IIgnoresProvider ignoresProvider)
             : base(ctx)
         {
             this.targetProvider = targetProvider;

@@ -1,0 +1,10 @@
+namespace PriveLix.Core
+{
+    public class CreatePatchCommand : TortoiseMultiCommand
+    {
+        public CreatePatchCommand(CommandContext ctx, ICommandTargetProvider targetProvider)
+            : base(ctx.TortoiseSvn.CreatePatchSync, ctx, targetProvider)
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace PriveLix.Core
+{
+	public interface IInstallDateProvider
+	{
+		DateTime GetInstallDate();
+	}
+}

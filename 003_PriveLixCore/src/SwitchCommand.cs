@@ -1,0 +1,10 @@
+namespace PriveLix.Core
+{
+    public class SwitchCommand : TortoiseSingleCommand
+    {
+        public SwitchCommand(CommandContext ctx, ICommandTargetProvider targetProvider)
+            : base(ctx.TortoiseSvn.Switch, ctx, targetProvider, true)
+        {
+        }
+    }
+}
