@@ -5,6 +5,8 @@ using System.Threading.Tasks;
 using PriveLix.Subversion;
 using PriveLix.Utils;
 using PriveLix.VS.Interface;
+using NotifyAction = ManagedSVN.NotifyAction;
+using NotifyState = ManagedSVN.NotifyState;
 
 namespace PriveLix.Core
 {

@@ -5,6 +5,11 @@ namespace PriveLix.Core
 {
 	public class BlameCommand : TortoiseVirtualSingleCommand
 	{
+		public BlameCommand(CommandContext ctx, ICommandTargetProvider targetProvider)
+			: base(ctx.TortoiseSvn.BlameSync, ctx, targetProvider, false)
+		{
+		}
+
 		protected override string CommandNamePattern
 		{
 			get { return "&Blame{0}..."; }
@@ -12,7 +17,7 @@ namespace PriveLix.Core
 
 		protected override bool IsApplicableForTarget(Target target)
 		{
-			if (target.Kind != TargetKind.Unversioned)
+			if (target.Kind != TargetKind.File)
 				return false;
 
 			return base.IsApplicableForTarget(target);

@@ -4,6 +4,12 @@ namespace PriveLix.Core
 {
 	public class CleanupCommand : TortoiseSingleCommand
 	{
+		public CleanupCommand(CommandContext ctx, ICommandTargetProvider targetProvider, bool isMainMenu)
+			: base(ctx.TortoiseSvn.CleanupSync, ctx, targetProvider, true)
+		{
+			this.isMainMenu = isMainMenu;
+		}
+
 		private readonly bool isMainMenu;
 
         public override CommandStatus GetStatus()

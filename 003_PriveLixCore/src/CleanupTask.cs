@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using PriveLix.Subversion;
 using PriveLix.Utils;
 using PriveLix.VS.Interface;
+using NotifyAction = ManagedSVN.NotifyAction;
 
 namespace PriveLix.Core
 {

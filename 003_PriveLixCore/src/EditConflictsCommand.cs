@@ -6,6 +6,12 @@ namespace PriveLix.Core
 {
 	public class EditConflictsCommand : TortoiseSingleCommand
 	{
+		public EditConflictsCommand(CommandContext ctx, ICommandTargetProvider targetProvider, IInternalMergeCommandExecutor executor)
+			: base(ctx.TortoiseSvn.ConflictEditorSync, ctx, targetProvider, false)
+		{
+			this.executor = executor;
+		}
+
 		private readonly IInternalMergeCommandExecutor executor;
 
 		public override void Exec()

@@ -75,9 +75,9 @@ namespace PriveLix.Core
                     solutionOrProjectChanged = true;
                 else if (openedProjectFiles.ContainsKey(path))
                     solutionOrProjectChanged = true;
-                else if (fileChangeType == FileUtils.FileChangeType.Added)
+                else if (fileChangeType == FileUtils.FileChangeType.Modification)
                     changedDocuments.Add(path);
-                else if (fileChangeType == FileUtils.FileChangeType.Removed)
+                else if (fileChangeType == FileUtils.FileChangeType.Deletion)
                     deletedDocuments.Add(path);
             }
 

@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using PriveLix.Subversion;
 using PriveLix.Utils;
-using PriveLix.Utils.Win32;
+using static PriveLix.Utils.Win32;
 using PriveLix.VS.Interface;
 
 namespace PriveLix.Core

@@ -6,6 +6,8 @@ namespace PriveLix.Core
     {
         string GetWCRootDirectory();
 
+        WcRootSet GetWCRoots();
+
         string GetWCRootRelativePath();
 
         string GetManualWCRootRelativePath();

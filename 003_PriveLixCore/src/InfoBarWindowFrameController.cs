@@ -72,7 +72,7 @@ namespace PriveLix.Core
 
 			if (status.RawStatus.Conflict == ConflictKind.Text)
 				return new ConflictInfoBarModelItem(ConflictInfoBarKind.Text, path);
-			if (status.RawStatus.Conflict == ConflictKind.Property)
+			if (status.RawStatus.Conflict == ConflictKind.Prop)
 				return new ConflictInfoBarModelItem(ConflictInfoBarKind.Property, path);
 			if (status.RawStatus.Conflict == ConflictKind.Tree)
 				return new ConflictInfoBarModelItem(ConflictInfoBarKind.Tree, path);

@@ -10,6 +10,11 @@ namespace PriveLix.Core
 	/// </summary>	
 	public class LockCommand : TortoiseMultiCommand
 	{
+		public LockCommand(CommandContext ctx, ICommandTargetProvider targetProvider)
+			: base(ctx.TortoiseSvn.LockSync, ctx, targetProvider)
+		{
+		}
+
 		/// <inheritdoc />
 		protected override bool IsApplicableForTarget( Target target )
 		{

@@ -133,7 +133,7 @@ namespace PriveLix.Core
 			for( int i = 0; i != chunks.Length; ++i )
 			{
 				Diff.DiffChunk chunk = chunks[ i ];
-				if( chunk.Type == Diff.DiffChunk.ChunkType.Changed )
+				if( chunk.Type == Diff.DiffChunk.ChunkType.DiffModified )
 				{
 					long posStart = chunk.ModifiedStart;
 					long posEnd = posStart + chunk.ModifiedLength - 1;

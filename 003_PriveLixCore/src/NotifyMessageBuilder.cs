@@ -26,7 +26,7 @@ namespace PriveLix.Core
 
         #endregion Construction
 
-        static string GetCommandStartHeader( string caption )
+        protected static string GetCommandStartHeader( string caption )
         {
             return string.Format( "------ {0} ------ \r\n\r\n", caption );
         }
@@ -41,6 +41,21 @@ namespace PriveLix.Core
         public string GetRevertStart()
         {
             return GetCommandStartHeader( string.Format("Revert started" ));
+        }
+
+        public string GetUpdateStart()
+        {
+            return GetCommandStartHeader("Update started");
+        }
+
+        public string GetCleanupStart()
+        {
+            return GetCommandStartHeader("Cleanup started");
+        }
+
+        public string GetQuickCommitStart()
+        {
+            return GetCommandStartHeader("Commit started");
         }
 
         #endregion Command string
@@ -73,19 +88,19 @@ namespace PriveLix.Core
         {
             switch (notify.action)
             {
-                case NotifyAction.commit_modified:
+                case NotifyAction.CommitModified:
                     return MakeNotifyText("modified", basePath, notify.path);
-                case NotifyAction.commit_added:
+                case NotifyAction.CommitAdded:
                     return MakeNotifyText("added", basePath, notify.path);
-                case NotifyAction.commit_deleted:
+                case NotifyAction.CommitDeleted:
                     return MakeNotifyText("deleted", basePath, notify.path);
-                case NotifyAction.commit_replaced:
+                case NotifyAction.CommitReplaced:
                     return MakeNotifyText("replaced", basePath, notify.path);
-                case NotifyAction.update_add:
+                case NotifyAction.UpdateAdd:
                     return MakeNotifyText("added", basePath, notify.path);
-                case NotifyAction.update_delete:
+                case NotifyAction.UpdateDelete:
                     return MakeNotifyText("deleted", basePath, notify.path);
-                case NotifyAction.update_update:
+                case NotifyAction.UpdateUpdate:
                     // Do not report directories that were not modified
                     if (InoperativeDirUpdate(notify))
                         break;
@@ -102,37 +117,64 @@ namespace PriveLix.Core
                     if (update != null)
                         return MakeNotifyText(update, basePath, notify.path);
                     break;
-                case NotifyAction.update_external:
+                case NotifyAction.UpdateExternal:
                     externalsStack.Push(notify.path);
-                    return string.Format("Update external : {0}", GetRelativePath(basePath, notify.path));
-                case NotifyAction.skip:
+                    return GetUpdateExternalMessage(basePath, notify.path);
+                case NotifyAction.UpdateStarted:
+                    return GetUpdateStartedMessage(notify.path);
+                case NotifyAction.Skip:
                     return MakeNotifyText("skipped", basePath, notify.path);
-                case NotifyAction.update_completed:
+                case NotifyAction.UpdateCompleted:
                     if (externalsStack.Count == 0)
                         return string.Format("Completed at revision {0}.", notify.Revision);
 
                     externalsStack.Pop();
                     return string.Format("Completed {0} at revision {1}.", GetRelativePath(basePath, notify.path), notify.Revision);
-                case NotifyAction.restore:
+                case NotifyAction.Restore:
                     return MakeNotifyText("restored", basePath, notify.path);
-                case NotifyAction.unlocked:
+                case NotifyAction.Unlocked:
                     return MakeNotifyText("unlocked", basePath, notify.path);
-                case NotifyAction.failed_unlock:
+                case NotifyAction.FailedUnlock:
                     return MakeErrorText("failed to unlock", basePath, notify.path, notify.error);
-                case NotifyAction.locked:
+                case NotifyAction.Locked:
                     return MakeNotifyText("locked", basePath, notify.path);
-                case NotifyAction.failed_lock:
+                case NotifyAction.FailedLock:
                     return MakeErrorText("failed to get lock", basePath, notify.path, notify.error);
-                case NotifyAction.revert:
+                case NotifyAction.Revert:
                     return MakeNotifyText("reverted", basePath, notify.path);
-                case NotifyAction.failed_revert:
+                case NotifyAction.FailedRevert:
                     return MakeErrorText("failed to revert", basePath, notify.path, notify.error);
-                case NotifyAction.exists:
+                case NotifyAction.NotifyExists:
                     return MakeNotifyText("exists", basePath, notify.path);
-                case NotifyAction.upgraded_path:
+                case NotifyAction.UpgradedPath:
                     return MakeNotifyText("upgraded", basePath, notify.path);
             }
             return string.Empty;
+        }
+
+        // The same notification as PriveLix.Subversion reports it (its enums are ManagedSVN's).
+        public string GetMessage(string basePath, PriveLix.Subversion.WcNotify notify)
+        {
+            return GetMessage(basePath, new WcNotify
+            {
+                path = notify.Path,
+                action = notify.Action,
+                Kind = notify.Kind,
+                error = notify.ErrorMessage,
+                ContentState = notify.ContentState,
+                PropState = notify.PropState,
+                Revision = (int)notify.Revision
+            });
+        }
+
+        protected virtual string GetUpdateStartedMessage(string path)
+        {
+            return string.Format("Updating '{0}'...", path);
+        }
+
+        protected virtual string GetUpdateExternalMessage(string basePath, string path)
+        {
+            return string.Format("Update external : {0}", GetRelativePath(basePath, path));
         }
 
         private static string MakeNotifyText(string action, string basePath, string path)
@@ -147,21 +189,21 @@ namespace PriveLix.Core
 
         private static bool InoperativeDirUpdate(WcNotify notify)
         {
-            return notify.Kind == SvnNodeKind.Directory
-                && (notify.PropState == NotifyState.inapplicable
-                || notify.PropState == NotifyState.unknown
-                || notify.PropState == NotifyState.unchanged);
+            return notify.Kind == SvnNodeKind.Dir
+                && (notify.PropState == NotifyState.Inapplicable
+                || notify.PropState == NotifyState.Unknown
+                || notify.PropState == NotifyState.Unchanged);
         }
 
         private static string FormatNotifyState(NotifyState state)
         {
             switch (state)
             {
-                case NotifyState.conflicted:
+                case NotifyState.Conflicted:
                     return "conflicted";
-                case NotifyState.changed:
+                case NotifyState.Changed:
                     return "updated";
-                case NotifyState.merged:
+                case NotifyState.Merged:
                     return "merged";
             }
 

@@ -1,3 +1,5 @@
+using PriveLix.VS.Interface;
+
 namespace PriveLix.Core
 {
     public class OnlineHelpCommand : VisualStudioCommand

@@ -1,6 +1,6 @@
 namespace PriveLix.Core {
   public class OpenCommand : AllTargettedCommand {
-    public OpenCommand(PriveLix.VS.Interface.CommandContext ctx, ICommandTargetProvider targetProvider) : base(ctx, targetProvider) {
+    public OpenCommand(CommandContext ctx, ICommandTargetProvider targetProvider) : base(ctx, targetProvider) {
     }
 
     public override void Exec() {
@@ -10,7 +10,7 @@ namespace PriveLix.Core {
     }
 
     protected override bool IsApplicableForTarget(Target target) {
-      if (target.Kind != TargetType.File) {
+      if (target.Kind != TargetKind.File) {
         return false;
       }
       return true;

@@ -3,6 +3,7 @@ using System.Threading;
 using PriveLix.Subversion;
 using PriveLix.Utils;
 using PriveLix.VS.Interface;
+using WcStatusKind = ManagedSVN.WcStatusKind;
 
 namespace PriveLix.Core
 {

@@ -23,7 +23,7 @@ namespace PriveLix.Core
             foreach (IPendingChangesItem item in selection)
             {
                 String path = item.FullPath;
-                targets.Add(new Target(path, item.IsFolder ? TargetKind.Dir : TargetKind.File, false));
+                targets.Add(new Target(path, item.IsFolder ? TargetKind.Folder : TargetKind.File, false));
             }
 
             return targets.ToArray();

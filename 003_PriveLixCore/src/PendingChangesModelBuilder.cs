@@ -33,7 +33,7 @@ namespace PriveLix.Core
         }
 
         private static readonly RawStatus UnmodifiedFolderStatus =
-            new RawStatus(SvnNodeKind.Directory, WcStatusKind.Normal, WcStatusKind.Normal, WcStatusKind.Normal,
+            new RawStatus(SvnNodeKind.Dir, WcStatusKind.Normal, WcStatusKind.Normal, WcStatusKind.Normal,
                           -1, null, false, false, null, -1, EditedStatus.Unknown);
 
         public static PendingChangesModel Create(string wcroot, IEnumerable<PathRawStatus> paths, bool includeUnversionedFiles)
@@ -52,7 +52,7 @@ namespace PriveLix.Core
 
                 GetStatusDescription(item.Status, out treeImageIndex, out statusDescription);
 
-                if (item.Status.NodeKind == SvnNodeKind.Directory)
+                if (item.Status.NodeKind == SvnNodeKind.Dir)
                 {
                     TreePendingChangesItem folderItem;
 

@@ -2,6 +2,7 @@ using System;
 using PriveLix.Subversion;
 using PriveLix.Utils;
 using PriveLix.VS.Interface;
+using WcStatusKind = ManagedSVN.WcStatusKind;
 
 namespace PriveLix.Core
 {

@@ -9,6 +9,7 @@ using PriveLix.Subversion;
 using PriveLix.TSVN;
 using PriveLix.Utils;
 using PriveLix.VS.Interface;
+using NotifyAction = ManagedSVN.NotifyAction;
 
 namespace PriveLix.Core
 {
@@ -279,11 +280,11 @@ namespace PriveLix.Core
                 {
                     switch (notify.Action)
                     {
-                        case NotifyAction.CommitTxdelta:
+                        case NotifyAction.CommitPostfixTxdelta:
                             this.ProgressMessage = "Transmitting file data...";
                             break;
 
-                        case NotifyAction.CommitFinalizingTransaction:
+                        case NotifyAction.CommitFinalizing:
                             this.ProgressMessage = "Committing transaction...";
                             break;
                     }

@@ -64,7 +64,7 @@ namespace PriveLix.Core
                         original.Add(lineData.Text + lineData.EolText);
                     }
 
-                    var originalTranslated = client.TranslateStrings(original, translateEols: true, translationParams);
+                    var originalTranslated = client.TranslateStrings(original, expand: true, translationParams);
                     foreach (var line in originalTranslated)
                     {
                         resultBuilder.Append(line);

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using PriveLix.Subversion;
 using PriveLix.Utils;
 using PriveLix.VS.Interface;
+using SSLAuthFailures = ManagedSVN.SSLAuthFailures;
 
 namespace PriveLix.Core
 {
@@ -51,8 +52,8 @@ namespace PriveLix.Core
                 HostName = realm;
             }
 
-            IsCertUnknownCA = initialCreds.Failures.HasFlag(SSLAuthFailures.Unknownca);
-            IsCertCNMismatch = initialCreds.Failures.HasFlag(SSLAuthFailures.Cnmismatch);
+            IsCertUnknownCA = initialCreds.Failures.HasFlag(SSLAuthFailures.UnknownCA);
+            IsCertCNMismatch = initialCreds.Failures.HasFlag(SSLAuthFailures.CNMismatch);
             IsCertNotYetValid = initialCreds.Failures.HasFlag(SSLAuthFailures.NotYetValid);
             IsCertExpired = initialCreds.Failures.HasFlag(SSLAuthFailures.Expired);
             IsCertOtherError = initialCreds.Failures.HasFlag(SSLAuthFailures.Other);

@@ -6,6 +6,7 @@ using Microsoft.VisualStudio.Threading;
 using PriveLix.Subversion;
 using PriveLix.TSVN;
 using PriveLix.Utils;
+using WcStatusKind = ManagedSVN.WcStatusKind;
 
 namespace PriveLix.Core
 {

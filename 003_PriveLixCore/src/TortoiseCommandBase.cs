@@ -33,6 +33,11 @@ namespace PriveLix.Core
 
     public class ReleaseLockCommand : TortoiseMultiCommand 
     {
+        public ReleaseLockCommand(CommandContext ctx, ICommandTargetProvider targetProvider)
+            : base(ctx.TortoiseSvn.UnLockSync, ctx, targetProvider)
+        {
+        }
+
         protected override bool IsApplicableForTarget(Target target)
         {
             if (!base.IsApplicableForTarget(target)) return false;

@@ -10,7 +10,7 @@ namespace PriveLix.Core
     {
         public static bool ValidateInstalledVersion(nint hParentWindow, IUIFactory uiFactory, ITortoiseSvnClient tortoiseSvn, WcFormat? maxWcFormat)
         {
-            Version? version = tortoiseSvn.GetVersion();
+            Version? version = tortoiseSvn.GetNewestVersion();
             if (version == null)
             {
                 ShowNotInstalledMessage(uiFactory);

@@ -3,6 +3,7 @@ using PriveLix.Subversion;
 using PriveLix.Utils;
 using PriveLix.VS.Interface;
 using System.Threading.Tasks;
+using NotifyAction = ManagedSVN.NotifyAction;
 
 namespace PriveLix.Core
 {

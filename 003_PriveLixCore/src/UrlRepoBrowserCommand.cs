@@ -6,6 +6,11 @@ namespace PriveLix.Core
 {
 	public class UrlRepoBrowserCommand : TortoiseSingleCommand
 	{
+		public UrlRepoBrowserCommand(CommandContext ctx, ICommandTargetProvider targetProvider)
+			: base(ctx.TortoiseSvn.RepoBrowserURL, ctx, targetProvider, false)
+		{
+		}
+
 		protected override bool IsApplicableForTarget(Target target)
 		{
 			return true;

@@ -15,6 +15,7 @@ namespace PriveLix.Core
         private readonly IVisualStudio visualStudio;
         private string wcRootGlobalVariable;
         private string solutionDirCache;
+        private WcRootSet wcRootsCache;
 
         public WcRootControl(IVisualStudio visualStudio)
         {
@@ -126,6 +127,38 @@ namespace PriveLix.Core
         }
 
 
+        public WcRootSet GetWCRoots()
+        {
+            string rootPath = GetWCRootDirectory();
+            if (rootPath == null)
+            {
+                return WcRootSet.Empty;
+            }
+
+            if (wcRootsCache == null || wcRootsCache.PrimaryRootPath != rootPath)
+            {
+                wcRootsCache = new WcRootSet(new WcRootSet.WcRoot(rootPath, () => GetWcRootInfo(rootPath)), new WcRootSet.WcRoot[0]);
+            }
+
+            return wcRootsCache;
+        }
+
+        private static PriveLix.Subversion.WcRootInfo GetWcRootInfo(string rootPath)
+        {
+            try
+            {
+                using (var client = new PriveLix.Subversion.SvnClient())
+                {
+                    return client.GetWcRoot(rootPath);
+                }
+            }
+            catch (Exception exception)
+            {
+                Log.ReportException(exception);
+                return null;
+            }
+        }
+
         public string GetWCRootRelativePath()
         {
             if (visualStudio.IsSolutionOpen() == false)
@@ -195,6 +228,8 @@ namespace PriveLix.Core
             wcRootGlobalVariable = visualStudio.IsSolutionOpen() ? LoadWcRootVariable(visualStudio) : null;
 
             solutionDirCache = null;
+
+            wcRootsCache = null;
         }
 
         protected virtual string FindDefaultWCRootRelativePath(string solutionDir)

@@ -94,6 +94,12 @@ namespace PriveLix.Core {
     }
 
     public class ShowChangesCommand : TortoiseVirtualSingleCommand {
+        public ShowChangesCommand(CommandContext ctx, ICommandTargetProvider targetProvider, IInternalDiffCommandExecutor internalDiffCommandExecutor)
+            : base(ctx.TortoiseSvn.Diff, ctx, targetProvider, false)
+        {
+            InternalDiffCommandExecutor = internalDiffCommandExecutor;
+        }
+
         protected readonly IInternalDiffCommandExecutor InternalDiffCommandExecutor;
 
         /// <summary>

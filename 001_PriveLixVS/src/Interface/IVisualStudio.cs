@@ -19,6 +19,8 @@ namespace PriveLix.VS.Interface
 
         IUIContextManager UIContextManager { get; }
 
+        IUIFactory UIFactory { get; }
+
         /// <summary>
         /// Gets the currently open solution file name, or empty string if no solution is open.
         /// </summary>

@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-using PriveLix.Core;
+using PriveLix.Utils;
 using VisualStudioIntegration;
 
 namespace Controller
@@ -62,7 +62,7 @@ namespace Controller
 					return;
 				}
 
-				if (changeType == FileUtils.FileChangeType.ctModified)
+				if (changeType == FileUtils.FileChangeType.Modification)
 					modifiedFileNames.Add(fileName);
 				else
 					deletedFileNames.Add(fileName);

@@ -1,5 +1,6 @@
 using System;
 using Controller.Licensing;
+using PriveLix.Core;
 
 namespace Controller
 {
@@ -59,7 +60,7 @@ namespace Controller
 				string keyWithoutFormat = KeyStringFormatter.ParseKey(key);
 				LicenseConverter.KeyType type = LicenseConverter.GetKeyType(keyWithoutFormat);
 				string keyBody = LicenseConverter.GetKeyBody(keyWithoutFormat);
-				if (type == LicenseConverter.KeyType.Evalution)
+				if (type == LicenseConverter.KeyType.Plain)
 				{
 					info = new LicenseInformation();
 					info.LicenseType = LicenseInformation.LicType.Evalution;

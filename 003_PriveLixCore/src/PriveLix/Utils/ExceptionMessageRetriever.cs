@@ -44,10 +44,10 @@ namespace PriveLix.Utils
                 {
                     switch (svnException.ErrorCode)
                     {
-                        case ErrorCode.RaIllegalUrl:
-                        case ErrorCode.RaUuidMismatch:
-                        case ErrorCode.RaLocalReposOpenFailed:
-                        case ErrorCode.RaSvnReposNotFound:
+                        case ErrorCode.RA_ILLEGAL_URL:
+                        case ErrorCode.RA_UUID_MISMATCH:
+                        case ErrorCode.RA_LOCAL_REPOS_OPEN_FAILED:
+                        case ErrorCode.RA_SVN_REPOS_NOT_FOUND:
                             return true;
                     }
                 }
@@ -68,7 +68,7 @@ namespace PriveLix.Utils
                 {
                     switch (svnException.ErrorCode)
                     {
-                        case ErrorCode.Cancelled:
+                        case ErrorCode.CANCELLED:
                             return true;
                     }
                 }
@@ -83,8 +83,8 @@ namespace PriveLix.Utils
         {
             SvnException svnException = exception as SvnException;
             return svnException != null && (
-                svnException.ErrorCode == ErrorCode.RaDavForbidden ||
-                svnException.ErrorCode == ErrorCode.RaNotAuthorized);
+                svnException.ErrorCode == ErrorCode.RA_DAV_FORBIDDEN ||
+                svnException.ErrorCode == ErrorCode.RA_NOT_AUTHORIZED);
         }
     }
 }

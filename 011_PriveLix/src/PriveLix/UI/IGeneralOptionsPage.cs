@@ -7,7 +7,6 @@ namespace PriveLix.UI
   {
     TrafficLights,
     HighContrast,
-    Default = TrafficLights,
   }
 
   public interface IGeneralOptionsPage : IOptionsPage

@@ -49,7 +49,6 @@ namespace PriveLix.UI
       // 
       // commandRunningControl
       // 
-      this.commandRunningControl.Dock = System.Windows.Forms.DockStyle.Fill;
       this.commandRunningControl.Location = new System.Drawing.Point(0, 0);
       this.commandRunningControl.Name = "commandRunningControl";
       this.commandRunningControl.Size = new System.Drawing.Size(336, 104);
@@ -59,7 +58,10 @@ namespace PriveLix.UI
       // 
       // StatusForm
       // 
-      this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
+      this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+      this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+      this.AutoSize = true;
+      this.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
       this.ClientSize = new System.Drawing.Size(336, 104);
       this.ControlBox = false;
       this.Controls.Add(this.commandRunningControl);

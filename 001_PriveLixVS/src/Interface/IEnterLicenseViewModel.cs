@@ -1,0 +1,9 @@
+using System.ComponentModel;
+
+namespace PriveLix.VS.Interface
+{
+    public interface IEnterLicenseViewModel : INotifyPropertyChanged
+    {
+        bool ApplyLicense();
+    }
+}

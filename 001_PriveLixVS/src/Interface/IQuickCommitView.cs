@@ -1,0 +1,8 @@
+using System;
+
+namespace PriveLix.VS.Interface
+{
+    public interface IQuickCommitView : IDialogView, IDisposable
+    {
+    }
+}

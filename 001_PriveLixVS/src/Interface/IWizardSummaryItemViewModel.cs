@@ -1,0 +1,9 @@
+namespace PriveLix.VS.Interface
+{
+    public interface IWizardSummaryItemViewModel
+    {
+        string Name { get; }
+
+        string Value { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace PriveLix.VS.Interface
+{
+    public interface IWorkspaceExplorer
+    {
+        WorkspaceExplorerNode[] GetSelectedNodes();
+    }
+}

@@ -1,0 +1,8 @@
+namespace PriveLix.VS.Interface
+{
+    public enum PendingChangesItemType
+    {
+        Directory,
+        File
+    }
+}

@@ -1,0 +1,7 @@
+namespace PriveLix.VS.Interface
+{
+    public class ThemedMessageBoxButton
+    {
+        public string Text { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace PriveLix.Core
+{
+    public interface IEditConflictsExecutor
+    {
+        void EditConflicts(string path);
+    }
+}

@@ -1,0 +1,7 @@
+namespace PriveLix.Core
+{
+    public interface IOpenWebInterfaceExecutor
+    {
+        void Open(string url);
+    }
+}
