@@ -324,16 +324,16 @@ namespace PriveLix.Core
         {
           case Client.PathStatus.File:
             return targetStatus;
-          case Client.PathStatus.Directory:
-          case Client.PathStatus.NotEmptyDirectory:
+          case Client.PathStatus.EmptyFolder:
+          case Client.PathStatus.FilledFolder:
             if (unexistingPaths.Count == 0)
             {
               return targetStatus;
             }
             unexistingPaths.Reverse();
             unexisting = unexistingPaths.ToArray();
-            return Client.PathStatus.Unexisting;
-          case Client.PathStatus.Unexisting:
+            return Client.PathStatus.NotFound;
+          case Client.PathStatus.NotFound:
             unexistingPaths.Add(currentUrl);
             currentUrl = URL.GetParentName(currentUrl);
             if (currentUrl == null)
@@ -365,7 +365,7 @@ namespace PriveLix.Core
         Client.PathStatus targetStatus = GetRepositoryPathStatus(targetUrl, out unexisting);
         switch (targetStatus)
         {
-          case Client.PathStatus.NotEmptyDirectory:
+          case Client.PathStatus.FilledFolder:
             string message = AddSolutionPrompts.RepositoryFolderIsNotEmpty();
             if (!FireShowWarningMessageBox(message))
             {

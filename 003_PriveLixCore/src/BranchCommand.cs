@@ -8,6 +8,11 @@ namespace PriveLix.Core;
 
 public class BranchCommand : TortoiseSvnSingleCommand
 {
+    public BranchCommand(CommandContext ctx, ICommandTargetProvider targetProvider)
+        : base(ctx.TortoiseSvn.Branch, ctx, targetProvider)
+    {
+    }
+
     protected override bool IsApplicableForTarget(Target target)
     {
         var wcRoots = Context.WcRootControl.GetWCRoots();

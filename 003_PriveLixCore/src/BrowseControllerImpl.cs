@@ -47,7 +47,7 @@ namespace PriveLix.Core
             }
             catch(Exception ex)
             {
-                if (ExceptionMessageRetriever.IsCanceledError(ex))
+                if (PriveLix.Utils.ExceptionMessageRetriever.IsCanceledError(ex))
                 {
                     return false;
                 }
@@ -96,7 +96,7 @@ namespace PriveLix.Core
             }
             catch(Exception ex)
             {
-                if(ExceptionMessageRetriever.IsCanceledError(ex))
+                if(PriveLix.Utils.ExceptionMessageRetriever.IsCanceledError(ex))
                 {
                     dialog.CancelDialog();
                 }
@@ -125,7 +125,7 @@ namespace PriveLix.Core
             }
             catch(Exception ex)
             {
-                if(ExceptionMessageRetriever.IsCanceledError(ex))
+                if(PriveLix.Utils.ExceptionMessageRetriever.IsCanceledError(ex))
                 {
                     dialog.CancelDialog();
                 }

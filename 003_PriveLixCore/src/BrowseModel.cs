@@ -38,7 +38,7 @@ namespace PriveLix.Core
             }
             catch(Exception ex)
             {
-                if(ExceptionMessageRetriever.IsForbiddenError(ex))
+                if(PriveLix.Utils.ExceptionMessageRetriever.IsForbiddenError(ex))
                 {
                     throw new ForbiddenException(ex);
                 }

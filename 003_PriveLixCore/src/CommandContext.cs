@@ -29,8 +29,8 @@ namespace PriveLix.Core
             IStatusProvider statusProvider, IWcRootControl wcRootControl, IProtector protector, IIgnoresProvider ignoresProvider,
             IOptionsAccessor optionsAccessor, IInternalDiffController internalDiffController,
             IInternalDiffCommandExecutor internalDiffCommandExecutor, IRepositoryConfigurator repositoryConfigurator)
-            : this(visualStudio, tortoiseSvn, logger, coordinator, null, statusProvider, wcRootControl, protector, ignoresProvider,
-                  optionsAccessor, internalDiffController, internalDiffCommandExecutor, repositoryConfigurator, null, null, null, null,
+            : this(visualStudio, tortoiseSvn, logger, coordinator, new WCRootInfoProvider(coordinator), statusProvider, wcRootControl, protector, ignoresProvider,
+                  optionsAccessor, internalDiffController, internalDiffCommandExecutor, repositoryConfigurator, null, visualStudio.UIFactory, null, null,
                   coordinator.OutputWindow, System.TimeProvider.System)
         {
         }

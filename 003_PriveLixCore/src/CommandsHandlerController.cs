@@ -36,7 +36,7 @@ namespace PriveLix.Core
             this.visualStudio.CommandQueryStatus += OnCommandQueryStatus;
             this.visualStudio.CommandQueryText += OnCommandQueryText;
 
-            this.statusProvider.PathStatusLoaded += OnPathStatusLoaded;
+            this.statusProvider.PathStatusChanged += OnPathStatusLoaded;
         }
 
         public void Dispose()
@@ -50,7 +50,7 @@ namespace PriveLix.Core
             this.visualStudio.CommandQueryStatus -= OnCommandQueryStatus;
             this.visualStudio.CommandQueryText -= OnCommandQueryText;
 
-            this.statusProvider.PathStatusLoaded -= OnPathStatusLoaded;
+            this.statusProvider.PathStatusChanged -= OnPathStatusLoaded;
         }
 
         private void OnCommandExec(object sender, CommandEventArgs e)
@@ -87,11 +87,11 @@ namespace PriveLix.Core
             return this.commandsHandler.QueryText(e.CommandId);
         }
 
-        private void OnPathStatusLoaded(object sender, PathStatusLoadedEventArgs e)
+        private void OnPathStatusLoaded(string[] paths, bool fullRefresh)
         {
             try 
             {
-                if (e.Paths.Length > 0 || e.FullRefresh)
+                if (paths.Length > 0 || fullRefresh)
                     this.visualStudio.UpdateCommandState();
             }
             catch (Exception exception)

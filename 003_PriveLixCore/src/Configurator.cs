@@ -60,7 +60,10 @@ namespace PriveLix.Core
 		{
 			CommandContext ctx = new CommandContext(visualStudio, tortoiseSvnClient, logger, coordinator, statusProvider,
 			                                        wcRootControl, protector, ignoresProvider, optionsAccessor, internalDiffController,
-			                                        internalDiffExecutor, repositoryConfigurator);
+			                                        internalDiffExecutor, repositoryConfigurator)
+			{
+				QuickDiffCommandExecutor = quickDiffExecutor
+			};
 
 			CreateMainMenuCommands(ctx);
 			CreateSolutionCommands(ctx);
@@ -86,6 +89,7 @@ namespace PriveLix.Core
 			commandsHandler.AddCommand(Commands.MainMenuDiskBrowser, new DiskBrowserMainMenuCommand(ctx, targetProviderByWorkingCopyRoot, externalCommandExecutor));
 			commandsHandler.AddCommand(Commands.MainMenuRepoBrowser, new RepoBrowserMainMenuCommand(ctx, targetProviderByWorkingCopyRoot));
 			commandsHandler.AddCommand(Commands.MainMenuRepoCfg, new RepoCfgMainMenuCommand(ctx, targetProviderByWorkingCopyRoot));
+			commandsHandler.AddCommand(Commands.MainMenuOpenWebInterface, new OpenWebInterfaceRootCommand(ctx, targetProviderByWorkingCopyRoot, new OpenWebInterfaceExecutor()));
 
 			commandsHandler.AddCommand(Commands.Branch, new BranchCommmand(ctx, targetProviderByWorkingCopyRoot));
 			commandsHandler.AddCommand(Commands.Switch, new SwitchCommand(ctx, targetProviderByWorkingCopyRoot));
@@ -103,6 +107,8 @@ namespace PriveLix.Core
 			commandsHandler.AddCommand(Commands.Options, new OptionsCommand(ctx));
 			commandsHandler.AddCommand(Commands.Registration, new RegistrationCommand(ctx));
 			commandsHandler.AddCommand(Commands.AboutPriveLix, new AboutCommand(ctx));
+			commandsHandler.AddCommand(Commands.OnlineHelp, new OnlineHelpCommand(ctx));
+			commandsHandler.AddCommand(Commands.ReportProblem, new ReportProblemCommand(ctx));
 
 			commandsHandler.AddCommand(Commands.OpenMainMenu, new OpenMainMenuCommand(ctx));
 			commandsHandler.AddCommand(Commands.PendingChanges, new PendingChangesCommand(ctx));
@@ -144,6 +150,8 @@ namespace PriveLix.Core
 				new RepoBrowserCommand(ctx, solutionCommandTargetProvider)));
 			commandsHandler.AddCommand(Commands.SolutionRepoCfg, new HideWhenDisabledCommandProxy(
 				new RepoCfgCommand(ctx, solutionCommandTargetProvider)));
+			commandsHandler.AddCommand(Commands.SolutionOpenWebInterface, new HideWhenDisabledCommandProxy(
+				new OpenWebInterfaceCommand(ctx, solutionCommandTargetProvider, new OpenWebInterfaceExecutor())));
 
 			commandsHandler.AddCommand(Commands.ContextAddSolution, new HideWhenDisabledCommandProxy(
 				new AddSolutionCommand(ctx)));
@@ -179,6 +187,7 @@ namespace PriveLix.Core
 			commandsHandler.AddCommand(Commands.ItemDiskBrowser, new DiskBrowserCommand(ctx, provider, externalCommandExecutor));
 			commandsHandler.AddCommand(Commands.ItemRepoBrowser, new RepoBrowserCommand(ctx, provider));
 			commandsHandler.AddCommand(Commands.ItemRepoCfg, new RepoCfgCommand(ctx, provider));
+			commandsHandler.AddCommand(Commands.ItemOpenWebInterface, new OpenWebInterfaceCommand(ctx, provider, new OpenWebInterfaceExecutor()));
 
 			
 			commandsHandler.AddCommand(Commands.ItemGetLock, new LockCommand(ctx, provider));
@@ -210,6 +219,7 @@ namespace PriveLix.Core
             commandsHandler.AddCommand(Commands.PendingChangesDiskBrowser, new PendingChangesDiskBrowserCommand(ctx, targetProvider, externalCommandExecutor));
 			commandsHandler.AddCommand(Commands.PendingChangesRepoBrowser, new RepoBrowserCommand(ctx, targetProvider));
 			commandsHandler.AddCommand(Commands.PendingChangesRepoCfg, new RepoCfgCommand(ctx, targetProvider));
+			commandsHandler.AddCommand(Commands.PendingChangesOpenWebInterface, new OpenWebInterfaceCommand(ctx, targetProvider, new OpenWebInterfaceExecutor()));
 
 			commandsHandler.AddCommand(Commands.PendingChangesGetLock, new LockCommand(ctx, targetProvider));
 			commandsHandler.AddCommand(Commands.PendingChangesReleaseLock, new ReleaseLockCommand(ctx, targetProvider));
@@ -268,6 +278,7 @@ namespace PriveLix.Core
 			commandsHandler.AddCommand(Commands.CodeDiskBrowser, new DiskBrowserCommand(ctx, targetProvider, externalCommandExecutor));
 			commandsHandler.AddCommand(Commands.CodeRepoBrowser, new RepoBrowserCommand(ctx, targetProvider));
 			commandsHandler.AddCommand(Commands.CodeRepoCfg, new RepoCfgCommand(ctx, targetProvider));
+			commandsHandler.AddCommand(Commands.CodeOpenWebInterface, new OpenWebInterfaceActiveDocumentCommand(ctx, targetProvider, new OpenWebInterfaceExecutor()));
 
 			commandsHandler.AddCommand(Commands.CodeGetLock, new LockCommand(ctx, targetProvider));
 			commandsHandler.AddCommand(Commands.CodeReleaseLock, new ReleaseLockCommand(ctx, targetProvider));

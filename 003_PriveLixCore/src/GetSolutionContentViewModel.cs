@@ -13,7 +13,7 @@ using PriveLix.VS.Interface;
 
 namespace PriveLix.Core
 {
-    public class GetSolutionContentViewModel : ObservableObject, IGetSolutionContentViewModel
+    public class GetSolutionContentViewModel : ObservableObject, IGetSolutionContentViewModel, IDisposable
     {
         private readonly CommandContext context;
         private readonly string[] repositoryUrlList;

@@ -16,6 +16,9 @@ namespace PriveLix.Core
         void RevertAllFile();
 
         bool HasSelection { get; }
+
+        /// <summary>The line of the pristine text that the buffer's line stands for, or null when the buffer has no quick diff.</summary>
+        int? MapLineToOriginal(ITextBuffer textBuffer, int line, System.Threading.CancellationToken cancellationToken);
     }
 
     public interface IQuickDiffController

@@ -4,6 +4,11 @@ namespace PriveLix.Core
 {
     public class MergeRootCommand : TortoiseSvnSingleCommand
     {
+        public MergeRootCommand(CommandContext ctx, ICommandTargetProvider targetProvider)
+            : base(ctx.TortoiseSvn.MergeSync, ctx, targetProvider)
+        {
+        }
+
         public override void Exec()
         {
             var wcRootSet = Context.WcRootControl.GetWCRoots();
@@ -17,7 +22,7 @@ namespace PriveLix.Core
 
         public override CommandStatus GetStatus()
         {
-            if (Context.WCRootInfoProvider.IntegralWcRootState is WCRootState.NotUnderVersionControl)
+            if (Context.WCRootInfoProvider.IntegralWcRootState is WcPathState.Unversioned)
                 return CommandStatus.Visible;
 
             return base.GetStatus();

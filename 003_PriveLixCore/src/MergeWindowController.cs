@@ -88,9 +88,9 @@ namespace PriveLix.Core
             par.BasePath = baseTempPath;
             par.MergedPath = mergedTempPath;
 
-            par.TheirsLabel = String.Format("^/{0} (r{1})", info.TheirsRepoRelPath, info.TheirsRev);
+            par.TheirsLabel = String.Format("^/{0} (r{1})", info.TheirsVersion?.RepoRelPath, info.TheirsVersion?.Rev);
             par.MineLabel = String.Format("^/{0} (working)", info.MineRepoRelPath);
-            par.BaseLabel = String.Format("^/{0} (r{1})", info.BaseRepoRelPath, info.BaseRev);
+            par.BaseLabel = String.Format("^/{0} (r{1})", info.BaseVersion?.RepoRelPath, info.BaseVersion?.Rev);
             par.MergedLabel = Path.GetFileName(logicalPath);
 
             return par;

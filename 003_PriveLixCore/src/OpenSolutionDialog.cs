@@ -393,7 +393,7 @@ namespace PriveLix.Core
 
         public void SetError(OpenSolutionDialogField field, String message)
         {
-            if (field == OpenSolutionDialogField.RepoUrl)
+            if (field == OpenSolutionDialogField.RepositoryUrl)
             {
                 SetError(cmbExistingRepoUrl, message);
             }

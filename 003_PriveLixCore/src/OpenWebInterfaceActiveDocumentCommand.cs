@@ -16,18 +16,18 @@ namespace PriveLix.Core
         {
             try
             {
-                var activeView = Context.VisualStudio.TextManager.GetActiveView();
+                var textManager = Context.VisualStudio.TextManager;
+                var activeView = textManager.GetActiveView();
                 if (activeView is null)
                     return 0;
 
-                var caretPosition = activeView.GetCaretPosition();
+                var caretPosition = textManager.GetCaretPosition(activeView);
 
-                var buffer = activeView.GetTextBuffer();
-                var document = buffer.Document;
-                if (document is null)
+                var buffer = textManager.GetBufferForView(activeView);
+                if (buffer is null)
                     return 0;
 
-                return Context.QuickDiffCommandExecutor.MapLineToOriginal(document, caretPosition.Line, cancellationToken);
+                return Context.QuickDiffCommandExecutor.MapLineToOriginal(buffer, caretPosition.Line, cancellationToken);
             }
             catch (Exception exception)
             {

@@ -56,7 +56,7 @@ namespace PriveLix.Core
 			}
 			catch (Exception ex)
 			{
-				if (ExceptionMessageRetriever.IsCanceledError(ex))
+				if (PriveLix.Utils.ExceptionMessageRetriever.IsCanceledError(ex))
 				{
 					outputWindow.Write("Revert operation has been canceled.");
 				}

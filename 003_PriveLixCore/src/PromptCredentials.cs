@@ -58,7 +58,7 @@ namespace PriveLix.Core
         public static SvnAuthCallbacks CreateInteractiveSvnAuthCallbacks(IThreadHelper threadHelper, Func<CancellationToken, Task<IUIFactory>> getUIFactory)
         {
             return new SvnAuthCallbacks(
-                simpleCallback: (realm, initialCreds, cancellationToken) => {
+                SimpleAuth: (realm, initialCreds, cancellationToken) => {
                     return threadHelper.Run(async () =>
                     {
                         var uiFactory = await getUIFactory(cancellationToken);
@@ -68,7 +68,7 @@ namespace PriveLix.Core
                         return AskSimpleCredentials(uiFactory, realm, initialCreds);
                     });
                 },
-                sslServerTrustCallback: (realm, certInfo, initialCreds, cancellationToken) => {
+                AuthSSLServerTrust: (realm, certInfo, initialCreds, cancellationToken) => {
                     return threadHelper.Run(async () =>
                     {
                         var uiFactory = await getUIFactory(cancellationToken);

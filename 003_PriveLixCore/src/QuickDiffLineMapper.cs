@@ -12,11 +12,6 @@ namespace PriveLix.Core
             int originalLine = line;
             foreach (var marker in markers)
             {
-                if (marker.Type == MarkerType.Blank)
-                {
-                    continue;
-                }
-
                 if (line < marker.ModifiedStart)
                 {
                     continue;
@@ -45,7 +40,7 @@ namespace PriveLix.Core
                     {
                         originalLine = marker.OriginalStop + 1;
                     }
-                    else if (marker.Type == MarkerType.Edited)
+                    else if (marker.Type == MarkerType.Changed)
                     {
                         var index = line - marker.ModifiedStart;
                         var indexInOriginal = MapLineProportional(GetModifiedLength(marker), GetOriginalLength(marker), index);

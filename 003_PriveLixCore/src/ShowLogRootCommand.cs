@@ -8,6 +8,11 @@ namespace PriveLix.Core;
 
 public class ShowLogRootCommand : TortoiseSvnVirtualSingleCommand
 {
+    public ShowLogRootCommand(CommandContext ctx, ICommandTargetProvider targetProvider)
+        : base(ctx.TortoiseSvn.LogSync, ctx, targetProvider, true)
+    {
+    }
+
     protected override string CommandNamePattern => "Show &Log...";
 
     public override void Exec()

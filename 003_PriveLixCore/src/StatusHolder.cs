@@ -525,7 +525,7 @@ namespace PriveLix.Core {
             // Cut off root
             string pathFromRoot = path.Remove(0, rootPath.Length);
             // Now trim leading separator
-            if (pathFromRoot.StartsWith("\\"))
+            if (pathFromRoot.StartsWith(Path.DirectorySeparatorChar.ToString()))
                 pathFromRoot = pathFromRoot.Remove(0, 1);
 
             // Assumes path starts with rootPath. For example, rootPath C:\wc and path

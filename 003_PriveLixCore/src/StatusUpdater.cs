@@ -479,7 +479,7 @@ namespace PriveLix.Core
 				// and key C:\wc\src\a\b.cs give a\b.cs, and the root itself gives an empty string.
 				// Every key must begin with rootPath.
 				string relativePath = fullPath.Remove(0, rootPath.Length);
-				if (relativePath.Length > 0 && relativePath[0] == '\\')
+				if (relativePath.Length > 0 && relativePath[0] == System.IO.Path.DirectorySeparatorChar)
 				{
 					relativePath = relativePath.Remove(0, 1);
 				}

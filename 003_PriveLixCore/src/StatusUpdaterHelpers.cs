@@ -32,7 +32,7 @@ namespace PriveLix.Core
 
         public static Target[] GetRoots(this Target[] targets)
         {
-            return PathWood.GetWoodRoots(targets, GetTargetPath);
+            return new PathWoodT<Target>(targets, GetTargetPath).GetWoodRoots();
         }
 
         private static string GetTargetPath(Target target)

@@ -142,8 +142,8 @@ namespace PriveLix.Core
                 {
                     case Client.PathState.Versioned: return WcPathState.Versioned;
                     case Client.PathState.Unversioned: return WcPathState.Unversioned;
-                    case Client.PathState.WorkingCopyFormatTooOld: return WcPathState.UpgradeRequired;
-                    case Client.PathState.WorkingCopyLocked: return WcPathState.CleanupRequired;
+                    case Client.PathState.UpgradeRequired: return WcPathState.UpgradeRequired;
+                    case Client.PathState.CleanupRequired: return WcPathState.CleanupRequired;
                     default:
                         throw new Exception("Unknown Client.PathState value.");
                 }

@@ -209,13 +209,13 @@ namespace PriveLix.Core
         {
             if (occurredException != null)
             {
-                if (ExceptionMessageRetriever.IsCanceledError(occurredException))
+                if (PriveLix.Utils.ExceptionMessageRetriever.IsCanceledError(occurredException))
                 {
                     switchDialog.CloseDialog(false);
                 }
                 else
                 {
-                    if (ExceptionMessageRetriever.IsPathNotFoundError(occurredException))
+                    if (PriveLix.Utils.ExceptionMessageRetriever.IsPathNotFoundError(occurredException))
                     {
                         WcURLStorage.Remove(context.VisualStudio.UserPropertyBag, context.Coordinator.ReposRootURL, switchDialog.SelectedURL);
                     }

@@ -8,6 +8,11 @@ namespace PriveLix.Core;
 
 public class SwitchRootCommand : TortoiseSvnSingleCommand
 {
+    public SwitchRootCommand(CommandContext ctx, ICommandTargetProvider targetProvider)
+        : base(ctx.TortoiseSvn.Switch, ctx, targetProvider)
+    {
+    }
+
     public override void Exec()
     {
         var wcRoots = Context.WcRootControl.GetWCRoots();

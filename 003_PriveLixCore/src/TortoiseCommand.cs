@@ -53,7 +53,7 @@ namespace PriveLix.Core
 			{
 				ExecTortoise();
 			}
-			catch (CorruptedTortoiseSVNException)
+			catch (CorruptedTortoiseSvnException)
 			{
 				System.Windows.Forms.MessageBox.Show(Context.VisualStudio.GetMainWindow(),
 					TortoisePrompts.CorruptedInstallation(),

@@ -56,7 +56,7 @@ namespace PriveLix.Core
             this.stopMessageLoopCancellationTokenSource = new CancellationTokenSource();
         }
 
-        private void OnStartWork(ModalUI modalUI)
+        private void OnStartWork(IModalUI modalUI)
         {
             try
             {
@@ -157,7 +157,7 @@ namespace PriveLix.Core
             }
         }
 
-        private async Task WaitForExitAndShutdown(ModalUI modalUI)
+        private async Task WaitForExitAndShutdown(IModalUI modalUI)
         {
             try
             {

@@ -166,7 +166,7 @@ namespace PriveLix.Core  {
                 return;
             }
 
-            if (ExceptionMessageRetriever.IsCanceledError(occurredException)) {
+            if (PriveLix.Utils.ExceptionMessageRetriever.IsCanceledError(occurredException)) {
                 OutputWindow.Write(UpgradeWcMessages.OutputWindowCanceled());
                 return;
             }

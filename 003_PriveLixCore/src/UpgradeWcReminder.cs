@@ -53,7 +53,7 @@ namespace PriveLix.Core
             {
                 // Only ObsoleteVersion triggers the notice; any other state is ignored.
                 Client.PathState state = client.GetPathState(wcroot);
-                return state == Client.PathState.ObsoleteVersion;
+                return state == Client.PathState.UpgradeRequired;
             }
         }
 

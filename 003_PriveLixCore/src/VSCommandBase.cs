@@ -36,6 +36,17 @@ namespace PriveLix.Core
             string text = string.Format(namePattern, name);
             return text;
         }
+
+        // The pattern names the single main element; any other selection takes the plain name.
+        public static string GetVirtualSingleCommandName(Target[] targets, string namePattern, string plainName)
+        {
+            if (IsSingleMainElement(targets))
+            {
+                return GetVirtualSingleCommandName(targets, namePattern);
+            }
+
+            return plainName;
+        }
     }
 
 

@@ -6,10 +6,10 @@ namespace PriveLix.Core
 {
     public class WCRootInfoProvider : IWCRootInfoProvider, IDisposable
     {
-        private readonly SubsystemsCoordinator subsystemsCoordinator;
+        private readonly ICoordinator subsystemsCoordinator;
         private bool disposed;
 
-        public WCRootInfoProvider(SubsystemsCoordinator subsystemsCoordinator)
+        public WCRootInfoProvider(ICoordinator subsystemsCoordinator)
         {
             this.subsystemsCoordinator = subsystemsCoordinator;
             this.disposed = false;
@@ -17,7 +17,7 @@ namespace PriveLix.Core
             this.subsystemsCoordinator.WCURLChanged += OnWcUrlChanged;
         }
 
-        public WcPathState IntegralWcRootState => this.subsystemsCoordinator.IntegralWcRootState;
+        public WcPathState IntegralWcRootState => this.subsystemsCoordinator.WcRootPathState;
         public string WCRootURL => this.subsystemsCoordinator.WCRootURL;
         public string ReposRootURL => this.subsystemsCoordinator.ReposRootURL;
 

@@ -64,8 +64,9 @@ public class WcRootComboCommand : IVisualStudioCombobox
         {
             case WcPathState.Versioned:
                 break;
-            case WcPathState.NotVersioned:
-            case WcPathState.DeleteRequired:
+            case WcPathState.Unversioned:
+            case WcPathState.UpgradeRequired:
+            case WcPathState.CleanupRequired:
                 return CommandStatus.Disabled;
             default:
                 throw new Exception("Unknown wc root path state");

@@ -476,6 +476,13 @@ namespace PriveLix.Core {
             }
         }
 
+        public int? MapLineToOriginal(ITextBuffer textBuffer, int line, System.Threading.CancellationToken cancellationToken) {
+            if (quickDiffManager == null || textBuffer == null) {
+                return null;
+            }
+            return QuickDiffLineMapper.MapLineToOriginal(line, quickDiffManager.GetMarkers(textBuffer));
+        }
+
         /// <summary>
         /// The committed lines are read in the document's encoding, then each line is translated
         /// and joined with its own line ending.

@@ -13,8 +13,42 @@ using System.Runtime.InteropServices;
 
 namespace PriveLix.Utils
 { 
-  public sealed class SafeFinallyExecutor
+  public sealed class SafeFinallyExecutor : IDisposable
   {
+    private MethodInvoker invoker;
+
+    public SafeFinallyExecutor(MethodInvoker invoker)
+    {
+      this.invoker = invoker;
+    }
+
+    // End of the guarded block: runs the action once; its exception propagates.
+    public void Exec()
+    {
+      MethodInvoker action = this.invoker;
+      this.invoker = null;
+      if (action != null)
+        action();
+    }
+
+    // The block left before Exec: runs the action once and only logs its exception, so that the block's own exception propagates.
+    public void Dispose()
+    {
+      MethodInvoker action = this.invoker;
+      this.invoker = null;
+      if (action == null)
+        return;
+
+      try
+      {
+        action();
+      }
+      catch (Exception ex)
+      {
+        Log.ReportException(new FinallyBlockSubsequentException(ex));
+      }
+    }
+
     public static void Finally(MethodInvoker invoker, Exception mainBlockEx)
     {
       try

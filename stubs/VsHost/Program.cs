@@ -1,7 +1,8 @@
 // Stand-in for Visual Studio (see VsHost.cs): its Main does the host's part and no more. It creates the PriveLix
 // Coordinator as the package does (009_PriveLixVS/src/PriveLix.cs), opens the solution named first on its command
-// line, then does in order what the rest names, raising the events VS raises, and pumps the window messages between.
-//   VsHost.exe Solution.sln [action ...]
+// line (if one is named), then does in order what the rest names, raising the events VS raises, and pumps the window
+// messages between.
+//   VsHost.exe [Solution.sln] [action ...]
 //     CommandName[=value] | 0xID[=value]   run a command (a PriveLix.VS.UI.Commands name or id) as VS does: its state
 //                                          is asked first, and it runs only when enabled; value is the command's input
 //     --select path[,path...]              select items in Solution Explorer
@@ -13,7 +14,7 @@
 //     --status path                        print the status icon Solution Explorer shows for path
 //     --merge accept|cancel                finish the last merge window
 //     --save                               save all documents
-//     --close                              close the solution
+//     --open Solution.sln | --close        open another solution, close the solution
 // The Output pane is printed to stdout; the host's own notes and errors go to stderr.
 using System;
 using System.IO;
@@ -31,13 +32,39 @@ namespace VsHost
         [STAThread]
         public static int Main(string[] args)
         {
-            if (args.Length == 0 || !args[0].EndsWith(".sln", StringComparison.OrdinalIgnoreCase))
+            if (args.Length == 0 || args[0] == "--help")
             {
-                Console.Error.WriteLine("usage: VsHost.exe Solution.sln [action ...]  (see the top of stubs/VsHost/Program.cs)");
+                Console.Error.WriteLine("usage: VsHost.exe [Solution.sln] [action ...]  (see the top of stubs/VsHost/Program.cs)");
                 return 2;
             }
 
             int failures = 0;
+            string solution = args[0].EndsWith(".sln", StringComparison.OrdinalIgnoreCase) ? args[0] : null;
+            Session(solution, (visualStudio, outputWindow) =>
+            {
+                for (int i = solution == null ? 0 : 1; i < args.Length; i++)
+                {
+                    try
+                    {
+                        i = Do(visualStudio, args, i);
+                    }
+                    catch (Exception e)
+                    {
+                        Console.Error.WriteLine("VsHost: {0}: {1}", args[i], e.Message);
+                        failures++;
+                    }
+                    Pump();
+                }
+            });
+            return failures == 0 ? 0 : 1;
+        }
+
+        /// <summary>
+        /// VS starts with its main window, loads the package, opens the solution (if one is named); the user works (body); the
+        /// solution closes and VS exits. Runs on the calling thread, which must be an STA thread.
+        /// </summary>
+        public static void Session(string solution, Action<VisualStudioHost, OutputPane> body)
+        {
             using (Form mainWindow = new Form { Text = "Visual Studio" })
             {
                 SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
@@ -45,26 +72,14 @@ namespace VsHost
                 OutputPane outputWindow = new OutputPane();
                 using (IDisposable package = CreatePackage(visualStudio, outputWindow))
                 {
-                    visualStudio.OpenSolution(args[0]);
+                    if (solution != null)
+                        visualStudio.OpenSolution(solution);
                     Pump();
-                    for (int i = 1; i < args.Length; i++)
-                    {
-                        try
-                        {
-                            i = Do(visualStudio, args, i);
-                        }
-                        catch (Exception e)
-                        {
-                            Console.Error.WriteLine("VsHost: {0}: {1}", args[i], e.Message);
-                            failures++;
-                        }
-                        Pump();
-                    }
+                    body(visualStudio, outputWindow);
                     if (visualStudio.IsSolutionOpen())
                         visualStudio.CloseSolution();
                 }
             }
-            return failures == 0 ? 0 : 1;
         }
 
         /// <summary>What the package does when VS loads it (009_PriveLixVS/src/PriveLix.cs InitializeCoordinator).</summary>
@@ -129,6 +144,9 @@ namespace VsHost
                     return i;
                 case "--save":
                     vs.SaveAll();
+                    return i;
+                case "--open":
+                    vs.OpenSolution(args[++i]);
                     return i;
                 case "--close":
                     vs.CloseSolution();

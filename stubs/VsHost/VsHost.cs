@@ -295,7 +295,8 @@ namespace VsHost
         {
             CommandState state = CommandQueryStatus == null ? new CommandState() : CommandQueryStatus(this, new CommandEventArgs(commandId, null, false));
             if (state.status != CommandStatus.Enabled)
-                throw new InvalidOperationException(string.Format("Command 0x{0:X} is {1}.", commandId, state.status));
+                throw new InvalidOperationException(string.Format("command 0x{0:X} is {1}", commandId,
+                    state.status == CommandStatus.Disabled ? "disabled" : state.status == CommandStatus.UnSupported ? "not supported" : "hidden"));
             CommandEventArgs args = new CommandEventArgs(commandId, inParam, true);
             CommandExec?.Invoke(this, args);
             return args.OutParam;

@@ -26,6 +26,11 @@ namespace PriveLix.VS.Interface
         /// </summary>
         /// <returns></returns>
         string GetSolutionFileName();
+
+        // Folder View: whether a folder (not a solution) is open, and which one.
+        bool IsWorkspaceOpen();
+        string GetWorkspaceFolder();
+        void OpenFolder(string folderPath);
         ProjectInfo[] GetSolutionProjects();
 		ProjectDirectoryInfo[] GetSolutionProjectDirectories();
 
@@ -118,7 +123,7 @@ namespace PriveLix.VS.Interface
 
         IPendingChangesWindow PendingChangesWindow { get; }
 
-        void SetStatusText( string text, bool highlight );
+        void SetStatusText( string text, bool highlight = false );
         void ShowOptionsPage();
 
         bool IsMetroUI { get; }

@@ -36,6 +36,9 @@ namespace PriveLix.VS.UI {
     public const int RefreshStatus = C.cmdidRefreshStatus;
     public const int WCRootCombo = C.cmdidWCRootCombo;
     public const int WCRootComboGetList = C.cmdidWCRootComboGetList;
+    public const int MainMenuOpenWebInterface = C.cmdidMainMenuOpenWebInterface;
+    public const int OnlineHelp = C.cmdidOnlineHelp;
+    public const int ReportProblem = C.cmdidReportProblem;
 
     // Status bar icons and their context menus. ShowInfo and InfoMenu have no cmdid; they take
     // the first free ids after the 0xA30 to 0xA39 group.
@@ -61,6 +64,7 @@ namespace PriveLix.VS.UI {
     public const int SolutionUpdateToRevision = C.cmdidSolutionUpdateToRevision;
     public const int SolutionRevertChanges = C.cmdidSolutionRevert;
     public const int SolutionProperties = C.cmdidSolutionProps;
+    public const int SolutionOpenWebInterface = C.cmdidSolutionOpenWebInterface;
     public const int ContextAddSolution = C.cmdidContextAddSolution;
     public const int ContextUpgradeWcFormat = C.cmdidContextUpgradeWcFormat;
     public const int ContextCleanup = 0x110;
@@ -84,6 +88,7 @@ namespace PriveLix.VS.UI {
     public const int ItemResolved = C.cmdidItemResolved;
     public const int ItemRevert = C.cmdidItemRevert;
     public const int ItemProperties = C.cmdidItemProps;
+    public const int ItemOpenWebInterface = C.cmdidItemOpenWebInterface;
 
     // Code window context menu and quick diff.
     public const int CodeShowChanges = C.cmdidCodeStatus;
@@ -102,6 +107,7 @@ namespace PriveLix.VS.UI {
     public const int CodeResolved = C.cmdidCodeResolved;
     public const int CodeRevert = C.cmdidCodeRevert;
     public const int CodeProperties = C.cmdidCodeProps;
+    public const int CodeOpenWebInterface = C.cmdidCodeOpenWebInterface;
     public const int QuickDiffNext = C.cmdidQuickDiffNext;
     public const int QuickDiffPrev = C.cmdidQuickDiffPrev;
     public const int QuickDiffRevert = C.cmdidQuickDiffRevert;
@@ -124,6 +130,7 @@ namespace PriveLix.VS.UI {
     public const int PendingChangesRevert = C.cmdidPCRevert;
     public const int PendingChangesRevertProperties = C.cmdidPCRevertProperties;
     public const int PendingChangesProperties = C.cmdidPCProps;
+    public const int PendingChangesOpenWebInterface = C.cmdidPCOpenWebInterface;
     public const int PendingChangesAdd = C.cmdidPCAdd;
     public const int PendingChangesExclude = C.cmdidPCExclude;
     public const int PendingChangesOpen = C.cmdidPCOpen;

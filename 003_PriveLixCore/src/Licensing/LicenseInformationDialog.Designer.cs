@@ -178,7 +178,7 @@ namespace PriveLix.Core.Licensing {
             this.picCommunityWarning.Location = new System.Drawing.Point(174, 245);
             this.picCommunityWarning.Name = "picCommunityWarning";
             this.picCommunityWarning.Size = new System.Drawing.Size(16, 16);
-            this.picCommunityWarning.SystemIcon = PriveLix.UI.SystemIconBox.SystemIcons.WARNING;
+            this.picCommunityWarning.SystemIcon = PriveLix.UI.SystemIconBox.SystemIcons.Warning;
             this.picCommunityWarning.TabIndex = 25;
             this.picCommunityWarning.TabStop = false;
             this.picCommunityWarning.Visible = false;
