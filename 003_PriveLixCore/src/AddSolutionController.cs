@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using PriveLix.Utils;
 using ManagedSVN;
 using PriveLix.VS.Interface;
+using PriveLix.UI;
 
 namespace PriveLix.Core
 {

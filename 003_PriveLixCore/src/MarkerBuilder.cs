@@ -198,7 +198,7 @@ namespace PriveLix.Core
 			string eolValue = client.GetProperty( documentPath, "svn:eol-style" );
 			Client.EolStyle style = default( Client.EolStyle );
 			string eol = null;
-			Client.GetEolStyleFromValue( ref style, ref eol, eolValue );
+			Client.GetEolStyleFromValue( out style, out eol, eolValue );
 			return style;
 		}
 	}

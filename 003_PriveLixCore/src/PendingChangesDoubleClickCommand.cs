@@ -1,5 +1,6 @@
 using System;
 using PriveLix.VS.Interface;
+using ManagedSVN;
 
 namespace PriveLix.Core
 {

@@ -31,7 +31,7 @@ namespace PriveLix.Core
                 string newFileName = dialog.NewFileName;
                 // Both names are made full paths before comparing, so relative and absolute
                 // spellings of one file count as unchanged.
-                if (FileUtils.ArePathEqual(System.IO.Path.GetFullPath(newFileName), System.IO.Path.GetFullPath(oldFileName)))
+                if (FileUtils.ArePathsEqual(System.IO.Path.GetFullPath(newFileName), System.IO.Path.GetFullPath(oldFileName)))
                     return; // no changes made
 
                 Context.VisualStudio.RenameSelectedItem(newFileName);

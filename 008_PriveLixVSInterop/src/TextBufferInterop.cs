@@ -80,5 +80,33 @@ namespace PriveLix.VS.Interop
       Marshal.FreeHGlobal(pText);
       return hResult;
     }
+
+    unsafe public static int GetLineCount(IntPtr buffer, out int lineCount) {
+      return Module.NativeGetLineCount((IUnknown*)buffer.ToPointer(), out lineCount);
+    }
+
+    unsafe public static int GetLengthOfLine(IntPtr buffer, int line, out int length) {
+      return Module.NativeGetLengthOfLine((IUnknown*)buffer.ToPointer(), line, out length);
+    }
+
+    unsafe public static int GetLine(IntPtr buffer, int line, out string text, out int eolType) {
+      return Module.NativeGetLine((IUnknown*)buffer.ToPointer(), line, out text, out eolType);
+    }
+
+    unsafe public static int GetFileName(IntPtr buffer, out string fileName) {
+      return Module.NativeGetFileName((IUnknown*)buffer.ToPointer(), out fileName);
+    }
+
+    unsafe public static int GetLangServiceID(IntPtr buffer, ref Guid langServiceId) {
+      return Module.NativeGetLangServiceID((IUnknown*)buffer.ToPointer(), ref langServiceId);
+    }
+
+    unsafe public static int IsDiskFile(IntPtr buffer, out bool isDiskFile) {
+      return Module.NativeIsDiskFile((IUnknown*)buffer.ToPointer(), out isDiskFile);
+    }
+
+    unsafe public static int GetEncoding(IntPtr buffer, out uint encodingFlags, out uint codePage) {
+      return Module.NativeGetEncoding((IUnknown*)buffer.ToPointer(), out encodingFlags, out codePage);
+    }
   }
 }

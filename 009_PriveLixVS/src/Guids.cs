@@ -7,11 +7,14 @@ namespace PriveLix.VS
     /// </summary>
     internal class Guids
     {
-        public static readonly Guid Package = new Guid("{133240D5-FAFA-4868-8FD7-5190A259E676}");
+        public const string Package_str = "133240D5-FAFA-4868-8FD7-5190A259E676";
+        public static readonly Guid Package = new Guid(Package_str);
         public static readonly Guid CommandSet = new Guid("{161abeec-5930-4cd8-a5a6-069f6beb75b1}");
+        public static readonly Guid CommandSet_guid = CommandSet;
         public static readonly Guid SccProvider = new Guid("{937CFFD6-105A-4C00-A044-33FFB48A3B8F}");
 
         public const string PendingChangesKeyBinding = "{8997B46C-3897-4D82-8579-FC00D8BB918A}";
+        public static readonly Guid PendingChangesKeyBinding_guid = new Guid(PendingChangesKeyBinding);
 
         public const string GeneralPage = "74E2C0B0-8415-46b9-8CD0-9D760CD5D434";
         public static readonly Guid GeneralPageGuid = new Guid(GeneralPage);

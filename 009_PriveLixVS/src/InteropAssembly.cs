@@ -1,6 +1,7 @@
 using System;
 using System.Reflection;
 using PriveLix.VS.Interface;
+using PriveLix.VS.Interop;
 
 namespace PriveLix.VS
 {

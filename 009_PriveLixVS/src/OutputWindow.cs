@@ -3,7 +3,6 @@ using Microsoft.VisualStudio.Shell.Interop;
 
 namespace PriveLix.VS
 {
-  using Interface = global::PriveLix.VS.Interface;
 
   public class OutputWindow : Interface.IOutputWindow
   {

@@ -10,7 +10,6 @@ namespace PriveLix.VS
   using Microsoft.VisualStudio.Shell.Interop;
   using Microsoft.VisualStudio.VSIP.Helper;
   using global::PriveLix.Utils;
-  using Interface = global::PriveLix.VS.Interface;
 
   [RegisterLoadKey("Standard", "1.0", "PriveLix", "PriveLix", 106)]
   [SccProviderRegistration("PriveLix")]
@@ -34,7 +33,7 @@ namespace PriveLix.VS
   [MarkersRegistration(typeof(LineChangedMarkerType), "PriveLix Changed Line")]
   [MarkersRegistration(typeof(LineDeletedMarkerType), "PriveLix Deleted Line")]
   [MarkersRegistration(typeof(IncrementalMarkerType), "PriveLix Incremental Change")]
-  public class PriveLix :
+  public class PriveLixVsipPackage :
     Package, IVsInstalledProduct, IVsPersistSolutionProps, IVsPersistSolutionOpts,
     IVsShellPropertyEvents
   {

@@ -12,6 +12,7 @@ using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.VisualStudio.TextManager.Interop;
 using Microsoft.VisualStudio.VSIP;
+using Microsoft.VisualStudio.Shell.Interop;
 using PriveLix.Utils;
 using PriveLix.VS.Interface;
 using PriveLix.VS.Interop;

@@ -6,6 +6,7 @@ using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
 using PriveLix.Utils;
 using PriveLix.VS.Interface;
+using PriveLix.VS.Interop;
 
 namespace PriveLix.VS
 {
@@ -27,6 +28,7 @@ namespace PriveLix.VS
         private SolutionPropertyStorage solutionPropertyStorage;
         private UserPropertyStorage userPropertyStorage;
         private MainMenuController mainMenuController;
+        private OutputWindow outputWindow;
         private PriveLix.Core.Coordinator coordinator;
         private IDisposable shellServiceSubscription;
 
@@ -49,8 +51,8 @@ namespace PriveLix.VS
                 this.userPropertyStorage = new UserPropertyStorage();
                 this.mainMenuController = new MainMenuController(services);
 
-                var outputWindow = new OutputWindow(services);
-                this.visualStudio = new VisualStudio(services, solutionPropertyStorage, userPropertyStorage, mainMenuController, visualStudioExtender, outputWindow);
+                this.outputWindow = new OutputWindow(services.UIShell, services.OutputWindow);
+                this.visualStudio = new VisualStudio(services, solutionPropertyStorage, userPropertyStorage, new Capabilities(VisualStudioVer.VS2015));
 
                 if (VsShellHelpers.IsZombieMode(services.Shell))
                 {
@@ -82,7 +84,7 @@ namespace PriveLix.VS
                     shellServiceSubscription = null;
                     try
                     {
-                        var outputWindow = visualStudio.OutputWindow;
+                        var outputWindow = this.outputWindow;
                         var logger = new Core.ShowMessageLogger(outputWindow);
                         AttachToMainMenu(logger);
                         InitializeSolutionUserOptions();
@@ -101,7 +103,7 @@ namespace PriveLix.VS
         {
             try
             {
-                coordinator = new PriveLix.Core.Coordinator(visualStudio, outputWindow, logger, TimeProvider.System);
+                coordinator = new PriveLix.Core.Coordinator(visualStudio, outputWindow);
             }
             catch (System.Exception e)
             {

@@ -19,6 +19,17 @@ using PriveLix.VS.UI;
 using Microsoft.VisualStudio.Shell;
 using System.Windows.Forms;
 
+using QueryPathStatusEventHandler = PriveLix.VS.Interface.QueryPathStatusEventHandler;
+using QueryVirtualStatusEventHandler = PriveLix.VS.Interface.QueryVirtualStatusEventHandler;
+using QueryWCStatusEventHandler = PriveLix.VS.Interface.QueryWCStatusEventHandler;
+using CreateProjectEventHandler = PriveLix.VS.Interface.CreateProjectEventHandler;
+using DropEventHandler = PriveLix.VS.Interface.DropEventHandler;
+using BeforeDropEventHandler = PriveLix.VS.Interface.BeforeDropEventHandler;
+using DropNotifyEventHandler = PriveLix.VS.Interface.DropNotifyEventHandler;
+using SetPropertyHandler = PriveLix.VS.Interface.SetPropertyHandler;
+using ExecCommandHandler = PriveLix.VS.Interface.ExecCommandHandler;
+using QueryEditFilesHandler = PriveLix.VS.Interface.QueryEditFilesHandler;
+
 namespace PriveLix.VS
 {
     internal class VisualStudio : IVisualStudio, IVisualStudioStatusIcons, IVsTrackProjectDocumentsEvents2, IVsSolutionEvents, IVsSelectionEvents, INativeExtenderCallback, IDisposable, ISccStatusProvider

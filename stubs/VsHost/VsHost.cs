@@ -159,6 +159,11 @@ namespace VsHost
 
         public void EnsureSolutionIsLoaded() { }
 
+        // VS's Open Folder mode: the host opens solutions only.
+        public bool IsWorkspaceOpen() { return false; }
+        public string GetWorkspaceFolder() { return null; }
+        public void OpenFolder(string folderPath) { throw new NotSupportedException("Open Folder"); }
+
         static string[] ReadProjectItems(string projectFile)
         {
             if (!File.Exists(projectFile))

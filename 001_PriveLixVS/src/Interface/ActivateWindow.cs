@@ -10,5 +10,20 @@ namespace PriveLix.VS.Interface
         DoNot = None,
         NoFocus = ShowNoActivate,
         Focus = ShowAndActivate,
+
+        // The commands' names: the log shown without focus when the "always show" option is on,
+        // left alone otherwise, and brought to the front on an error.
+        Output = ShowNoActivate,
+        Pane = ShowNoActivate,
+        OnlyIfHidden = ShowNoActivate,
+        DoNotChangeCurrentPane = ShowNoActivate,
+        Last = ShowNoActivate,
+        UserOrOutput = ShowNoActivate,
+        Window = None,
+        No = None,
+        ArtificalCaretOff = None,
+        ActiveView = ShowAndActivate,
+        AlwaysToFront = ShowAndActivate,
+        ArtificalCaretOn = ShowAndActivate,
     }
 }

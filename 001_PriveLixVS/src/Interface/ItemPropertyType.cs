@@ -4,6 +4,13 @@ namespace PriveLix.VS.Interface
 		Unknown,
 		EditLabel,
 		ItemSubType,
-		Expanded
+		Expanded,
+
+		// The host sends only the label edit (a rename); the file operations name it so.
+		Name = EditLabel,
+		FolderName = EditLabel,
+		Misc = EditLabel,
+		IDC = EditLabel,
+		None = Unknown,
 	}
 }

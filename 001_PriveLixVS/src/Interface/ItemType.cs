@@ -14,6 +14,11 @@ namespace PriveLix.VS.Interface
         File = PhysicalFile,
         Directory = PhysicalFolder,
         Folder = PhysicalFolder,
+        Solution = Project,
+        Miscellaneous = SubProject,
+        SolutionFolder = PhysicalFolder,
+        Child = PhysicalFile,
+        ProjectItem = VirtualFolder,
 
     }
 }

@@ -6,6 +6,22 @@ namespace PriveLix.VS.Interface
         Added,
         Changed,
         Deleted,
-        Incremental
+        Incremental,
+        // A block the quick diff leaves as it is; never drawn.
+        Unchanged,
+
+        // Other names the quick-diff code uses for the same kinds.
+        InsertedContent = Added,
+        InsertedText = Added,
+        UpdatedContent = Changed,
+        Modified = Changed,
+        DeletedContent = Deleted,
+        IncrementalChange = Incremental,
+        Removed = Deleted,
+        // The host's names for the marker kinds it registers.
+        LINE_ADDED = Added,
+        LINE_CHANGED = Changed,
+        LINE_REMOVED = Deleted,
+        INCREMENTAL_SEARCH = Incremental,
     }
 }

@@ -8,7 +8,13 @@ namespace PriveLix.VS.Interface
     {
         None            = 0,
         PathEllipsis    = 1,
-        GrayText        = 2
+        GrayText        = 2,
+
+        // The model builder's names: folder and root rows (Bold) show paths, the root row (Uppercase) is grayed.
+        Normal          = None,
+        Bold            = PathEllipsis,
+        Uppercase       = GrayText,
+        GrayedText      = GrayText
     }
 
     public interface IPendingChangesItem

@@ -51,6 +51,7 @@ namespace PriveLix.Core.Licensing
             {
                 SetBottomLineText(Color.Red, SystemIconBox.SystemIcons.Error, "The license key is not valid.");
                 OKEnabled = false;
+                DialogResult = DialogResult.None;
                 e.Cancel = true;
             }
             base.OnFormClosing(e);

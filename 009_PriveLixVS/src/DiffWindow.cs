@@ -7,7 +7,7 @@ using PriveLix.VS;
 using PriveLix.VS.Interface;
 using PriveLix.Utils;
 
-namespace PriveLix.VS10
+namespace PriveLix.VS
 {
     public class DiffWindow : IDiffWindow, IVsWindowFrameNotify
     {

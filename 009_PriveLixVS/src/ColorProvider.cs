@@ -1,7 +1,7 @@
 using System.Windows.Media;
 using PriveLix.VS;
 
-namespace PriveLix.VS10
+namespace PriveLix.VS
 {
 	/// <summary>
 	/// Provides colors for different margin icons.

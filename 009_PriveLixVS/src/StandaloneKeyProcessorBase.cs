@@ -5,7 +5,7 @@ using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.VisualStudio.Text.Editor;
 
-namespace PriveLix.VS10
+namespace PriveLix.VS
 {
     internal abstract class StandaloneKeyProcessorBase : KeyProcessor
     {

@@ -1,0 +1,21 @@
+namespace PriveLix.VS.Interface
+{
+    /// <summary>
+    /// Events of the running document table.
+    /// </summary>
+    public interface IDocumentTable
+    {
+        event FileDocumentOpenedEventHandler FileDocumentOpened;
+        event DocumentAttributeChangedEventHandler MkDocumentChanged;
+        event DocumentAttributeChangedEventHandler DocumentHierarchyIdentityChanged;
+        event DocDirtyChangedEventHandler DocDirtyChanged;
+        event DocSavedEventHandler DocSaved;
+        event DocClosedEventHandler DocClosed;
+        void ConnectEvents();
+        void DisconnectEvents();
+    }
+
+    public delegate void FileDocumentOpenedEventHandler(string fileName);
+
+    public delegate void DocumentAttributeChangedEventHandler(uint docCookie);
+}

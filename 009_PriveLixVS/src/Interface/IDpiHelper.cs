@@ -1,0 +1,9 @@
+using System;
+
+namespace PriveLix.VS.Interface
+{
+    public interface IDpiHelper
+    {
+        IDisposable EnterDpiScope(DpiAwarenessMode awarenessMode);
+    }
+}

@@ -1,0 +1,7 @@
+namespace PriveLix.VS.Interface
+{
+    public interface IStatusBar
+    {
+        void SetText(string text);
+    }
+}
