@@ -74,6 +74,8 @@ namespace PriveLix.Core {
                 this.ConnectSubsystem(new UIContextSubsystem(visualStudio.UIContextManager));
 
                 this.visualStudioStatusIcons.SetHighContrastIcons(StatusIconsStyle.HighContrast == this.optionsAccessor.GetStatusIconsStyle());
+                if (this.optionsAccessor.GetTopLevelMenuEnabled())
+                    visualStudio.TopLevelMenuEnabled = true;
 
                 try {
                     this.ConnectToVisualStudio();

@@ -7,7 +7,7 @@ using PriveLix.Utils;
 
 namespace PriveLix.Core
 {
-    internal class FileChangesTrackerAdapter
+    internal class FileChangesTrackerAdapter : IDisposable
     {
         private readonly IVisualStudio visualStudio;
         private readonly FileChangesTracker tracker;
@@ -16,6 +16,10 @@ namespace PriveLix.Core
         {
             this.tracker = new FileChangesTracker();
             this.visualStudio = visualStudio;
+        }
+
+        public void Dispose()
+        {
         }
 
         public void StartTracking()

@@ -81,10 +81,12 @@ namespace PriveLix.Core
         {
             Executor = executor;
             Logger = logger;
+            OptionsAccessor = new OptionsAccessor();
         }
 
         public IFileOperationsExecutor Executor { get; private set; }
         public ILogger Logger { get; private set; }
+        public IOptionsAccessor OptionsAccessor { get; private set; }
 
         public override void ToInitialState()
         {

@@ -12,6 +12,7 @@ namespace PriveLix.Core
         bool IsQuickDiffOverviewMarginEnabled();
 
         bool GetAlwaysShowCommandLogFlag();
+        void SetAlwaysShowCommandLogFlag(bool show);
         bool GetStartSwitchImmediatelyFlag();
 
         bool GetSuppressConflictFileNotificationFlag();
@@ -58,6 +59,12 @@ namespace PriveLix.Core
             
         bool IsInternalMergeEnabled ();
         void SetInternalMergeEnabled(bool enabled);
+
+        bool IsInternalUpdateEnabled ();
+        void SetInternalUpdateEnabled(bool enabled);
+
+        bool GetTopLevelMenuEnabled ();
+        void SetTopLevelMenuEnabled(bool enabled);
 
         bool ScrollToFirstChange ();
         void SetScrollToFirstChange (bool enabled);

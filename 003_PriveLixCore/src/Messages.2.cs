@@ -17,7 +17,7 @@ namespace PriveLix.Core
         public PriveLix.VS.Interface.RemoveItemsEventArgs.Node[] Nodes;
         public BeginRemoveItemMessage(PriveLix.VS.Interface.RemoveItemsEventArgs e)
         {
-            DeleteFromStorage = e.isDeleteFromStorage;
+            DeleteFromStorage = e.delFromStorage;
             Nodes = e.nodes;
         }
     }
@@ -33,7 +33,7 @@ namespace PriveLix.Core
         public PriveLix.VS.Interface.RemoveItemsEventArgs.Node[] Nodes;
         public BeginRemoveItemsMessage(PriveLix.VS.Interface.RemoveItemsEventArgs e)
         {
-            DeleteFromStorage = e.isDeleteFromStorage;
+            DeleteFromStorage = e.delFromStorage;
             Nodes = e.nodes;
         }
     }

@@ -27,6 +27,11 @@ namespace PriveLix.Core
             this.statusForm.Shown += statusForm_Shown;
         }
 
+        public ModalUI(IVisualStudio visualStudio, StartWorkDelegate startWork)
+            : this(visualStudio, null, startWork)
+        {
+        }
+
         public event MethodInvoker FocusTortoiseClicked;
         public event MethodInvoker DismissClicked;
 

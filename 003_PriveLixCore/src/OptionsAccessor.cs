@@ -37,6 +37,8 @@ namespace PriveLix.Core {
 		private const string DisableInternalDiffKeyName = "DisableInternalDiff";
 		private const string DisableInternalMergeKeyName = "DisableInternalMerge";
 		private const string DisableScrollToFirstChangeKeyName = "DisableScrollToFirstChange";
+		private const string DisableInternalUpdateKeyName = "DisableInternalUpdate";
+		private const string TopLevelMenuEnabledKeyName = "TopLevelMenuEnabled";
 
 		private const StatusIconsStyle DefaultIconsStyle = StatusIconsStyle.TrafficLights;
         private const PendingChangesDoubleClickAction DefaultPendingChangesDoubleClickAction = PendingChangesDoubleClickAction.ShowChanges;
@@ -160,6 +162,10 @@ namespace PriveLix.Core {
 
         public bool GetAlwaysShowCommandLogFlag() {
             return ReadBool(AlwaysShowCommandLogKeyName, false);
+        }
+
+        public void SetAlwaysShowCommandLogFlag(bool show) {
+            WriteBool(AlwaysShowCommandLogKeyName, show);
         }
 
         public bool GetStartSwitchImmediatelyFlag() {
@@ -329,6 +335,30 @@ namespace PriveLix.Core {
 		public void SetScrollToFirstChange(bool enabled) {
 
 			WriteBool(DisableScrollToFirstChangeKeyName, !enabled);
+
+		}
+
+		public bool IsInternalUpdateEnabled() {
+
+			return !ReadBool(DisableInternalUpdateKeyName, false);
+
+		}
+
+		public void SetInternalUpdateEnabled(bool enabled) {
+
+			WriteBool(DisableInternalUpdateKeyName, !enabled);
+
+		}
+
+		public bool GetTopLevelMenuEnabled() {
+
+			return ReadBool(TopLevelMenuEnabledKeyName, false);
+
+		}
+
+		public void SetTopLevelMenuEnabled(bool enabled) {
+
+			WriteBool(TopLevelMenuEnabledKeyName, enabled);
 
 		}
 

@@ -18,9 +18,9 @@ namespace PriveLix.Core {
 		public void Dispose() {}
 
 		public void Exec() {
-			IVisualStudioStatusIcons iconsProvider = context.VisualStudio.GetIVisualStudioStatusIcons();
-			System.Drawing.Icon[] icons = iconsProvider.GetStatusIcons(false);
-			System.Drawing.Icon[] brightIcons = iconsProvider.GetStatusIcons(true);
+			IVisualStudioStatusIcons iconsProvider = context.VisualStudio.VisualStudioStatusIcons;
+			System.Drawing.Icon[] icons = iconsProvider.GetSolutionExplorerIcons(false);
+			System.Drawing.Icon[] brightIcons = iconsProvider.GetSolutionExplorerIcons(true);
 
 			StatusIconsStyle oldStatusIconsStyle = accessor.GetStatusIconsStyle();
 			string[] oldNewProjectIgnores = accessor.GetNewProjectIgnores();

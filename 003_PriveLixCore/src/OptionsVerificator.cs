@@ -29,6 +29,25 @@ namespace PriveLix.Core
       return true;
     }
 
+    /// <summary>
+    /// Verifies the fields of the options dialog; a bad ignore is reported and its field focused.
+    /// </summary>
+    public static bool VerifyDialogFields(OptionsDialog dialog)
+    {
+      dialog.ClearErrors();
+      string badItem;
+      if (!CheckSlashInIgnores(dialog.NewProjectIgnores, out badItem))
+      {
+        string message = OptionsPrompts.IgnoreContainsSlash(badItem);
+        dialog.ShowErrorMessageBox(message);
+        dialog.SetError(OptionsDialogField.ProjectIgnores, message);
+
+        return false;
+      }
+
+      return true;
+    }
+
     static char[] badIgnoreChars = new char[] { '/', '\\' };
 
     private static bool CheckSlashInIgnores(string[] ignores, out string badItem)

@@ -31,7 +31,7 @@ namespace PriveLix.Core
             if (oldStatusIconsStyle != newStatusIconsStyle)
             {
                 optionsAccessor.SetStatusIconsStyle(newStatusIconsStyle);
-                this.visualStudioStatusIcons.SetStatusIconsStyle(newStatusIconsStyle);
+                this.visualStudioStatusIcons.SetHighContrastIcons(StatusIconsStyle.HighContrast == newStatusIconsStyle);
             }
             return true;
         }

@@ -17,10 +17,10 @@ namespace PriveLix.Core
         private static bool IsSingleMainElement(Target[] targets)
         {
             if (targets.Length <= 1) return false;
-            if (targets[0].Kind != TargetKind.Solution || !targets[0].IsMain) return false;
+            if (targets[0].Kind != TargetKind.File || !targets[0].IsMain) return false;
             for (int i = 1; i < targets.Length; i++)
             {
-                if (targets[i].Kind != TargetKind.Solution || targets[i].IsMain) return false;
+                if (targets[i].Kind != TargetKind.File || targets[i].IsMain) return false;
             }
             return true;
         }

@@ -13,7 +13,7 @@ namespace PriveLix.Core {
 		}
 
 		public override string GetText() {
-			return this.Context.StatusProvider.GetWCRootURL();
+			return this.Context.Coordinator.WCRootURL;
 		}
 	}
 }

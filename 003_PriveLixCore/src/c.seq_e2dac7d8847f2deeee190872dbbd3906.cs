@@ -55,6 +55,13 @@ namespace PriveLix.Core {
             qrm.Result = Context.Executor.QueryRemove(qrm.Nodes);
         }
 
+        protected void ProcessQueryRemoveEx(QueryRemoveExMessage qrm) {
+            NodeWithResult[] nodes = new NodeWithResult[qrm.Nodes.Length];
+            for (int i = 0; i < nodes.Length; i++)
+                nodes[i] = new NodeWithResult(qrm.Nodes[i].name, qrm.Nodes[i].properties.IsDir);
+            qrm.Result = Context.Executor.QueryRemove(nodes);
+        }
+
         static string GetNodePairSourcePath(NodePair item) {
             return item.Source;
         }

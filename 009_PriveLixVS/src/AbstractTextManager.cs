@@ -9,6 +9,9 @@ using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.VisualStudio.Shell.Interop.Internal;
 using Microsoft.VisualStudio.TextManager.Interop;
 using Microsoft.VisualStudio.VSIP;
+using Microsoft.VisualStudio.Editor;
+using Microsoft.VisualStudio.Text.Operations;
+using IWpfTextView = Microsoft.VisualStudio.Text.Editor.IWpfTextView;
 using PriveLix.Utils;
 using PriveLix.VS.Interface;
 using PriveLix.VS.Interop;
@@ -26,6 +29,10 @@ namespace PriveLix.VS {
         private readonly uint rdtEventsCookie;
 
         private bool isOverviewMarginEnabled;
+
+        private readonly Lazy<IVsEditorAdaptersFactoryService> adaptersFactory;
+        private readonly Lazy<Microsoft.VisualStudio.Text.ITextDocumentFactoryService> documentFactoryService;
+        private readonly Lazy<ITextUndoHistoryRegistry> textUndoHistoryRegistry;
 
         #region ITextManager Members
 
@@ -75,6 +82,64 @@ namespace PriveLix.VS {
             textManagerObserver.TextViewUnregistered += OnTextViewUnregistered;
         }
 
+
+        /// <summary>
+        /// The editor (MEF) form: buffers still register through their IVsTextLines; the editor services
+        /// give the WPF views and buffers their adapters.
+        /// </summary>
+        protected AbstractTextManager(IVsRunningDocumentTable docTable, IVsTextManager textManager,
+            Lazy<IVsEditorAdaptersFactoryService> adaptersFactory, Lazy<Microsoft.VisualStudio.Text.ITextDocumentFactoryService> documentFactoryService,
+            Lazy<ITextUndoHistoryRegistry> textUndoHistoryRegistry)
+            : this(docTable, textManager, (IVsFontAndColorStorage) Package.GetGlobalService(typeof (SVsFontAndColorStorage))) {
+            this.adaptersFactory = adaptersFactory;
+            this.documentFactoryService = documentFactoryService;
+            this.textUndoHistoryRegistry = textUndoHistoryRegistry;
+        }
+
+        internal virtual ITextView TryCreateTextViewAdapter(IVsTextView vsTextView) {
+            return TryCreateTextViewAdapter(vsTextView);
+        }
+
+        internal TextBufferAdapter GetTextBufferAdapterForView(IWpfTextView wpfTextView) {
+            Microsoft.VisualStudio.Text.ITextBuffer documentBuffer = wpfTextView.TextDataModel.DocumentBuffer;
+            return documentBuffer.Properties.GetOrCreateSingletonProperty(() => {
+                TextBufferAdapter adapter = new TextBufferAdapter(documentBuffer, this);
+                Microsoft.VisualStudio.Text.ITextDocument textDocument;
+                if (documentFactoryService.Value.TryGetTextDocument(documentBuffer, out textDocument)) {
+                    adapter.SetDocument(textDocument);
+                }
+                return adapter;
+            });
+        }
+
+        /// <summary>
+        /// The registered buffer of the IVsTextLines behind an editor buffer (its locks and views).
+        /// </summary>
+        internal ITextBuffer GetBuffer(Microsoft.VisualStudio.Text.ITextBuffer documentBuffer) {
+            return GetBuffer((Microsoft.VisualStudio.TextManager.Interop.IVsTextLines) adaptersFactory.Value.GetBufferAdapter(documentBuffer));
+        }
+
+        /// <summary>
+        /// An edit seen by a buffer adapter. The same edit reaches BufferChanged through the change
+        /// events of the IVsTextLines buffer registered for that document, so it is not raised twice.
+        /// </summary>
+        internal void OnBufferTextChanged(TextBufferAdapter textBuffer, ITextBufferSnapshot snapshot, int startLine, int endLine) {
+        }
+
+        internal ITextUndoHistoryRegistry GetTextUndoHistoryRegistry() {
+            return textUndoHistoryRegistry.Value;
+        }
+
+        protected int GetMarkerType(Type markerType)
+        {
+          // The marker class's Guid attribute is the key for the registered ID. A failed lookup
+          // throws, so the constructor fails for any unregistered marker type.
+          Guid markerTypeGuid = markerType.GUID;
+          int markerTypeNumber;
+          int result = this.textManager.GetRegisteredMarkerTypeID(ref markerTypeGuid, out markerTypeNumber);
+          NativeMethods.ThrowOnFailure(result);
+          return markerTypeNumber;
+        }
 
         protected IVsTextManager VsTextManager {
             get { return textManager; }
@@ -275,8 +340,9 @@ namespace PriveLix.VS {
 
         private void OnTextViewRegistered(IVsTextView textView) {
             RegisterBuffer(FromView(textView));
-            if (ViewCreated != null) {
-                ViewCreated(new TextView(textView));
+            ITextView view = TryCreateTextViewAdapter(textView);
+            if (ViewCreated != null && view != null) {
+                ViewCreated(view);
             }
         }
 
@@ -285,8 +351,9 @@ namespace PriveLix.VS {
             if (!textBuffersRegistry.IsRegistered(vsTextLines)) {
                 return;
             }
-            if (ViewDestroyed != null) {
-                ViewDestroyed(new TextView(textView));
+            ITextView view = TryCreateTextViewAdapter(textView);
+            if (ViewDestroyed != null && view != null) {
+                ViewDestroyed(view);
             }
             AbstractTextBuffer textBuffer = textBuffersRegistry.GetBuffer(vsTextLines);
             if (!CheckAnotherViewPresence(textBuffer.GetViews(), textView)) {

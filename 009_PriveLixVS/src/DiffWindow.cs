@@ -47,8 +47,27 @@ namespace PriveLix.VS
             return this.windowFrame;
         }
 
+        private bool viewSynchronizationSuppressed;
+
+        /// <summary>
+        /// While suppressed (a reload of the base file closes and reopens the diff), SetViewState
+        /// leaves the views alone.
+        /// </summary>
+        public void SuppressViewSynchronization()
+        {
+            this.viewSynchronizationSuppressed = true;
+        }
+
+        public void UnsuppressViewSynchronization()
+        {
+            this.viewSynchronizationSuppressed = false;
+        }
+
         public void SetViewState(int firstVisibleLine, int lastVisibleLine, TextPosition caretPosition)
         {
+            if (this.viewSynchronizationSuppressed)
+                return;
+
             ThrowIfDiffIsNotInitialized();
 
             var caretSnapshotPoint = GetRightViewCaretPosition(caretPosition);

@@ -5,6 +5,6 @@ namespace PriveLix.VS
     [ComVisible(true), Guid("9A13A70C-D57A-4823-8BBC-72A18F0A8CFA")]
     public interface IQuickDiffService
     {
-        AbstractTextManager GetTextManager();
+        WpfTextManager GetTextManager();
     }
 }

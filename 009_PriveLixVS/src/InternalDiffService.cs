@@ -24,6 +24,11 @@ namespace PriveLix.VS
             this.quickDiffService = serviceProvider.GetServiceLazy<SQuickDiffService, IQuickDiffService>();
         }
 
+        public IDiffWindow OpenDiffWindow(string basePath, string filePath, string caption, string tooltip, bool isFileReadOnly)
+        {
+            return OpenDiffWindow(basePath, filePath, caption, tooltip, isFileReadOnly, DiffWindowEncodingHint.None);
+        }
+
         public IDiffWindow OpenDiffWindow(
             string basePath, string filePath,
             string caption, string tooltip,

@@ -327,6 +327,8 @@ namespace PriveLix.VS
                     this.owner = owner;
                 }
 
+                int IVsUICollectionChangeEvents.Disconnect(IVsUISimpleDataSource pSource) => ((IVsUIEventSink)this).Disconnect(pSource);
+
                 int IVsUIEventSink.Disconnect(IVsUISimpleDataSource pSource)
                 {
                     try
@@ -685,6 +687,8 @@ namespace PriveLix.VS
                 {
                     this.owner = owner;
                 }
+
+                int IVsUICollectionChangeEvents.Disconnect(IVsUISimpleDataSource pSource) => ((IVsUIEventSink)this).Disconnect(pSource);
 
                 int IVsUIEventSink.Disconnect(IVsUISimpleDataSource pSource)
                 {

@@ -18,8 +18,8 @@ namespace PriveLix.VS
             this.textManager = textManager;
 
             int addedColor = textManager.GetMarkerColor(MarkerType.Added);
-            int modifiedColor = textManager.GetMarkerColor(MarkerType.Modified);
-            int conflictedColor = textManager.GetMarkerColor(MarkerType.Conflicted);
+            int modifiedColor = textManager.GetMarkerColor(MarkerType.Changed);
+            int conflictedColor = textManager.GetMarkerColor(MarkerType.Deleted);
             markerBarHolder = new MarkerBarHolder(addedColor, modifiedColor, conflictedColor);
             markerBarHolder.Click += OnMarkerBarClick;
             markerBarHolder.SetBuffer += OnSetBuffer;

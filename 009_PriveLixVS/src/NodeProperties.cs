@@ -4,6 +4,7 @@ namespace PriveLix.VS
     using Microsoft.VisualStudio;
     using Microsoft.VisualStudio.Shell.Interop;
     using VSInterop = Microsoft.VisualStudio.Shell.Interop;
+    using VsVirtualProjectFlags = Microsoft.VisualStudio.Shell.Interop.__VSADDVPFLAGS;
     using PriveLix.VS.Interface;
 
     public class NodeProperties : INodeProperties

@@ -12,7 +12,7 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using PriveLix.Core;
 using PriveLix.Utils;
-using PriveLix.Utils.Win32;
+using static PriveLix.Utils.Win32;
 using PriveLix.VS.Interface;
 
 namespace PriveLix.VS

@@ -5,11 +5,11 @@ using System.Windows.Input;
 using System.Collections.Generic;
 
 using PriveLix.VS.Interface;
-using PriveLix.VS.Images;
 using PriveLix.Utils;
 using PriveLix.Core;
 using Microsoft.VisualStudio.Imaging;
 
+using SelectionChangedEventArgs = System.Windows.Controls.SelectionChangedEventArgs;
 namespace PriveLix.VS
 {
     public partial class PendingChangesView : UserControl

@@ -13,7 +13,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.VisualStudio.OLE.Interop;
-using Guids = PriveLix.VS.UI.Guids;
 using Microsoft.VisualStudio.VSIP;
 using System.Runtime.InteropServices;
 using PriveLix.Core;
@@ -96,7 +95,7 @@ namespace PriveLix.VS
                 points[0].y=(short)(r.Y + r.Height/2);
             }
 
-            Guid cmdSet = PriveLix.VS.UI.Guids.CommandSet;
+            Guid cmdSet = Guids.CommandSet;
             // Asks the shell to refresh command status before the menu is shown.
             this.vsUIShell.UpdateCommandUI(0);
             this.vsUIShell.ShowContextMenu(0, ref cmdSet, PriveLix.VS.UI.Commands.PendingCommitsMenu, points, null);

@@ -30,6 +30,8 @@ using IServiceProvider = Microsoft.VisualStudio.OLE.Interop.IServiceProvider;
 using MessageBox = System.Windows.MessageBox;
 using Point = System.Windows.Point;
 
+using ITextBuffer = Microsoft.VisualStudio.Text.ITextBuffer;
+using SelectionChangedEventArgs = System.Windows.Controls.SelectionChangedEventArgs;
 namespace PriveLix.VS
 {
     public partial class QuickCommitView : DialogWindow, IQuickCommitView, IDialogView, IDisposable, INotifyPropertyChanged

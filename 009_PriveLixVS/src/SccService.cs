@@ -212,19 +212,19 @@ namespace PriveLix.VS {
         /// that matches the current theme flags. Any failure, such as an empty icon set, is logged
         /// and reported as E_FAIL with a zero handle.
         /// </summary>
-        public int GetCustomGlyphList(uint baseIndex, out uint pdwImageListHandle) {
+        public int GetCustomGlyphList(uint baseIndex, out IntPtr pdwImageListHandle) {
             this.currentBaseGlyphIndex = (int)baseIndex;
             try {
                 if (darkTheme) {
-                    pdwImageListHandle = (uint)GetDarkGlyphList().Handle.ToInt32();
+                    pdwImageListHandle = GetDarkGlyphList().Handle;
                 } else {
-                    pdwImageListHandle = (uint)GetGlyphList().Handle.ToInt32();
+                    pdwImageListHandle = GetGlyphList().Handle;
                 }
                 return NativeMethods.S_OK;
             } catch (Exception ex) {
                 Log.ReportException(ex);
 
-                pdwImageListHandle = 0;
+                pdwImageListHandle = IntPtr.Zero;
                 return NativeMethods.E_FAIL;
             }
         }

@@ -168,6 +168,12 @@ namespace PriveLix.VS {
         return (IPreviewTabService)this.GetService(typeof(SPreviewTabService));
       }
     }
+    public IVsGuidTable GuidTable {
+      get {
+        return (IVsGuidTable)this.GetService(typeof(SVsGuidTable));
+      }
+    }
+
     public IMainMenuService MainMenuService {
       get {
         return (IMainMenuService)this.GetService(typeof(SMainMenuService));

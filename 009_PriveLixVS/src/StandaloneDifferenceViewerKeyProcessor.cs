@@ -75,7 +75,8 @@ namespace PriveLix.VS
 	[Name("StandaloneDifferenceViewerKeyProcessorProvider")]
 	[ContentType("text")]
 	[Order(After = "StandaloneEditorKeyProcessorProvider")]
-	[TextViewRole(PredefinedTextViewRoles.DialogHostedTextEditor)]
+	// PredefinedTextViewRoles.DialogHostedTextEditor is not in the served editor SDK: the role by its name.
+	[TextViewRole("DIALOGHOSTEDTEXTEDITOR")]
 	internal sealed class StandaloneDifferenceViewerKeyProcessorProvider : IKeyProcessorProvider
 	{
 		private readonly IWpfDifferenceViewerFactoryService differenceViewerFactoryService;

@@ -188,6 +188,16 @@ namespace PriveLix.VS
             }
         }
 
+        public ITextView[] GetViews()
+        {
+            return this.textManager.GetBuffer(this.documentBuffer).GetViews();
+        }
+
+        public ILockedTextBuffer GetReadLock()
+        {
+            return this.textManager.GetBuffer(this.documentBuffer).GetReadLock();
+        }
+
         public ITextUndoHistoryRegistry GetTextUndoHistoryRegistry()
         {
             return this.textManager.GetTextUndoHistoryRegistry();

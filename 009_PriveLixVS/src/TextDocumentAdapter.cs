@@ -5,7 +5,7 @@ namespace PriveLix.VS
     /// <summary>
     /// The editor document behind a text buffer adapter: its path and encoding.
     /// </summary>
-    public class TextDocumentAdapter : PriveLix.VS.Interface.ITextDocument
+    internal class TextDocumentAdapter : PriveLix.VS.Interface.ITextDocument
     {
         private readonly TextBufferAdapter owner;
         private readonly Microsoft.VisualStudio.Text.ITextDocument textDocument;

@@ -81,17 +81,6 @@ namespace PriveLix.VS
         }
       }
     }
-
-    private int GetMarkerType(Type markerType)
-    {
-      // The marker class's Guid attribute is the key for the registered ID. A failed lookup
-      // throws, so the constructor fails for any unregistered marker type.
-      Guid markerTypeGuid = markerType.GUID;
-      int markerTypeNumber;
-      int result = this.textManager.GetRegisteredMarkerTypeID(ref markerTypeGuid, out markerTypeNumber);
-      NativeMethods.ThrowOnFailure(result);
-      return markerTypeNumber;
-    }
   }
   public static class DefaultMarkerColors
   {

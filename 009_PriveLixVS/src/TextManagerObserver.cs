@@ -7,6 +7,7 @@ using System;
 using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.VisualStudio.TextManager.Interop;
 using PriveLix.Utils;
+using JetBrains.Annotations;
 
 namespace PriveLix.VS {
 	public class TextManagerObserver : IVsTextManagerEvents, IDisposable {

@@ -21,6 +21,11 @@ namespace PriveLix.VS
             get { return this.vsTextView; }
         }
 
+        public object Internal
+        {
+            get { return this.vsTextView; }
+        }
+
         public TextViewAdapter(WpfTextManager textManager, IVsTextView vsTextView, IWpfTextView wpfTextView)
         {
             this.textManager = textManager;

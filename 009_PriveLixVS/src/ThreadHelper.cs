@@ -6,6 +6,26 @@ namespace PriveLix.VS
 {
     public class ThreadHelper : IThreadHelper
     {
+        // This class hides Microsoft.VisualStudio.Shell.ThreadHelper from the code of namespace PriveLix.VS,
+        // which calls these static members by the short name: they are the Shell's.
+        public static Microsoft.VisualStudio.Threading.JoinableTaskFactory JoinableTaskFactory => Microsoft.VisualStudio.Shell.ThreadHelper.JoinableTaskFactory;
+
+        public static Microsoft.VisualStudio.Threading.JoinableTaskContext JoinableTaskContext => Microsoft.VisualStudio.Shell.ThreadHelper.JoinableTaskContext;
+
+        public static bool CheckAccess() => Microsoft.VisualStudio.Shell.ThreadHelper.CheckAccess();
+
+        public static void ThrowIfNotOnUIThread([System.Runtime.CompilerServices.CallerMemberName] string callerMemberName = "") => Microsoft.VisualStudio.Shell.ThreadHelper.ThrowIfNotOnUIThread(callerMemberName);
+
+        public Microsoft.VisualStudio.Threading.JoinableTaskFactory JTF => JoinableTaskFactory;
+
+        bool IThreadHelper.CheckAccess() => CheckAccess();
+
+        public void Run(Func<Task> asyncMethod) => CompleteSynchronously(asyncMethod);
+
+        public T Run<T>(Func<Task<T>> asyncMethod) => CompleteSynchronously(asyncMethod);
+
+        public void FileAndForget(Task task, string faultEventName) => Microsoft.VisualStudio.Shell.VsTaskLibraryHelper.FileAndForget(task, faultEventName);
+
         public void CompleteSynchronously(Func<Task> asyncMethod)
         {
             var jtf = Microsoft.VisualStudio.Shell.VsTaskLibraryHelper.WithPriority(

@@ -6,7 +6,6 @@ using System.Windows.Media;
 using Microsoft.VisualStudio.Imaging;
 using Microsoft.VisualStudio.Imaging.Interop;
 using PriveLix.Utils;
-using PriveLix.Versioning;
 
 namespace PriveLix.VS
 {

@@ -5,7 +5,6 @@ using System.Windows.Input;
 using Microsoft.VisualStudio.Imaging;
 using Microsoft.VisualStudio.Imaging.Interop;
 using PriveLix.Utils;
-using PriveLix.Versioning;
 
 namespace PriveLix.VS
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.OLE.Interop;
@@ -64,6 +65,7 @@ namespace PriveLix.VS
             _vsCapabilities = vsCapabilities;
 
             _rescanProjectsIdleCallback = new AppIdleCallback(RescanProjectsIdleCallback);
+            UIFactory = new UIFactory(services);
 
             try
             {
@@ -1880,6 +1882,63 @@ namespace PriveLix.VS
             Log.Error("PriveLix internal error {0}. Please contact support@vendor.example.", hr);
         }
 
+        #region Open Folder
+
+        public IUIFactory UIFactory { get; }
+
+        private Microsoft.VisualStudio.Workspace.VSIntegration.Contracts.IVsFolderWorkspaceService FolderWorkspaceService
+        {
+            get { return _services.ServiceContainer.GetCompositionService<Microsoft.VisualStudio.Workspace.VSIntegration.Contracts.IVsFolderWorkspaceService>(); }
+        }
+
+        public bool IsWorkspaceOpen()
+        {
+            return FolderWorkspaceService?.CurrentWorkspace != null;
+        }
+
+        public string GetWorkspaceFolder()
+        {
+            return FolderWorkspaceService?.CurrentWorkspace?.Location;
+        }
+
+        public void OpenFolder(string folderPath)
+        {
+            FolderWorkspaceService.OpenWorkspace(folderPath);
+        }
+
+        public event WorkspaceNodesAddedEventHandler WorkspaceNodesAdded;
+        public event WorkspaceNodesMovedEventHandler WorkspaceNodesMoved;
+        public event WorkspaceNodesDeletedEventHandler WorkspaceNodesDeleted;
+
+        // Folder View's node operations (WorkspaceNodeOperationEventSink), handed on as the workspace nodes events.
+        internal System.Threading.Tasks.Task OnWorkspaceUINodesCreated(IReadOnlyList<Microsoft.VisualStudio.Workspace.UINodeInfo> nodes)
+        {
+            var result = nodes.Select(n => new WorkspaceNodesAddedEventArgs.Node(n.FullPath, GetWorkspaceNodeType(n))).ToArray();
+            WorkspaceNodesAdded?.Invoke(this, new WorkspaceNodesAddedEventArgs(result));
+            return System.Threading.Tasks.Task.CompletedTask;
+        }
+
+        internal System.Threading.Tasks.Task OnWorkspaceUINodesMoved(IReadOnlyList<Microsoft.VisualStudio.Workspace.UINodeInfo> nodes)
+        {
+            var result = nodes.Select(n => new WorkspaceNodesMovedEventArgs.Node(n.FullPath, n.OldFullPath, GetWorkspaceNodeType(n))).ToArray();
+            WorkspaceNodesMoved?.Invoke(this, new WorkspaceNodesMovedEventArgs(result));
+            return System.Threading.Tasks.Task.CompletedTask;
+        }
+
+        internal System.Threading.Tasks.Task OnWorkspaceUINodesDeleted(IReadOnlyList<Microsoft.VisualStudio.Workspace.UINodeInfo> nodes)
+        {
+            var result = nodes.Select(n => new WorkspaceNodesDeletedEventArgs.Node(n.FullPath, GetWorkspaceNodeType(n))).ToArray();
+            WorkspaceNodesDeleted?.Invoke(this, new WorkspaceNodesDeletedEventArgs(result));
+            return System.Threading.Tasks.Task.CompletedTask;
+        }
+
+        private static WorkspaceNodeType GetWorkspaceNodeType(Microsoft.VisualStudio.Workspace.UINodeInfo node)
+        {
+            return node.IsFolder ? WorkspaceNodeType.Directory : WorkspaceNodeType.File;
+        }
+
+        #endregion
+
         #region IDisposable implementation
 
         public void Dispose()
@@ -2064,6 +2123,22 @@ namespace PriveLix.VS
             else
             {
                 return ActiveAccessibilityInterop.OpenMainMenu(_mainWindow.Handle, "PriveLix");
+            }
+        }
+
+        private MainMenuController _mainMenuController;
+
+        public bool TopLevelMenuEnabled
+        {
+            get { return _mainMenuController != null && _mainMenuController.TopLevelMenuEnabled; }
+            set
+            {
+                if (_mainMenuController == null)
+                {
+                    _mainMenuController = new MainMenuController(_services);
+                    _mainMenuController.Attach();
+                }
+                _mainMenuController.TopLevelMenuEnabled = value;
             }
         }
 

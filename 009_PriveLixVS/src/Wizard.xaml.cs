@@ -9,6 +9,7 @@ using Microsoft.VisualStudio.Threading;
 using PriveLix.Utils;
 using PriveLix.VS.Interface;
 
+using ObservableObject = PriveLix.Utils.ObservableObject;
 namespace PriveLix.VS
 {
     internal sealed class InitializingWizardViewModel : WizardViewModel

@@ -5,6 +5,7 @@ using Microsoft.VisualStudio.Text;
 using Microsoft.VisualStudio.Text.Operations;
 using PriveLix.VS.Interface;
 
+using ITextBuffer = Microsoft.VisualStudio.Text.ITextBuffer;
 namespace PriveLix.VS
 {
     public class WpTextBufferSnapshot : ITextBufferSnapshot

@@ -6,6 +6,7 @@ using Microsoft.VisualStudio.Text;
 using Microsoft.VisualStudio.Text.Formatting;
 using Microsoft.VisualStudio.Text.Operations;
 
+using ITextBuffer = Microsoft.VisualStudio.Text.ITextBuffer;
 namespace PriveLix.VS
 {
     public delegate void WpfTextBufferUpdatedHandler(WpfTextBuffer buffer);

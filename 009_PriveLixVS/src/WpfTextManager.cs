@@ -58,6 +58,36 @@ namespace PriveLix.VS
             wpfTextView.ViewScroller.EnsureSpanVisible(new VirtualSnapshotSpan(point, point), EnsureSpanVisibleOptions.AlwaysCenter);
         }
 
+        private int[] markerTypeMapping;
+
+        protected override AbstractTextBuffer CreateTextBuffer(IVsTextLines textLines)
+        {
+            return new TextBuffer(textLines, VsTextManager, this, MainThread);
+        }
+
+        protected override int[] GetMarkerTypeMapping()
+        {
+            return this.markerTypeMapping ??= new[]
+            {
+                GetMarkerType(typeof(LineAddedMarkerType)),
+                GetMarkerType(typeof(LineChangedMarkerType)),
+                GetMarkerType(typeof(LineDeletedMarkerType)),
+                GetMarkerType(typeof(IncrementalMarkerType))
+            };
+        }
+
+        public override void GetVisibleLines(PriveLix.VS.Interface.ITextView textView, out int startLine, out int endLine)
+        {
+            LineSpan lines = GetVisibleLines(this.adaptersFactory.Value.GetWpfTextView((IVsTextView)textView.Internal));
+            startLine = lines.StartLine;
+            endLine = lines.StopLine;
+        }
+
+        public override void NavigateToLineAndColumn(PriveLix.VS.Interface.ITextView textView, int line, int column)
+        {
+            NavigateToLineAndColumn(this.adaptersFactory.Value.GetWpfTextView((IVsTextView)textView.Internal), line, column);
+        }
+
         internal override PriveLix.VS.Interface.ITextView TryCreateTextViewAdapter(IVsTextView vsTextView)
         {
             IWpfTextView wpfTextView = this.adaptersFactory.Value.GetWpfTextView(vsTextView);

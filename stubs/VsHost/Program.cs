@@ -137,7 +137,7 @@ namespace VsHost
                     return i;
                 }
                 case "--status":
-                    Console.Error.WriteLine("VsHost: status {0}: {1}", args[++i], vs.GetPathStatus(args[i]));
+                    Console.Error.WriteLine("VsHost: status {0}: {1}", args[++i], new[] { "None", "Green", "Yellow", "Red" }[(int)vs.GetPathStatus(args[i])]);
                     return i;
                 case "--merge":
                     vs.Diff.MergeWindows.Last().Finish(args[++i] == "accept");

@@ -60,6 +60,7 @@ namespace VsHost
         public RegistryKey UserRegistryRoot { get { return Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\VisualStudio\17.0"); } }
         public bool IsMetroUI { get { return false; } }
         public bool HasBrokenDiffReload { get { return false; } }
+        public bool TopLevelMenuEnabled { get; set; }
 
         #region Solution and projects
 

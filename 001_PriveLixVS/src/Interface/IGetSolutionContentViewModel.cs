@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 
 namespace PriveLix.VS.Interface
 {
-    public interface IGetSolutionContentViewModel : INotifyPropertyChanged
+    public interface IGetSolutionContentViewModel : INotifyPropertyChanged, IWizardContentViewModel
     {
         string[] RepositoryUrlList { get; }
 
@@ -38,11 +38,5 @@ namespace PriveLix.VS.Interface
         void BrowseRepository();
 
         void BrowseLocation(IntPtr parentHandle);
-
-        IOperationStatusViewModel CreateApplyStatusViewModel();
-
-        Task ApplyToModelAsync(IOperationStatusViewModel viewModel);
-
-        IEnumerable<IWizardSummaryItemViewModel> GetSummary();
     }
 }

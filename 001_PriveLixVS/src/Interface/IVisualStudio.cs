@@ -135,6 +135,10 @@ namespace PriveLix.VS.Interface
         /// </summary>
         /// <returns></returns>
         bool OpenMainMenu();
+        /// <summary>
+        /// Whether the PriveLix menu also shows in the main menu bar (General options page).
+        /// </summary>
+        bool TopLevelMenuEnabled { get; set; }
         SolutionItemMatch[] FindSolutionItem( string path );
     }
 

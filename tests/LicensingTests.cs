@@ -1,0 +1,233 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using PriveLix.Core;
+using PriveLix.Core.Licensing;
+using PriveLix.UI;
+using PriveLix.VS.Interface;
+using PriveLix.VS.UI;
+using Xunit;
+
+namespace PriveLix.Tests
+{
+    // The licence check as the Coordinator builds it (issue 9), with no licence stored: the evaluation runs from the
+    // install date (the last write time of PriveLix.Core.dll, set here and put back afterwards), the gate in
+    // Coordinator.OnCommandExec and SubsystemsCoordinator follows it, and a made-up key is refused everywhere.
+    [Collection("TortoiseSVN")]
+    public class LicenceGateTests : JobTests, IDisposable
+    {
+        internal const string LicenseKeyPath = @"Software\PriveLix\PriveLix";
+
+        internal static readonly string CoreAssembly = typeof(Protector).Assembly.Location;
+
+        private readonly DateTime builtUtc;
+
+        public LicenceGateTests()
+        {
+            builtUtc = File.GetLastWriteTimeUtc(CoreAssembly);
+            RemoveStoredLicenses(Registry.CurrentUser);
+            RemoveStoredLicenses(Registry.LocalMachine);
+        }
+
+        void IDisposable.Dispose()
+        {
+            File.SetLastWriteTimeUtc(CoreAssembly, builtUtc);
+            Dispose();
+        }
+
+        [Fact]
+        public void EvaluationFromTheInstallDateLetsLicensedCommandsRun()
+        {
+            File.SetLastWriteTimeUtc(CoreAssembly, DateTime.UtcNow.AddDays(-5));
+            InVs((vs, output) =>
+            {
+                Assert.DoesNotContain("All functions of PriveLix are disabled", output.Text.ToString());
+                Until(() => vs.GetPathStatus(Foo) != PathStatus.None, "the status of Foo.cs");
+
+                bool licenseDialogShown = false;
+                WhenShown<LicenseInformationDialog>(d => { licenseDialogShown = true; d.Close(); });
+                vs.Exec(Commands.MainMenuShowHistory, null);
+                Until(() => Tortoise().Any(l => l.Contains("/command:log")), "TortoiseProc log");
+                Assert.False(licenseDialogShown);
+            });
+        }
+
+        [Fact]
+        public void ExpiredEvaluationBlocksLicensedCommandsButNotAboutAndRegistration()
+        {
+            File.SetLastWriteTimeUtc(CoreAssembly, DateTime.UtcNow.AddDays(-31));
+            InVs((vs, output) =>
+            {
+                Assert.Contains("All functions of PriveLix are disabled because your evaluation period is expired.", output.Text.ToString());
+                Assert.Equal(PathStatus.None, vs.GetPathStatus(Foo));
+
+                int licenseDialogs = 0;
+                WhenShown<LicenseInformationDialog>(d => { licenseDialogs++; d.Close(); });
+                vs.Exec(Commands.MainMenuShowHistory, null);
+                Assert.Equal(1, licenseDialogs);
+                Assert.Empty(Tortoise());
+
+                string aboutText = null;
+                WhenShown<AboutDialog>(d => { aboutText = Find<TextBox>(d, "tbLicenseInfo").Text; d.Close(); });
+                vs.Exec(Commands.AboutPriveLix, null);
+                Assert.Contains("Expired", aboutText);
+
+                WhenShown<LicenseInformationDialog>(d => { licenseDialogs++; d.Close(); });
+                vs.Exec(Commands.Registration, null);
+                Assert.Equal(2, licenseDialogs);
+            });
+        }
+
+        [Fact]
+        public void LicenceScreenRefusesAMadeUpKey()
+        {
+            File.SetLastWriteTimeUtc(CoreAssembly, DateTime.UtcNow.AddDays(-31));
+            string key = MadeUpKey();
+            bool? okEnabled = null, stayedOpen = null;
+            string checkResult = null;
+            InVs((vs, output) =>
+            {
+                WhenShown<LicenseInformationDialog>(d =>
+                {
+                    WhenShown<EnterLicenseDialog>(e =>
+                    {
+                        e.Key = key;
+                        okEnabled = e.OKEnabled;
+                        checkResult = Find<LinkLabel>(e, "lbCheckResult").Text;
+                        // OK pressed anyway: the Protector refuses the key and the screen stays open.
+                        e.DialogResult = DialogResult.OK;
+                        e.BeginInvoke((MethodInvoker)(() => { stayedOpen = e.Visible; e.DialogResult = DialogResult.Cancel; }));
+                    });
+                    Find<Button>(d, "btnEnterLicense").PerformClick();
+                    d.Close();
+                });
+                vs.Exec(Commands.Registration, null);
+
+                Assert.False(okEnabled);
+                Assert.Equal("The license key is not valid.", checkResult);
+                Assert.True(stayedOpen);
+                Assert.Null(StoredLicense());
+                Assert.Empty(Tortoise());
+            });
+        }
+
+        // As Coordinator.InitializeProtector builds it.
+        internal static Protector CreateProtector()
+        {
+            RSAParameters publicKey = RSAParametersLoader.LoadFromResource(typeof(Protector).Assembly, "public.key");
+            return new Protector(
+                new RegistryLicenseStorer(Registry.CurrentUser, LicenseKeyPath),
+                new RegistryLicenseStorer(Registry.LocalMachine, LicenseKeyPath),
+                new DecoderSequence(new IDecoder[] { new RSALicenseCodec(publicKey), new XorLicenseCodec() }),
+                new NoDomain());
+        }
+
+        // A key in the licence key alphabet, long enough to carry a payload and an RSA signature, made of random digits.
+        internal static string MadeUpKey()
+        {
+            const string digits = "0123456789abcdefghijklmnopqrstuv";
+            Random random = new Random();
+            StringBuilder key = new StringBuilder("c");
+            for (int i = 0; i < 640; i++)
+                key.Append(digits[random.Next(digits.Length)]);
+            return key.ToString();
+        }
+
+        internal static string StoredLicense()
+        {
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(LicenseKeyPath))
+                return key?.GetValueNames().FirstOrDefault(n => n.StartsWith("License"));
+        }
+
+        internal static void RemoveStoredLicenses(RegistryKey root)
+        {
+            try
+            {
+                using (RegistryKey key = root.OpenSubKey(LicenseKeyPath, true))
+                {
+                    if (key == null)
+                        return;
+                    foreach (string name in key.GetValueNames().Where(n => n.StartsWith("License")))
+                        key.DeleteValue(name);
+                }
+            }
+            catch (UnauthorizedAccessException)
+            {
+            }
+        }
+
+        internal sealed class NoDomain : IDomainJoinChecker
+        {
+            public DomainJoinStatus GetStatus()
+            {
+                return DomainJoinStatus.Unjoined;
+            }
+        }
+    }
+
+    // The Protector as Coordinator.InitializeProtector builds it, on its own.
+    public class ProtectorTests : IDisposable
+    {
+        private readonly DateTime builtUtc = File.GetLastWriteTimeUtc(LicenceGateTests.CoreAssembly);
+
+        public ProtectorTests()
+        {
+            LicenceGateTests.RemoveStoredLicenses(Registry.CurrentUser);
+        }
+
+        public void Dispose()
+        {
+            File.SetLastWriteTimeUtc(LicenceGateTests.CoreAssembly, builtUtc);
+            LicenceGateTests.RemoveStoredLicenses(Registry.CurrentUser);
+        }
+
+        [Fact]
+        public void ProtectorRefusesAMadeUpKey()
+        {
+            Protector protector = LicenceGateTests.CreateProtector();
+            int changes = 0;
+            protector.RegistrationChanged += sender => changes++;
+
+            Assert.Null(protector.ParseKey(LicenceGateTests.MadeUpKey()));
+            Assert.False(protector.RegisterKey(LicenceGateTests.MadeUpKey()));
+            Assert.False(protector.RegisterKey(""));
+            Assert.Equal(0, changes);
+            Assert.Null(LicenceGateTests.StoredLicense());
+            Assert.Equal(LicenseType.Evaluation, protector.GetCurrentLicense().Type);
+        }
+
+        [Fact]
+        public void AKeyStoredInTheRegistryThatDoesNotVerifyLeavesTheEvaluation()
+        {
+            File.SetLastWriteTimeUtc(LicenceGateTests.CoreAssembly, DateTime.UtcNow.AddDays(-31));
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(LicenceGateTests.LicenseKeyPath))
+                key.SetValue("License2", LicenceGateTests.MadeUpKey());
+
+            Protector protector = LicenceGateTests.CreateProtector();
+            License license = protector.GetCurrentLicense();
+            Assert.Equal(LicenseType.Evaluation, license.Type);
+            Assert.True(LicenseVerificator.IsExpired(license, DateTime.UtcNow));
+            Assert.False(protector.IsRegistered());
+        }
+
+        [Fact]
+        public void EvaluationEndsThirtyDaysAfterTheInstallDate()
+        {
+            DateTime installed = DateTime.UtcNow.Date.AddDays(-29);
+            File.SetLastWriteTimeUtc(LicenceGateTests.CoreAssembly, installed.AddHours(12));
+            Protector protector = LicenceGateTests.CreateProtector();
+            License license = protector.GetCurrentLicense();
+
+            Assert.Equal(installed, license.StartTime);
+            Assert.True(protector.IsRegistered());
+            Assert.True(LicenseVerificator.IsExpiringSoon(license, DateTime.UtcNow));
+            Assert.Equal(0, LicenseVerificator.DaysToExpire(license, installed.AddDays(30).AddHours(-1)));
+            Assert.False(LicenseVerificator.IsValid(license, installed.AddDays(30).AddSeconds(1)));
+            Assert.False(LicenseVerificator.IsValid(license, installed.AddSeconds(-1)));
+        }
+    }
+}
