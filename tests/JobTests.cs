@@ -1,10 +1,13 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
+using PriveLix.Core;
 using PriveLix.VS.Interface;
+using PriveLix.VS.UI;
 using VsHost;
 using Xunit;
 
@@ -61,16 +64,217 @@ namespace PriveLix.Tests
             }
         }
 
-        // §4 #6 Show log of the item selected in Solution Explorer: TortoiseProc log of its path.
-        [Fact]
-        public void ShowLogOfSelectedItem()
+        // §4 TortoiseSVN commands: TortoiseProc gets the verb and the path the command takes from Solution Explorer's
+        // selection (Foo.cs), the active document (Foo.cs, caret on line 3) or the working-copy root (main menu).
+        [Theory]
+        [InlineData("ItemShowHistory", "/command:log /path:{0} /notempfile")]
+        [InlineData("ItemUpdate", "/command:update /path:{0} /notempfile")]
+        [InlineData("ItemUpdateToRevision", "/command:update /path:{0} /notempfile /rev")]
+        [InlineData("ItemCommit", "/command:commit /path:{0} /notempfile")]
+        [InlineData("CodeBlame", "/command:blame /path:{0} /notempfile /line:3")]
+        [InlineData("ItemRepoBrowser", "/command:repobrowser /path:{0} /notempfile")]
+        [InlineData("ItemGetLock", "/command:lock /path:{0} /notempfile")]
+        [InlineData("ItemMerge", "/command:merge /path:{0} /notempfile")]
+        [InlineData("ItemRevert", "/command:revert /path:{0} /notempfile")]
+        [InlineData("ItemProperties", "/command:properties /path:{0} /notempfile")]
+        [InlineData("MainMenuCreatePatch", "/command:createpatch /path:{1} /notempfile")]
+        [InlineData("Branch", "/command:copy /path:{1} /notempfile")]
+        [InlineData("Switch", "/command:switch /path:{1} /notempfile")]
+        [InlineData("CleanupWorkingCopy", "/command:cleanup /path:{1} /notempfile")]
+        [InlineData("SolutionShowChanges", "/command:repostatus /path:{1} /notempfile")]
+        public void TortoiseSvnCommand(string command, string arguments)
         {
+            File.AppendAllText(Foo, "// changed\n");
             InVs((vs, output) =>
             {
                 vs.Select(Foo);
-                vs.Exec(PriveLix.VS.UI.Commands.ItemShowHistory, null);
+                vs.Editor.Open(Foo).CaretLine = 2;
+                vs.Exec(Program.CommandId(command), null);
+                Until(() => Tortoise().Length > 0, "TortoiseProc");
             });
-            Assert.Equal(new[] { "TortoiseProc.exe /command:log /path:" + Foo + " /notempfile" }, Tortoise());
+            Assert.Equal(new[] { "TortoiseProc.exe " + string.Format(arguments, Foo, Wc) }, Tortoise());
+        }
+
+        // §4 #15 Release lock: offered for a file locked in the working copy; TortoiseProc unlock of it.
+        [Fact]
+        public void ReleaseLockOfLockedItem()
+        {
+            WorkerFixture.Svn("lock", Foo);
+            InVs((vs, output) =>
+            {
+                vs.Select(Foo);
+                Until(() => vs.QueryCommandStatus(Commands.ItemReleaseLock) == CommandStatus.Enabled, "lock status");
+                vs.Exec(Commands.ItemReleaseLock, null);
+                Until(() => Tortoise().Length > 0, "TortoiseProc");
+            });
+            Assert.Equal(new[] { "TortoiseProc.exe /command:unlock /path:" + Foo + " /notempfile" }, Tortoise());
+        }
+
+        // §5b Status icons: Solution Explorer shows an unchanged file green and a changed one yellow.
+        [Fact]
+        public void StatusIconsOfChangedAndUnchangedFiles()
+        {
+            File.AppendAllText(Foo, "// changed\n");
+            InVs((vs, output) =>
+            {
+                Until(() => vs.GetPathStatus(Foo) == PathStatus.Yellow, "Foo.cs yellow");
+                Assert.Equal(PathStatus.Green, vs.GetPathStatus(Bar));
+            });
+        }
+
+        // §4 #36 Refresh status: a change made outside VS shows after Refresh Status.
+        [Fact]
+        public void RefreshStatusShowsOutsideChange()
+        {
+            InVs((vs, output) =>
+            {
+                Until(() => vs.GetPathStatus(Bar) == PathStatus.Green, "Bar.cs green");
+                File.AppendAllText(Bar, "// changed\n");
+                vs.Exec(Commands.RefreshStatus, null);
+                Until(() => vs.GetPathStatus(Bar) == PathStatus.Yellow, "Bar.cs yellow");
+            });
+        }
+
+        // §5 Pending Changes: the window lists the changed file; §4 #19 Revert from it (confirmed) reverts the file.
+        [Fact]
+        public void PendingChangesListAndRevert()
+        {
+            File.AppendAllText(Foo, "// changed\n");
+            InVs((vs, output) =>
+            {
+                vs.Exec(Commands.PendingChanges, null);
+                Until(() => vs.PendingChanges.Items.Any(i => i.FullPath == Foo), "Foo.cs in Pending Changes");
+                vs.PendingChanges.Select(Foo);
+                Click("OK");
+                vs.Exec(Commands.PendingChangesRevert, null);
+            });
+            Assert.Equal("", Status(Foo));
+        }
+
+        // §5b Add, rename and delete in Solution Explorer become svn add, move and delete.
+        [Fact]
+        public void SolutionExplorerAddRenameRemove()
+        {
+            string baz = Path.Combine(App, "Baz.cs"), qux = Path.Combine(App, "Qux.cs");
+            InVs((vs, output) =>
+            {
+                File.WriteAllText(baz, "class Baz {}\n");
+                Assert.True(vs.ExplorerAdd(baz));
+                Assert.True(vs.ExplorerRename(Bar, qux));
+                Assert.True(vs.ExplorerRemove(Foo));
+            });
+            Assert.Equal("A       " + baz, Status(baz));
+            Assert.Matches("^A  \\+    " + qux + "\n +> moved from .*Bar.cs$", Status(qux));
+            Assert.Matches("^D       " + Bar + "\n +> moved to .*Qux.cs$", Status(Bar));
+            Assert.Equal("D       " + Foo, Status(Foo));
+            Assert.False(File.Exists(Foo));
+        }
+
+        // §4 #26 Add to Subversion of an unversioned file selected in Solution Explorer.
+        [Fact]
+        public void AddSelectedItem()
+        {
+            string baz = Path.Combine(App, "Baz.cs");
+            File.WriteAllText(baz, "class Baz {}\n");
+            InVs((vs, output) =>
+            {
+                vs.Select(baz);
+                Until(() => vs.QueryCommandStatus(Commands.ItemAdd) == CommandStatus.Enabled, "Add enabled");
+                vs.Exec(Commands.ItemAdd, null);
+            });
+            Assert.Equal("A       " + baz, Status(baz));
+        }
+
+        // §4 #27 Exclude: the file leaves version control, stays on disk and is ignored.
+        [Fact]
+        public void ExcludeSelectedItem()
+        {
+            InVs((vs, output) =>
+            {
+                vs.Select(Bar);
+                vs.Exec(Commands.ItemExclude, null);
+            });
+            Assert.Equal("D       " + Bar, Status(Bar));
+            Assert.True(File.Exists(Bar));
+            Assert.Contains("Bar.cs", WorkerFixture.Svn("propget", "svn:ignore", App));
+        }
+
+        // §4 #28 Add to ignore list from Pending Changes: svn:ignore of the parent folder names the file.
+        [Fact]
+        public void AddToIgnoreListFromPendingChanges()
+        {
+            string log = Path.Combine(App, "build.log");
+            File.WriteAllText(log, "x\n");
+            InVs((vs, output) =>
+            {
+                vs.Exec(Commands.PendingChangesShowUnversioned, null);
+                Until(() => vs.PendingChanges.Items.Any(i => i.FullPath == log), "build.log in Pending Changes");
+                vs.PendingChanges.Select(log);
+                vs.Exec(Commands.PendingChangesAddToIgnoreList, null);
+            });
+            Assert.Contains("build.log", WorkerFixture.Svn("propget", "svn:ignore", App));
+        }
+
+        // §5b Quick diff: the changed line of an open document gets a marker; §4 #21 reverting that block brings
+        // back the committed text in the editor.
+        [Fact]
+        public void QuickDiffMarkerAndRevertBlock()
+        {
+            string committed = File.ReadAllText(Foo);
+            File.WriteAllText(Foo, committed.Replace("int a;", "int changed;"));
+            InVs((vs, output) =>
+            {
+                HostTextBuffer buffer = vs.Editor.Open(Foo);
+                Until(() => buffer.Markers.Length > 0, "a quick diff marker");
+                Assert.Equal(2, buffer.Markers.Single().ModifiedStart);
+                buffer.CaretLine = 2;
+                vs.Exec(Commands.QuickDiffRevert, null);
+                Assert.Equal(committed, buffer.Text);
+            });
+        }
+
+        // §5b QueryEdit on a file with svn:needs-lock: the first edit asks TortoiseProc to lock it.
+        [Fact]
+        public void EditOfNeedsLockFileGetsLock()
+        {
+            WorkerFixture.Svn("propset", "svn:needs-lock", "*", Foo);
+            WorkerFixture.Svn("commit", "-m", "needs lock", Wc);
+            InVs((vs, output) =>
+            {
+                Until(() => vs.GetPathStatus(Foo) == PathStatus.Green, "Foo.cs status");
+                VSQueryEditResultFlags flags;
+                vs.QueryEdit(Foo, out flags);
+                Until(() => Tortoise().Length > 0, "TortoiseProc");
+            });
+            Assert.Equal(new[] { "TortoiseProc.exe /command:lock /path:" + Foo + " /notempfile" }, Tortoise());
+        }
+
+        // §4 #43 Add solution to Subversion: the wizard, driven through its pages, makes a new repository, imports the
+        // solution into it and leaves the solution folder a working copy of it; an empty repository location is refused
+        // with its message.
+        [Fact]
+        public void AddSolutionToSubversion()
+        {
+            string plain = Path.Combine(Dir, "plain"), repo = Path.Combine(Dir, "newrepo");
+            WorkerFixture.Svn("export", RepoUrl + "/trunk/Demo", plain);
+            string message = null;
+            InVs((vs, output) =>
+            {
+                Drive<AddSolutionWizard>(wizard =>
+                {
+                    if (wizard.CurrentPage == WizardPages.Import)
+                        return;
+                    if (wizard.CurrentPage == WizardPages.SetRepositoryType)
+                        Find<RadioButton>(wizard, "rbAddToNewRepo").Checked = true;
+                    if (wizard.CurrentPage == WizardPages.SetNewRepository)
+                        Find<TextBox>(wizard, "txtNewRepoLocation").Text = message == null ? "" : repo;
+                    Find<Button>(wizard, "btnNext").PerformClick();
+                }, text => message = text);
+                vs.Exec(Commands.AddSolution, null);
+            }, Path.Combine(plain, "Demo.sln"));
+            Assert.Equal(AddSolutionPrompts.NewRepoLocationIsNotSpecified(), message);
+            Assert.StartsWith(new Uri(repo).AbsoluteUri, WorkerFixture.Svn("info", "--show-item", "url", plain).Trim());
+            Assert.Equal("", WorkerFixture.Svn("status", plain).Trim());
         }
 
         // A VS session (main window, package, the solution open) on an STA thread, as VS's main thread.
@@ -125,6 +329,39 @@ namespace PriveLix.Tests
         protected static TControl Find<TControl>(Control form, string name) where TControl : Control
         {
             return (TControl)form.Controls.Find(name, true).Single();
+        }
+
+        // Drives the dialog of type T while it is open: on each tick (on the UI thread, inside the dialog's modal loop) a
+        // message box over it is answered with its first button and its text handed to onMessage; otherwise step
+        // acts on the dialog's controls.
+        protected static void Drive<T>(Action<T> step, Action<string> onMessage) where T : Form
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
+            bool seen = false;
+            timer.Tick += (s, e) =>
+            {
+                T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                Form box = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.GetType().Name == "MessageBoxForm");
+                if (form == null && seen && box == null)
+                    timer.Dispose();
+                else if (box != null)
+                {
+                    onMessage((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
+                    box.Controls.OfType<Button>().First().PerformClick();
+                }
+                else if (form != null)
+                {
+                    seen = true;
+                    step(form);
+                }
+            };
+            timer.Start();
+        }
+
+        // Clicks the button of that text on the next message box (or dialog) that opens.
+        protected static void Click(string buttonText)
+        {
+            WhenShown<Form>(form => form.Controls.OfType<Button>().Single(b => b.Text == buttonText).PerformClick());
         }
 
         // The lines the TortoiseSVN stand-ins logged, without the /hwnd argument.

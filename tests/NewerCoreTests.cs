@@ -1,6 +1,11 @@
+using System;
 using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
 using ManagedSVN;
 using PriveLix.Core;
+using PriveLix.VS.Interface;
 using Xunit;
 using P = PriveLix.Subversion;
 
@@ -51,6 +56,50 @@ namespace PriveLix.Tests
             Assert.Equal(P.WcFormat.Format32, roots.MaxWCFormat);
             Assert.Null(WcRootSet.Empty.MaxWCFormat);
             Assert.Null(WcRootSet.Empty.PrimaryRootPath);
+        }
+
+        // The operation's status view: shown while the operation runs, closed by ModalOperationSite when it ends.
+        private sealed class StatusView : IOperationStatusView
+        {
+            private readonly ManualResetEventSlim closed = new ManualResetEventSlim();
+
+            public void ShowModal() { Assert.True(closed.Wait(TimeSpan.FromMinutes(2))); }
+
+            public void Close() { closed.Set(); }
+        }
+
+        [Fact]
+        public void Update_task_updates_the_working_copy_and_resolves_its_tree_conflict_by_the_recommended_option()
+        {
+            using (var fx = new WorkerFixture())
+            {
+                string mine = Path.Combine(fx.Dir, "mine"), theirs = Path.Combine(fx.Dir, "theirs");
+                WorkerFixture.Svn("checkout", fx.RepoUrl + "/trunk", mine);
+                WorkerFixture.Svn("checkout", fx.RepoUrl + "/trunk", theirs);
+                File.WriteAllText(Path.Combine(theirs, "a.txt"), "theirs\n");
+                WorkerFixture.Svn("delete", Path.Combine(theirs, "b.txt"));
+                WorkerFixture.Svn("commit", "-m", "theirs", theirs);
+                string b = Path.Combine(mine, "b.txt");
+                File.WriteAllText(b, "edited\n");
+
+                using (var form = new Form())
+                {
+                    var vs = new VsHost.VisualStudioHost(form);
+                    var output = new VsHost.OutputPane();
+                    var roots = new WcRootSet(new WcRootSet.WcRoot(mine, () => null), new WcRootSet.WcRoot[0]);
+                    var task = new UpdateTask(new[] { mine }, roots, new OptionsAccessor(), new PriveLix.Subversion.SvnClient());
+                    // Started off the test's synchronization context: StatusView.ShowModal blocks where a real view pumps messages.
+                    using (var model = new OperationStatusViewModel("Update"))
+                        System.Threading.Tasks.Task.Run(() => ModalOperationSite.Execute(task.ExecuteAsync, new StatusView(), model, vs, ProgressDialogDelay.NoDelay, output)).Wait();
+
+                    Assert.Equal("theirs\n", File.ReadAllText(Path.Combine(mine, "a.txt")));
+                    Assert.Matches(@"^Updated to revision \d+$", vs.StatusText);
+                    Assert.Contains("a.txt : updated", output.Text.ToString());
+                    Assert.Contains("Resolving conflicts:", output.Text.ToString());
+                    Assert.Equal("edited\n", File.ReadAllText(b));
+                    Assert.DoesNotContain("C", WorkerFixture.Svn("status", b).Split('\n').Select(l => l.Length > 6 ? l.Substring(6, 1) : ""));
+                }
+            }
         }
     }
 }

@@ -500,8 +500,9 @@ namespace PriveLix.Worker
             }
             catch (SvnFailure f) when (f.Has(155036))
             {
-                // "Working copy '/x' is too old (format 29 ...)" names the root of the old working copy.
-                root = Regex.Match(f.Chain.First(e => e.Code == 155036).Message, "'([^']*)'").Groups[1].Value;
+                // "The working copy at '/x' is too old (format 29 ...)" names the root of the old working copy
+                // (it follows "Please see the 'svn upgrade' command" in the chain).
+                root = Regex.Match(f.Chain.First(e => e.Code == 155036 && e.Message.Contains("too old")).Message, "'([^']*)'").Groups[1].Value;
             }
             Ipc.Put(Ipc.Success);
             Ipc.Put(root);
@@ -732,7 +733,7 @@ namespace PriveLix.Worker
             }
             catch (SvnFailure f) when (f.Has(155036))
             {
-                root = Regex.Match(f.Chain.First(e => e.Code == 155036).Message, "'([^']*)'").Groups[1].Value;
+                root = Regex.Match(f.Chain.First(e => e.Code == 155036 && e.Message.Contains("too old")).Message, "'([^']*)'").Groups[1].Value;
                 upgrade = true;
             }
             catch (SvnFailure f) when (f.Has(155007, 155010))

@@ -1,3 +1,6 @@
+using System.Threading;
+using System.Threading.Tasks;
+using PriveLix.Subversion;
 using PriveLix.VS.Interface;
 
 namespace PriveLix.Core
@@ -11,5 +14,19 @@ namespace PriveLix.Core
         void ShowErrorMessageBox(string text);
         
         void SetProgress(int lineNumber, string lineText);
+
+        // The newer operations (UpdateTask, CleanupTask, SwitchViewModel, ...): the progress line,
+        // the bytes transferred since the last call, the status bar, and the host's prompts.
+        void SetProgress(string text);
+
+        void ReportProgress(long progressDelta);
+
+        void SetStatusText(string text);
+
+        SvnAuthCallbacks SvnAuthCallbacks { get; }
+
+        Task<IUIFactory> GetUIFactoryAsync(CancellationToken cancellationToken);
+
+        IThreadHelper ThreadHelper { get; }
     }
 }

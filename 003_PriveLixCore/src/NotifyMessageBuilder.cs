@@ -69,10 +69,15 @@ namespace PriveLix.Core
             return relative;
         }
 
-        public static string GetTransferedMessage(long value)
+        public static string GetTransferredMessage(long value)
         {
             if (value < 1024) return string.Format("{0} bytes", value);
             return string.Format("{0} kilobytes", value / 1024);
+        }
+
+        public static string GetResolveConflictErrorMessage(string basePath, string path, string error)
+        {
+            return MakeErrorText("failed to resolve", basePath, path, error);
         }
 
         #endregion Formatters

@@ -20,6 +20,12 @@ namespace PriveLix.Core
 			outputWindow.Write(text + "\r\n");
 		}
 
+		// The newer callers' names for IOutputWindow.Activate(activatePane, activateWindow).
+		public static void Activate(this IOutputWindow outputWindow, bool forceCreateOutputWindow, ActivateWindow activate)
+		{
+			outputWindow.Activate(forceCreateOutputWindow, activate);
+		}
+
 		public static void Write(this IOutputWindow outputWindow, string format, params object[] args)
 		{
 			outputWindow.Write(string.Format(format, args));

@@ -1,4 +1,7 @@
 using System;
+using System.Threading;
+using System.Threading.Tasks;
+using PriveLix.Subversion;
 using PriveLix.VS.Interface;
 using System.Windows.Forms;
 
@@ -28,6 +31,34 @@ namespace PriveLix.Core
 
         public void SetProgress(int lineNumber, string lineText)
         {
+        }
+
+        public void SetProgress(string text)
+        {
+        }
+
+        public void ReportProgress(long progressDelta)
+        {
+        }
+
+        // A site without a host: no status bar, no prompts.
+        public void SetStatusText(string text)
+        {
+        }
+
+        public SvnAuthCallbacks SvnAuthCallbacks
+        {
+            get { return null; }
+        }
+
+        public Task<IUIFactory> GetUIFactoryAsync(CancellationToken cancellationToken)
+        {
+            return Task.FromResult<IUIFactory>(null);
+        }
+
+        public IThreadHelper ThreadHelper
+        {
+            get { return null; }
         }
 
         #endregion

@@ -355,7 +355,7 @@ namespace PriveLix.Core
         {
             lastTransferred = Math.Max(lastTransferred, progress);
 
-            string transferred = string.Format("Transferred: {0}.", NotifyMessageBuilder.GetTransferedMessage(lastTransferred));
+            string transferred = string.Format("Transferred: {0}.", NotifyMessageBuilder.GetTransferredMessage(lastTransferred));
             threadSwitcher.Invoke(new TransferOutputDelegate(this.WriteTransferred), transferred);
         }
 

@@ -74,9 +74,9 @@ namespace PriveLix.Core
                             depthIsSticky: false,
                             makeParents: false,
                             ignoreExternals: true,
-                            allowUnverWcFormat: true,
-                            true,
-                            cancellationToken)
+                            allowUnverObstructions: true,
+                            addsAsModification: true,
+                            cancellationToken: cancellationToken)
                     );
 
                     string message;

@@ -19,6 +19,23 @@ namespace PriveLix.Core
 			return string.Format( "Upgrade working copy: {0}\r\n", wcRoot );
 		}
 
+		public static string OutputWindowUpgradeStarted( string wcRoot )
+		{
+			return string.Format( "Upgrading working copy '{0}'...", wcRoot );
+		}
+
+		public static string OutputWindowUpgradeCompleted( string wcRoot )
+		{
+			return string.Format( "Upgraded working copy '{0}'.", wcRoot );
+		}
+
+		public static string StatusBarUpgradeCompleted( string[] wcRoots )
+		{
+			return wcRoots.Length == 1
+				? string.Format( "Upgraded the working copy '{0}'", wcRoots[0] )
+				: string.Format( "Upgraded {0} working copies", wcRoots.Length );
+		}
+
 		public static string OutputWindowError( string message )
 		{
 			return string.Format( "Upgrade failed: {0}", message );

@@ -97,7 +97,7 @@ namespace PriveLix.VS {
         }
 
         internal virtual ITextView TryCreateTextViewAdapter(IVsTextView vsTextView) {
-            return TryCreateTextViewAdapter(vsTextView);
+            return new TextView(vsTextView);
         }
 
         internal TextBufferAdapter GetTextBufferAdapterForView(IWpfTextView wpfTextView) {

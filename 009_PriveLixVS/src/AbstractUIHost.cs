@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using Microsoft.VisualStudio.Shell.Interop;
+using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.VSIP;
 using PriveLix.VS.Interface;
 using PriveLix.Utils;
@@ -65,7 +66,7 @@ namespace PriveLix.VS
 
         public int OnBroadcastMessage(uint msg, IntPtr wParam, IntPtr lParam)
         {
-            if (msg == VSConstants.WM_SYSCOLORCHANGE && this.SettingsChanged != null)
+            if (msg == NativeMethods.WM_SYSCOLORCHANGE && this.SettingsChanged != null)
             {
                 try
                 {

@@ -15,13 +15,13 @@ namespace PriveLix.VS
 		{
 			// If we get a context menu message (bubbled up from the children),
 			// pass its screen position on to the subscribers.
-			if (m.Msg == Constants.WM_CONTEXTMENU)
+			if (m.Msg == PriveLix.Utils.Win32.WM_CONTEXTMENU)
 			{
                 // Win32 packs the screen x into lParam's low word and y into its high word, and
                 // base.WndProc never sees this message.
                 IntPtr lParam = (IntPtr)m.LParam;
-				int x = Utils.Win32.LoWord((uint)lParam.ToInt32());
-				int y = Utils.Win32.HiWord((uint)lParam.ToInt32());
+				int x = PriveLix.Utils.Win32.LoWord((uint)lParam.ToInt32());
+				int y = PriveLix.Utils.Win32.HiWord((uint)lParam.ToInt32());
  
 				// Show the context menu.
                 if (OnContextMenu != null)

@@ -2,6 +2,7 @@ using System;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Editor;
 using Microsoft.VisualStudio.Shell.Interop;
+using ITextDocumentFactoryService = Microsoft.VisualStudio.Text.ITextDocumentFactoryService;
 using Microsoft.VisualStudio.Text.Differencing;
 using PriveLix.VS;
 using PriveLix.VS.Interface;
@@ -20,12 +21,29 @@ namespace PriveLix.VS
         public event DiffWindowClosedDelegate DiffChanged;
 
         public DiffWindow(IVsWindowFrame frame)
+            : this(new WindowFrame(frame), DiffWindowEncodingHint.None, null)
         {
-            this.windowFrame = new WindowFrame(frame);
+        }
+
+        /// <summary>
+        /// The encoding hint names the side whose document encoding the other side's document takes.
+        /// </summary>
+        public DiffWindow(WindowFrame windowFrame, DiffWindowEncodingHint encodingHint, ITextDocumentFactoryService documentFactoryService)
+        {
+            this.windowFrame = windowFrame;
             this.windowFrame.Advise(this, out this.frameNotifyCookie);
-            IVsDifferenceCodeWindow vsDifferenceCodeWindow = (IVsDifferenceCodeWindow)VsWindowFrameHelpers.GetCodeWindow(frame);
+            IVsDifferenceCodeWindow vsDifferenceCodeWindow = (IVsDifferenceCodeWindow)VsWindowFrameHelpers.GetCodeWindow(windowFrame.Frame);
             this.differenceViewer = vsDifferenceCodeWindow.DifferenceViewer;
             this.differenceViewer.DifferenceBuffer.SnapshotDifferenceChanged += OnSnapshotDifferenceChanged;
+
+            var left = this.differenceViewer.DifferenceBuffer.LeftBuffer;
+            var right = this.differenceViewer.DifferenceBuffer.RightBuffer;
+            if (encodingHint == DiffWindowEncodingHint.UseLeftDocEncoding)
+                (left, right) = (right, left);
+            if (encodingHint != DiffWindowEncodingHint.None && documentFactoryService != null
+                && documentFactoryService.TryGetTextDocument(right, out Microsoft.VisualStudio.Text.ITextDocument source)
+                && documentFactoryService.TryGetTextDocument(left, out Microsoft.VisualStudio.Text.ITextDocument target))
+                target.Encoding = source.Encoding;
         }
 
         public bool IsDiffInitialized

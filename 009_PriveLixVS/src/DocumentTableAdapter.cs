@@ -90,7 +90,7 @@ namespace PriveLix.VS
                 if ((grfAttribs & DocumentInitializedAttribute) != 0 && FileDocumentOpened is not null)
                 {
                     DocumentInfo ddi = DocumentInfo.FromCookie(this.rdt, docCookie);
-                    if (!ddi.Flags.IsProjectOrSolution && ddi.LooksLikeFile)
+                    if (!ddi.IsProjectOrSolution && ddi.LooksLikeFile)
                         this.FileDocumentOpened(ddi.FileName);
                 }
 

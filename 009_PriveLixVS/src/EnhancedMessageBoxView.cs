@@ -10,7 +10,7 @@ namespace PriveLix.VS
     public partial class EnhancedMessageBoxView : DialogWindow
     {
         private readonly string linkHref;
-        public EnhancedMessageBoxView(string message, ImageMoniker iconMoniker, string linkHref)
+        public EnhancedMessageBoxView(string message, ImageMoniker iconMoniker, string linkHref = null)
         {
             this.InitializeComponent();
             

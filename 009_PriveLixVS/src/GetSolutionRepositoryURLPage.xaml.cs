@@ -31,21 +31,21 @@ namespace PriveLix.VS
             }
             catch (GetSolutionRepositoryURLException ex)
             {
-                if (ex.Reason == GetSolutionRepositoryURLExceptionReason.Invalid)
+                if (ex.Reason == GetSolutionRepositoryURLExceptionReason.NoUrl)
                 {
                     MessageBox.Show(
                         this.ParentWindow,
                         ExceptionMessageRetriever.GetMessage(ex), "PriveLix",
                         MessageBoxButton.OK, MessageBoxImage.Error);
                 }
-                else if (ex.Reason == GetSolutionRepositoryURLExceptionReason.PointsToFile)
+                else if (ex.Reason == GetSolutionRepositoryURLExceptionReason.File)
                 {
                     ThemedMessageBox.Show(
                         new WindowInteropHelper(this.ParentWindow).Handle,
                         "Invalid repository URL", "The repository path points to a file.\r\n\r\nPlease provide a URL to an existing folder in the repository.",
                         ThemedMessageBoxConstants.Icon.Error, ThemedMessageBoxConstants.CommonButton.Ok);
                 }
-                else if (ex.Reason == GetSolutionRepositoryURLExceptionReason.PointsToNonexisting)
+                else if (ex.Reason == GetSolutionRepositoryURLExceptionReason.DoesNotExist)
                 {
                     ThemedMessageBox.Show(
                         new WindowInteropHelper(this.ParentWindow).Handle,

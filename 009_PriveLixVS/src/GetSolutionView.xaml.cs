@@ -84,17 +84,16 @@ namespace PriveLix.VS
             catch (GetSolutionException ex)
             {
                 bool showError = true;
-                if (ex.Reason == GetSolutionExceptionReason.RepositoryURL)
+                if (ex.Reason == GetSolutionExceptionReason.RepositoryUrlIsNotSpecified)
                 {
                     this.ctlRepositoryURL.Focus();
                 }
-                else if (ex.Reason == GetSolutionExceptionReason.LocationShort ||
-                         ex.Reason == GetSolutionExceptionReason.LocationNotExists)
+                else if (ex.Reason == GetSolutionExceptionReason.WcRootIsNotSpecified ||
+                         ex.Reason == GetSolutionExceptionReason.WcRootDoesNotExist)
                 {
                     this.tbLocation.Focus();
                 }
-                else if (ex.Reason == GetSolutionExceptionReason.LocationNotEmpty ||
-                         ex.Reason == GetSolutionExceptionReason.LocationNotEmptyWC)
+                else if (ex.Reason == GetSolutionExceptionReason.WcRootIsNotEmpty)
                 {
                     showError = false;
 

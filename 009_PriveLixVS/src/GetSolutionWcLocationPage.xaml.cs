@@ -29,27 +29,27 @@ namespace PriveLix.VS
             {
                 bool overwrite = false;
 
-                if (ex.Reason == GetSolutionWcRootExceptionReason.EmptyName)
+                if (ex.Reason == GetSolutionWcRootExceptionReason.NoName)
                 {
                     MessageBox.Show(this.ParentWindow, ExceptionMessageRetriever.GetMessage(ex), "PriveLix", MessageBoxButton.OK, MessageBoxImage.Error);
                     this.tbName.Focus();
                 }
-                else if (ex.Reason == GetSolutionWcRootExceptionReason.EmptyLocation)
+                else if (ex.Reason == GetSolutionWcRootExceptionReason.NoLocation)
                 {
                     MessageBox.Show(this.ParentWindow, ExceptionMessageRetriever.GetMessage(ex), "PriveLix", MessageBoxButton.OK, MessageBoxImage.Error);
                     this.tbLocation.Focus();
                 }
-                else if (ex.Reason == GetSolutionWcRootExceptionReason.InvalidName)
+                else if (ex.Reason == GetSolutionWcRootExceptionReason.InvalidPath)
                 {
                     MessageBox.Show(this.ParentWindow, ExceptionMessageRetriever.GetMessage(ex), "PriveLix", MessageBoxButton.OK, MessageBoxImage.Error);
                     this.tbLocation.Focus();
                 }
-                else if (ex.Reason == GetSolutionWcRootExceptionReason.IsFile)
+                else if (ex.Reason == GetSolutionWcRootExceptionReason.File)
                 {
                     MessageBox.Show(this.ParentWindow, GetSolutionPrompts.WcRootIsAFile(), "PriveLix", MessageBoxButton.OK, MessageBoxImage.Error);
                     this.tbLocation.Focus();
                 }
-                else if (ex.Reason == GetSolutionWcRootExceptionReason.NotExists)
+                else if (ex.Reason == GetSolutionWcRootExceptionReason.DoesNotExist)
                 {
                     MessageBoxResult r = MessageBox.Show(this.ParentWindow, GetSolutionPrompts.WcRootDoesNotExist(), "PriveLix", MessageBoxButton.YesNo, MessageBoxImage.Information);
                     if (r == MessageBoxResult.Yes)

@@ -16,7 +16,7 @@ namespace PriveLix.VS
         public HiddenRegionsEnumerator(IVsHiddenTextSession session, TextSpan[] range)
         {
             uint findFlags = 0x4;
-            int hr = session.EnumHiddenRegions(findFlags, 0, range, out enumHiddenRegions);
+            int hr = session.EnumHiddenRegions(findFlags, System.IntPtr.Zero, range, out enumHiddenRegions);
             NativeMethods.ThrowOnFailure(hr);
         }
 

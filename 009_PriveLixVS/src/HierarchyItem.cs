@@ -40,6 +40,23 @@ namespace PriveLix.VS
 
         #endregion
 
+        public bool TryGetProperty<T>(int propid, out T value)
+        {
+            if (ErrorHandler.Succeeded(hierarchy.GetProperty(itemid, propid, out object obj)) && obj is T typed)
+            {
+                value = typed;
+                return true;
+            }
+
+            value = default(T);
+            return false;
+        }
+
+        public bool TryGetGuidProperty(int propid, out System.Guid guid)
+        {
+            return ErrorHandler.Succeeded(hierarchy.GetGuidProperty(itemid, propid, out guid));
+        }
+
         internal static HierarchyItem Root(IVsHierarchy hierarchy)
         {
             return new HierarchyItem(hierarchy, VSConstants.VSITEMID_ROOT);

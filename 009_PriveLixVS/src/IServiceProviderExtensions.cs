@@ -12,5 +12,18 @@ namespace PriveLix.VS
             var sComponentModel = serviceProvider.GetService<SComponentModel, IComponentModel>();
             return sComponentModel.GetService<TInterface>();
         }
+
+        public static Lazy<TInterface> GetCompositionServiceLazy<TInterface>(this IServiceProvider serviceProvider, bool isThreadSafe = false)
+            where TInterface : class
+        {
+            return new Lazy<TInterface>(() => serviceProvider.GetCompositionService<TInterface>(), isThreadSafe);
+        }
+
+        public static Lazy<TInterface> GetServiceLazy<TService, TInterface>(this IServiceProvider serviceProvider, bool isThreadSafe = false)
+            where TService : class
+            where TInterface : class
+        {
+            return new Lazy<TInterface>(() => serviceProvider.GetService<TService, TInterface>(), isThreadSafe);
+        }
     }
 }

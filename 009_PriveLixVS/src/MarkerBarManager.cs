@@ -29,7 +29,7 @@ namespace PriveLix.VS
         {
             markerBarHolder.Click -= OnMarkerBarClick;
             markerBarHolder.SetBuffer -= OnSetBuffer;
-            markerBarHolder.Dispose();
+            ((IDisposable)markerBarHolder).Dispose();
         }
 
         public event MarkerBarEventHandler Clicked;
@@ -89,7 +89,7 @@ namespace PriveLix.VS
             if (Clicked != null)
             {
                 object nativeView = Marshal.GetObjectForIUnknown(view);
-                Clicked(new TextView(textManager, nativeView), startLine, stopLine);
+                Clicked(new TextView(nativeView), startLine, stopLine);
             }
         }
 

@@ -1,4 +1,5 @@
 using Interface = PriveLix.VS.Interface;
+using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.TextManager.Interop;
 
 namespace PriveLix.VS

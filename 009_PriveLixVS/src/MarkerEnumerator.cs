@@ -1,5 +1,6 @@
 using System.Collections;
 using Microsoft.VisualStudio.TextManager.Interop;
+using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.VSIP;
 
 namespace PriveLix.VS {

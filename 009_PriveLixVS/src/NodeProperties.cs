@@ -75,7 +75,7 @@ namespace PriveLix.VS
                 if (hierarchyItem == null)
                     return null;
 
-                var root = hierarchyItem.GetRoot();
+                var root = (HierarchyItem)hierarchyItem.GetRoot();
                 if (root.TryGetGuidProperty((int)__VSHPROPID.VSHPROPID_TypeGuid, out var guid))
                     return guid;
 

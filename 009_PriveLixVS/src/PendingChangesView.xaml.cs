@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using PriveLix.VS.Interface;
 using PriveLix.Utils;
 using PriveLix.Core;
+using ExceptionMessageRetriever = PriveLix.Core.ExceptionMessageRetriever;
 using Microsoft.VisualStudio.Imaging;
 
 using SelectionChangedEventArgs = System.Windows.Controls.SelectionChangedEventArgs;

@@ -4,6 +4,7 @@ namespace PriveLix.VS
   using System.Runtime.InteropServices;
   using System.Reflection;
   using System.Windows.Forms;
+  using Microsoft.VisualStudio;
   using Microsoft.VisualStudio.VSIP;
   using Microsoft.VisualStudio.OLE.Interop;
   using Microsoft.VisualStudio.TextManager.Interop;
@@ -96,7 +97,7 @@ namespace PriveLix.VS
     public int OnShellPropertyChange(int propid, object var)
     {
       int rc = 0;
-      if (propid == (int) __VSSPROPID.VSSPROPID_ZombieState)
+      if (propid == (int) __VSSPROPID.VSSPROPID_Zombie)
       {
         bool fEnabling = (bool) var;
         if (!fEnabling) // are we transitioning to non zombie mode.
@@ -163,7 +164,7 @@ namespace PriveLix.VS
       {
         dwSize = (uint)Marshal.SizeOf(typeof(VSPROPSHEETPAGE)),
         dwFlags = 0,
-        HINSTANCE = 0,
+        HINSTANCE = IntPtr.Zero,
         dwTemplateSize = 0,
         pTemplate = IntPtr.Zero,
         pfnDlgProc = IntPtr.Zero,
@@ -190,7 +191,7 @@ namespace PriveLix.VS
       prgCmds[0].cmdf = 0;
       if (guidCmdGroup != Guids.CommandSet)
       {
-        return VSConstants.OLECMDERR_E_UNKNOWNGROUP;
+        return NativeMethods.OLECMDERR_E_UNKNOWNGROUP;
       }
 
       if (pCmdText != IntPtr.Zero)
@@ -205,7 +206,7 @@ namespace PriveLix.VS
 
       Interface.CommandState state = this.visualStudio.QueryStatus(cmdID);
       if (state.status == Interface.CommandStatus.Unrecognized)
-        return VSConstants.OLECMDERR_E_NOTSUPPORTED;
+        return NativeMethods.OLECMDERR_E_NOTSUPPORTED;
 
       prgCmds[0].cmdf = Utils.GetOleCommandFlags(state);
       return VSConstants.S_OK;
@@ -218,7 +219,7 @@ namespace PriveLix.VS
       if (guidCmdGroup == Guids.CommandSet)
         this.visualStudio.Exec((int) cmdID, pvaIn, pvaOut);
       else
-        rc = VSConstants.OLECMDERR_E_UNKNOWNGROUP;
+        rc = NativeMethods.OLECMDERR_E_UNKNOWNGROUP;
 
       return rc;
     }    
@@ -356,13 +357,13 @@ namespace PriveLix.VS
     private bool IsZombieMode()
     {
       IVsShell vsShell = (IVsShell)this.GetService(typeof(SVsShell));
-      return (bool)GetVsShellProperty(vsShell, __VSSPROPID.VSSPROPID_ZombieState);
+      return (bool)GetVsShellProperty(vsShell, __VSSPROPID.VSSPROPID_Zombie);
     }
 
     private bool IsCommandLineMode()
     {
       bool commandLineMode = (bool) GetVsShellProperty(this.services.Shell,
-              __VSSPROPID.VSSPROPID_CmdLineMode);
+              __VSSPROPID.VSSPROPID_IsInCommandLineMode);
       if (commandLineMode)
       {
         return true;

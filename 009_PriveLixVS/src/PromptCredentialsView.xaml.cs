@@ -45,10 +45,10 @@ namespace PriveLix.VS
             AdornerLayer layer;
 
             layer = AdornerLayer.GetAdornerLayer(ctlUserName);
-            layer.Add(new TextBoxWatermarkAdorner(ctlUserName, "User name"));
+            layer.Add(new TextBoxWatermarkAdorner(ctlUserName, "User name", SystemColors.GrayTextBrushKey, SystemColors.GrayTextBrushKey, SystemColors.GrayTextBrushKey, false));
 
             layer = AdornerLayer.GetAdornerLayer(ctlPassword);
-            layer.Add(new TextBoxWatermarkAdorner(ctlPassword, "Password"));
+            layer.Add(new TextBoxWatermarkAdorner(ctlPassword, "Password", SystemColors.GrayTextBrushKey, SystemColors.GrayTextBrushKey, SystemColors.GrayTextBrushKey, false));
         }
 
         #region Event handlers

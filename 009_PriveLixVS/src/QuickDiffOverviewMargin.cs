@@ -401,7 +401,7 @@ namespace PriveLix.VS
 			try
 			{
 				var textView = textViewHost.TextView;
-				if (textView.Roles.Contains(PredefinedTextViewRoles.Diff))
+				if (textView.Roles.Contains(Microsoft.VisualStudio.Text.Differencing.DifferenceViewerRoles.DiffTextViewRole))
 				{
 					return null;
 				}

@@ -1,4 +1,5 @@
 using System;
+using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.VSIP;
 using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.VisualStudio.OLE.Interop;

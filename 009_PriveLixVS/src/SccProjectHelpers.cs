@@ -27,14 +27,14 @@ namespace PriveLix.VS
 			}
 			try
 			{
-				sccFiles = OleInteropUtils.OleStringsToNativeStrings(pbstrSccFiles[0]);
+				sccFiles = OleInteropUtils.OleStringsToNativeStrings(pbstrSccFiles[0]).ToArray();
 				if (pdwSccFileFlags[0].cElems == 0)
 				{
 					sccFileFlags = new int[sccFiles.Length];
 				}
 				else
 				{
-					sccFileFlags = OleInteropUtils.OleFlagsToNativeFlags(pdwSccFileFlags[0]);
+					sccFileFlags = OleInteropUtils.OleFlagsToNativeFlags(pdwSccFileFlags[0]).ToArray();
 				}
 				return retVal;
 			}
@@ -66,14 +66,14 @@ namespace PriveLix.VS
 			}
 			try
 			{
-				sccSpecialFiles = OleInteropUtils.OleStringsToNativeStrings(pbstrSccFiles[0]);
+				sccSpecialFiles = OleInteropUtils.OleStringsToNativeStrings(pbstrSccFiles[0]).ToArray();
 				if (pdwSccFileFlags[0].cElems == 0)
 				{
 					sccSpecialFileFlags = new int[sccSpecialFiles.Length];
 				}
 				else
 				{
-					sccSpecialFileFlags = OleInteropUtils.OleFlagsToNativeFlags(pdwSccFileFlags[0]);
+					sccSpecialFileFlags = OleInteropUtils.OleFlagsToNativeFlags(pdwSccFileFlags[0]).ToArray();
 				}
 				return retVal;
 			}

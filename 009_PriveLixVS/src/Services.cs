@@ -189,6 +189,18 @@ namespace PriveLix.VS {
       return result;
     }
 
+    public Microsoft.VisualStudio.ComponentModelHost.IComponentModel ComponentModel {
+      get {
+        return (Microsoft.VisualStudio.ComponentModelHost.IComponentModel)this.GetService(typeof(Microsoft.VisualStudio.ComponentModelHost.SComponentModel));
+      }
+    }
+
+    public IVsSolutionPersistence SolutionPersistence {
+      get {
+        return (IVsSolutionPersistence)this.GetService(typeof(SVsSolutionPersistence));
+      }
+    }
+
     public IUIHostLocale UIHostLocale {
       get {
         return (IUIHostLocale)this.GetService(typeof(SUIHostLocale));

@@ -63,7 +63,7 @@ namespace PriveLix.VS {
             bag.Write(prop, ref val);
         }
         catch (Exception e) {
-          Log.ReportException(e);
+          global::PriveLix.Utils.Log.ReportException(e);
         }
       }
       IsDirty = false;

@@ -93,7 +93,7 @@ namespace PriveLix.VS
 
 		public KeyProcessor GetAssociatedProcessor(IWpfTextView wpfTextView)
 		{
-			if (wpfTextView.Roles.Contains(PredefinedTextViewRoles.Diff))
+			if (wpfTextView.Roles.Contains(DifferenceViewerRoles.DiffTextViewRole))
 			{
 				var differenceViewer = this.differenceViewerFactoryService.TryGetViewerForTextView(wpfTextView);
 

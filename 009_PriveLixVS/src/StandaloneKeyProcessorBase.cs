@@ -4,6 +4,7 @@ using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.VisualStudio.Text.Editor;
+using NativeMethods = Microsoft.VisualStudio.VSIP.NativeMethods;
 
 namespace PriveLix.VS
 {

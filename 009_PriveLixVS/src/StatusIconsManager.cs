@@ -138,7 +138,7 @@ namespace PriveLix.VS
                 Disconnect();
                 Connect();
 
-                Interop.Utils.RedrawWindow(GetMainWindowHwnd());
+                Utils.RedrawWindow(GetMainWindowHwnd());
             }
         }
 

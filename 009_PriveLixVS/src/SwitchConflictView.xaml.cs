@@ -12,9 +12,9 @@ namespace PriveLix.VS
     /// </summary>
     public partial class SwitchConflictView : DialogWindow, IDialogView
     {
-        readonly ISwitchConflictViewModel viewModel;
+        readonly IWcConflictViewModel viewModel;
 
-        public SwitchConflictView(ISwitchConflictViewModel viewModel)
+        public SwitchConflictView(IWcConflictViewModel viewModel)
         {
             this.viewModel = viewModel;
             this.DataContext = viewModel;

@@ -14,6 +14,7 @@ using PriveLix.Utils;
 using PriveLix.VS.Interface;
 using PriveLix.VS.Interop;
 using Thread=System.Threading.Thread;
+using NativeMethods = Microsoft.VisualStudio.VSIP.NativeMethods;
 
 namespace PriveLix.VS
 {

@@ -62,7 +62,18 @@ namespace PriveLix.VS
             string text = textLine.GetText();
             string lineBreak = textLine.GetLineBreakText();
 
-            return new LineData(text, lineBreak);
+            EolType eolType = lineBreak switch
+            {
+                "\r\n" => EolType.CRLF,
+                "\r" => EolType.CR,
+                "\n" => EolType.LF,
+                "\u2028" => EolType.UNI_LINESEP,
+                "\u2029" => EolType.UNI_PARASEP,
+                "" => EolType.EOF,
+                _ => EolType.NONE
+            };
+
+            return new LineData(text, eolType);
         }
 
         public ICompoundAction OpenCompoundAction(string name)

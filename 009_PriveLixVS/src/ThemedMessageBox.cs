@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Windows;
 using PriveLix.Core;
+using ExceptionMessageRetriever = PriveLix.Core.ExceptionMessageRetriever;
 using PriveLix.Utils;
 using PriveLix.VS.Interface;
 using static PriveLix.Utils.Win32;

@@ -63,7 +63,7 @@ namespace PriveLix.VS
 
         public IDialogView CreateWcConflictView(IWcConflictViewModel viewModel)
         {
-            return WcConflictView.Create(viewModel);
+            return new SwitchConflictView(viewModel);
         }
 
         public IOperationStatusView CreateOperationStatusView(IOperationStatusViewModel viewModel)

@@ -66,6 +66,16 @@ namespace PriveLix.VS
             indicator.SetIcons(newIcons);
         }
 
+        public void SetIcons(StatusBarIconType iconType, System.Drawing.Icon[] newIcons, int priority)
+        {
+            GetIndicator(iconType).SetIcons(newIcons);
+        }
+
+        public int GetCurrentIcon(StatusBarIconType iconType)
+        {
+            return GetIndicator(iconType).CurrentIndex;
+        }
+
         public void SetCurrentIcon(StatusBarIconType iconType, int index)
         {
             VS10StatusBarIndicator indicator = GetIndicator(iconType);

@@ -14,6 +14,7 @@ namespace PriveLix.VS
 
         private CrispImage control;
         private ImageMoniker[] imageMonikers;
+        private System.Drawing.Icon[] icons;
         private int currentIndex;
         private readonly StatusBarIconType iconType;
 
@@ -54,6 +55,15 @@ namespace PriveLix.VS
             UpdateControl();
         }
 
+        public void SetIcons(System.Drawing.Icon[] newIcons)
+        {
+            this.icons = newIcons;
+            this.imageMonikers = null;
+            UpdateControl();
+        }
+
+        public int CurrentIndex => this.currentIndex;
+
         public void SetCurrentIcon(int index)
         {
             this.currentIndex = index;
@@ -76,6 +86,13 @@ namespace PriveLix.VS
             if (currentIndex < 0)
             {
                 this.control.Visibility = Visibility.Hidden;
+            }
+            else if (this.imageMonikers == null)
+            {
+                System.Drawing.Icon icon = this.icons[this.currentIndex];
+                this.control.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHIcon(
+                    icon.Handle, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                this.control.Visibility = Visibility.Visible;
             }
             else
             {

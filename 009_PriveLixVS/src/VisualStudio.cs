@@ -341,7 +341,7 @@ namespace PriveLix.VS
             get
             {
                 object objKey;
-                int hr = _services.Shell.GetProperty((int)__VSSPROPID.VSSPROPID_UserRegRoot, out objKey);
+                int hr = _services.Shell.GetProperty((int)__VSSPROPID.VSSPROPID_VirtualRegistryRoot, out objKey);
                 NativeMethods.ThrowOnFailure(hr);
 
                 RegistryKey key = Registry.CurrentUser.OpenSubKey((string)objKey, true);
@@ -438,7 +438,7 @@ namespace PriveLix.VS
         public string GetProjectsDirectory()
         {
             object o;
-            _services.Shell.GetProperty((int)__VSSPROPID.VSSPROPID_SelectedProjectTemplateLocation, out o);
+            _services.Shell.GetProperty((int)__VSSPROPID.VSSPROPID_VisualStudioProjDir, out o);
             return o.ToString();
         }
 
@@ -464,7 +464,7 @@ namespace PriveLix.VS
             {
                 EnvDTE.DTE dte = _services.DTE;
                 if (dte.Solution.Globals.get_VariableExists(variableName))
-                    return dte.Solution.Globals.get_VariableValue(variableName) as string;
+                    return dte.Solution.Globals[variableName] as string;
 
                 return null;
             }
@@ -479,7 +479,7 @@ namespace PriveLix.VS
         {
             EnvDTE.DTE dte = _services.DTE;
 
-            dte.Solution.Globals.set_VariableValue(variableName, value);
+            dte.Solution.Globals[variableName] = value;
             dte.Solution.Globals.set_VariablePersists(variableName, value != null);
         }
 
@@ -603,7 +603,7 @@ namespace PriveLix.VS
                 string solutionName = GetSolutionFileName();
 
                 IVsSolution solution = _services.Solution;
-                int hr = solution.CloseSolutionElement((uint)__VSSLNCLOSEOPTIONS.SLNCLOSEOPT_ForceCloseNoSave, null, 0);
+                int hr = solution.CloseSolutionElement((uint)__VSSLNSAVEOPTIONS.SLNSAVEOPT_NoSave, null, 0);
                 NativeMethods.ThrowOnFailure(hr);
 
                 // If solution file has been removed, do not restore it
@@ -622,7 +622,7 @@ namespace PriveLix.VS
             if (_vsCapabilities.HasBackgroundSolutionLoad)
             {
                 IVsSolution4 vsSolution4 = (IVsSolution4)_services.Solution;
-                int hr = vsSolution4.EnsureSolutionIsLoaded((uint)Microsoft.VisualStudio.Shell.Interop.__VSBSLFLAGS.VSBSLFLAGS_NotCancelable);
+                int hr = vsSolution4.EnsureSolutionIsLoaded(Microsoft.VisualStudio.Shell.Interop.__VSBSLFLAGS.VSBSLFLAGS_NotCancelable);
                 NativeMethods.ThrowOnFailure(hr);
             }
         }
@@ -690,7 +690,7 @@ namespace PriveLix.VS
             {
                 if (info.LooksLikeFile && hashFiles.ContainsKey(info.FileName))
                 {
-                    solution.CloseSolutionElement((uint)__VSSLNCLOSEOPTIONS.SLNCLOSEOPT_ForceClose, null, info.Cookie);
+                    solution.CloseSolutionElement((uint)__VSSLNSAVEOPTIONS.SLNSAVEOPT_NoSave, null, info.Cookie);
                 }
             }
         }
@@ -893,7 +893,7 @@ namespace PriveLix.VS
         {
             IVsSolution solution = _services.Solution;
             object isBackgroundIdleLoadProjectBatch;
-            int hr = solution.GetProperty((int)__VSPROPID4.VSPROPID_IsBackgroundIdleLoadProjectBatch, out isBackgroundIdleLoadProjectBatch);
+            int hr = solution.GetProperty((int)__VSPROPID4.VSPROPID_IsInBackgroundIdleLoadProjectBatch, out isBackgroundIdleLoadProjectBatch);
             return hr == VSConstants.S_OK && (bool)isBackgroundIdleLoadProjectBatch;
         }
 
@@ -901,7 +901,7 @@ namespace PriveLix.VS
         {
             IVsSolution solution = _services.Solution;
             object isBackgroundIdleLoadProjectBatch;
-            int hr = solution.GetProperty((int)__VSPROPID4.VSPROPID_IsSyncDemandLoadProjectBatch, out isBackgroundIdleLoadProjectBatch);
+            int hr = solution.GetProperty((int)__VSPROPID4.VSPROPID_IsInSyncDemandLoadProjectBatch, out isBackgroundIdleLoadProjectBatch);
             return hr == VSConstants.S_OK && (bool)isBackgroundIdleLoadProjectBatch;
         }
 
@@ -2041,7 +2041,7 @@ namespace PriveLix.VS
                 return _pendingChangesTool.CreateFromPersistanceSlot(guidPersistanceSlot);
             }
 
-            return VSConstants.OLECMDERR_E_NOTSUPPORTED;
+            return NativeMethods.OLECMDERR_E_NOTSUPPORTED;
         }
 
 
@@ -2149,16 +2149,10 @@ namespace PriveLix.VS
             switch (priority)
             {
                 case VSDOCUMENTPRIORITY.DP_Standard:
-                case VSDOCUMENTPRIORITY.DP_Unloaded:
-                case VSDOCUMENTPRIORITY.DP_AncestorLinked:
-                case VSDOCUMENTPRIORITY.DP_Miscellaneous:
+                case VSDOCUMENTPRIORITY.DP_Intrinsic:
                     return ProjectMembership.Member;
-                case VSDOCUMENTPRIORITY.DP_Linked:
+                case VSDOCUMENTPRIORITY.DP_External:
                     return ProjectMembership.Link;
-                case VSDOCUMENTPRIORITY.DP_Special:
-                    return ProjectMembership.Special;
-                case VSDOCUMENTPRIORITY.DP_MergeReference:
-                    return ProjectMembership.MergeReference;
                 default:
                     return ProjectMembership.Member;
             }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.VisualStudio.Shell.Interop;
+using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.VSIP;
 using PriveLix.VS.Interface;
 
@@ -312,7 +313,7 @@ namespace PriveLix.VS
             object isLinkFile;
             int hr = hierarchy.GetProperty(
                     itemId,
-                    (Int32)__VSHPROPID.VSHPROPID_IsLinkFile,
+                    (Int32)__VSHPROPID2.VSHPROPID_IsLinkFile,
                     out isLinkFile);
 
             return ((hr == VSConstants.S_OK) && (isLinkFile != null) && ((bool)isLinkFile));

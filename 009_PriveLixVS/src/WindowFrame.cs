@@ -28,6 +28,26 @@ namespace PriveLix.VS
             this.frame2 = (IVsWindowFrame2) frame;
         }
 
+        private readonly AbstractTextManager textManager;
+
+        internal IVsWindowFrame Frame => this.frame;
+
+        /// <summary>
+        /// The editor form: views of the frame come through the text manager's adapters. The hierarchy item
+        /// manager and info bar factory serve members that nothing here calls.
+        /// </summary>
+        public WindowFrame(IVsWindowFrame frame, Microsoft.VisualStudio.Shell.IVsHierarchyItemManager hierarchyItemManager,
+            IVsInfoBarUIFactory infoBarUIFactory, AbstractTextManager textManager)
+            : this(frame)
+        {
+            this.textManager = textManager;
+        }
+
+        public ISubscription Subscribe(IWindowFrameEvents events)
+        {
+            return CookieBasedSubscription.Create<IVsWindowFrameNotify>(new VsWindowFrameNotifyAdapter(events), frame2.Advise, frame2.Unadvise);
+        }
+
         public string GetDocumentName()
         {
             object result;
@@ -46,7 +66,7 @@ namespace PriveLix.VS
                 return null;
             IVsTextView primaryView;
             if (codeWindow.GetPrimaryView(out primaryView) == VSConstants.S_OK && primaryView != null) {
-                return new TextView(primaryView);
+                return textManager != null ? textManager.TryCreateTextViewAdapter(primaryView) : new TextView(primaryView);
             }
             return null;
         }
@@ -58,7 +78,7 @@ namespace PriveLix.VS
                 return null;
             IVsTextView lastActiveView;
             if (codeWindow.GetLastActiveView(out lastActiveView) == VSConstants.S_OK && lastActiveView != null) {
-                return new TextView(lastActiveView);
+                return textManager != null ? textManager.TryCreateTextViewAdapter(lastActiveView) : new TextView(lastActiveView);
             }
             return null;
         }

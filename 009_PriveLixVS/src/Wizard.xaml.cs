@@ -183,7 +183,8 @@ namespace PriveLix.VS
         {
             try
             {
-                using (var statusViewModel = viewModel.CreateApplyStatusViewModel())
+                var statusViewModel = viewModel.CreateApplyStatusViewModel();
+                using (statusViewModel as IDisposable)
                 {
                     var applyTask = viewModel.ApplyAsync(statusViewModel);
                     OperationStatusUtils.WaitModal(applyTask, statusViewModel);

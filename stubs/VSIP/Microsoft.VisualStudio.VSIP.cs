@@ -23,6 +23,7 @@ namespace Microsoft.VisualStudio.VSIP
         public const int OLECMDERR_E_UNKNOWNGROUP = (int)Constants.OLECMDERR_E_UNKNOWNGROUP;
         public const int WM_KEYDOWN = 0x0100;
         public const int WM_SYSKEYDOWN = 0x0104;
+        public const int WM_SYSCOLORCHANGE = 0x0015;
         public const int SWP_NOZORDER = 0x0004;
         public const int SWP_NOACTIVATE = 0x0010;
 
@@ -31,6 +32,7 @@ namespace Microsoft.VisualStudio.VSIP
         public static readonly Guid GUID_ItemType_SubProject = VSConstants.GUID_ItemType_SubProject;
         public static readonly Guid GUID_ItemType_VirtualFolder = VSConstants.GUID_ItemType_VirtualFolder;
         public static readonly Guid GUID_VSStandardCommandSet = VSConstants.GUID_VSStandardCommandSet97;
+        public static readonly Guid GUID_VSStandardCommandSet97 = VSConstants.GUID_VSStandardCommandSet97;
 
         public static bool Succeeded(int hr) => ErrorHandler.Succeeded(hr);
 
@@ -158,7 +160,7 @@ namespace Microsoft.VisualStudio.VSIP.Helper
 
         public override void Register(RegistrationContext context)
         {
-            new Shell.InstalledProductRegistrationAttribute(null, null, null) { UseInterface = UseInterface }.Register(context);
+            new Shell.InstalledProductRegistrationAttribute(UseInterface, null, null, null).Register(context);
         }
 
         public override void Unregister(RegistrationContext context)

@@ -67,7 +67,7 @@ namespace VsHost
         {
             using (Form mainWindow = new Form { Text = "Visual Studio" })
             {
-                SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                SynchronizationContext.SetSynchronizationContext(new MainThreadContext(mainWindow));
                 VisualStudioHost visualStudio = new VisualStudioHost(mainWindow);
                 OutputPane outputWindow = new OutputPane();
                 using (IDisposable package = CreatePackage(visualStudio, outputWindow))
@@ -190,6 +190,29 @@ namespace VsHost
                 Thread.Sleep(20);
             }
             Application.DoEvents();
+        }
+
+        /// <summary>
+        /// VS's main thread runs what other threads post to it through its message loop. (Mono's
+        /// WindowsFormsSynchronizationContext posts to the thread that first used it, which is not this one when
+        /// sessions run one after another on new threads, as the tests run them.)
+        /// </summary>
+        class MainThreadContext : SynchronizationContext
+        {
+            readonly Control mainWindow;
+
+            public MainThreadContext(Control mainWindow)
+            {
+                this.mainWindow = mainWindow;
+                mainWindow.CreateControl();
+                IntPtr unused = mainWindow.Handle;
+            }
+
+            public override void Post(SendOrPostCallback d, object state) { mainWindow.BeginInvoke(d, state); }
+
+            public override void Send(SendOrPostCallback d, object state) { mainWindow.Invoke(d, state); }
+
+            public override SynchronizationContext CreateCopy() { return this; }
         }
 
         static string SplitLine(string arg, out int line)

@@ -299,13 +299,18 @@ namespace VsHost
         /// <summary>Runs a command as VS does: it asks the command's state and runs it only when it is enabled.</summary>
         public object Exec(int commandId, object inParam)
         {
-            CommandState state = CommandQueryStatus == null ? new CommandState() : CommandQueryStatus(this, new CommandEventArgs(commandId, null, false));
-            if (state.status != CommandStatus.Enabled)
+            CommandStatus status = QueryCommandStatus(commandId);
+            if (status != CommandStatus.Enabled)
                 throw new InvalidOperationException(string.Format("command 0x{0:X} is {1}", commandId,
-                    state.status == CommandStatus.Disabled ? "disabled" : state.status == CommandStatus.UnSupported ? "not supported" : "hidden"));
+                    status == CommandStatus.Disabled ? "disabled" : status == CommandStatus.UnSupported ? "not supported" : "hidden"));
             CommandEventArgs args = new CommandEventArgs(commandId, inParam, true);
             CommandExec?.Invoke(this, args);
             return args.OutParam;
+        }
+
+        public CommandStatus QueryCommandStatus(int commandId)
+        {
+            return CommandQueryStatus == null ? CommandStatus.UnSupported : CommandQueryStatus(this, new CommandEventArgs(commandId, null, false)).status;
         }
 
         public string QueryCommandText(int commandId)

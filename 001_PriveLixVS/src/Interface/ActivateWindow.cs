@@ -25,5 +25,15 @@ namespace PriveLix.VS.Interface
         ActiveView = ShowAndActivate,
         AlwaysToFront = ShowAndActivate,
         ArtificalCaretOn = ShowAndActivate,
+
+        // The newer operations' names (UpdateTask, CleanupTask, SwitchViewModel, ...), in the same three uses.
+        ActivateTryNoFocus = ShowNoActivate,
+        AlwaysShow = ShowNoActivate,
+        OnlyIfVisible = ShowNoActivate,
+        DontActivate = None,
+        ActivateAndFocus = ShowAndActivate,
+        Float = ShowAndActivate,
+        OnlyIfHasPendingText = ShowAndActivate,
+        OnlyIfRecentlyWritten = ShowAndActivate,
     }
 }
