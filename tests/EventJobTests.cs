@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Windows.Forms;
 using PriveLix.VS.Interface;
 using PriveLix.VS.UI;
 using VsHost;
@@ -9,168 +8,84 @@ using Xunit;
 
 namespace PriveLix.Tests
 {
-    // The source-control jobs VS drives through events and the item, editor and Pending Changes commands
-    // (shared/notes/jobs.md §4 rows 18-36, §5b), run through VsHost and the Coordinator on the JobTests working copy
-    // (trunk/Demo/Demo.sln, Demo/App/App.csproj, Foo.cs, Bar.cs); the worker does the Subversion work.
+    // The event-driven jobs (shared/notes/jobs.md §5b) and the editor and Pending Changes jobs (§4 rows 18-36) that
+    // JobTests does not already run, through VsHost and the Coordinator on the JobTests working copy
+    // (trunk/Demo/Demo.sln, Demo/App/App.csproj, Foo.cs, Bar.cs), the worker doing the Subversion work. Not derived
+    // from JobTests, so that its own tests do not run again here.
     [Collection("TortoiseSVN")]
-    public class EventJobTests : JobTests
+    public class EventJobTests : IDisposable
     {
-        private string Baz => Path.Combine(App, "Baz.cs");
+        readonly EventJobs jobs = new EventJobs();
 
-        // §5b Connect when the solution opens, and the Solution Explorer status icons.
-        [Fact]
-        public void OpeningTheSolutionConnectsAndGivesStatusIcons()
+        public void Dispose() { jobs.Dispose(); }
+
+        [Fact] public void ConnectOnOpenAndDisconnectOnClose() { jobs.ConnectOnOpenAndDisconnectOnClose(); }
+        [Fact] public void StatusFollowsChangesOnDisk() { jobs.StatusFollowsChangesOnDisk(); }
+        [Fact] public void QuickDiffGoesFromChangeToChangeAndRevertsTheFile() { jobs.QuickDiffGoesFromChangeToChangeAndRevertsTheFile(); }
+        [Fact] public void EditConflictsMergesAndResolves() { jobs.EditConflictsMergesAndResolves(); }
+        [Fact] public void MarkResolved() { jobs.MarkResolved(); }
+        [Fact] public void PendingChangesOpenAndViewInSolutionExplorer() { jobs.PendingChangesOpenAndViewInSolutionExplorer(); }
+        [Fact] public void PendingChangesDoubleClickAndNextFile() { jobs.PendingChangesDoubleClickAndNextFile(); }
+        [Fact] public void PendingChangesRevertFolderProperties() { jobs.PendingChangesRevertFolderProperties(); }
+        [Fact] public void PendingChangesShowUnversionedAndDelete() { jobs.PendingChangesShowUnversionedAndDelete(); }
+    }
+
+    class EventJobs : JobTests
+    {
+        string Baz => Path.Combine(App, "Baz.cs");
+
+        // §5b Connect when the solution opens (status known, WC URL known and remembered for the switch combo), and
+        // disconnect when it closes.
+        public void ConnectOnOpenAndDisconnectOnClose()
         {
-            File.AppendAllText(Foo, "// edited\n");
             InVs((vs, output) =>
             {
-                Until(() => vs.GetPathStatus(Foo) != PathStatus.None, "the status of Foo.cs");
-                Assert.Equal(PathStatus.Yellow, vs.GetPathStatus(Foo));
-                Assert.Equal(PathStatus.Green, vs.GetPathStatus(Bar));
+                Until(() => vs.GetPathStatus(Foo) == PathStatus.Green, "the status of Foo.cs");
                 Assert.Equal(RepoUrl + "/trunk", vs.Exec(Commands.WCRootCombo, null));
+                Assert.Contains(RepoUrl + "/trunk", (string[])vs.Exec(Commands.WCRootComboGetList, null));
+                vs.CloseSolution();
+                Assert.Equal(PathStatus.None, vs.GetPathStatus(Foo));
             });
         }
 
-        // §4 #36 Refresh status: a lock taken outside VS (only .svn changes) shows after the refresh.
-        [Fact]
-        public void RefreshStatusRereadsTheWorkingCopy()
+        // §5b Auto-refresh: a file changed on disk turns yellow without Refresh Status.
+        public void StatusFollowsChangesOnDisk()
         {
             InVs((vs, output) =>
             {
-                Until(() => vs.GetPathStatus(Bar) == PathStatus.Green, "the status of Bar.cs");
-                WorkerFixture.Svn("lock", Bar);
-                vs.Exec(Commands.RefreshStatus, null);
-                Until(() => vs.StatusIcons.LockCount == 1, "the lock count");
+                Until(() => vs.GetPathStatus(Bar) == PathStatus.Green, "Bar.cs green");
+                File.AppendAllText(Bar, "// changed\n");
+                Until(() => vs.GetPathStatus(Bar) == PathStatus.Yellow, "Bar.cs yellow");
             });
         }
 
-        // §5b Files added, renamed and removed in Solution Explorer: svn add, move and delete.
-        [Fact]
-        public void SolutionExplorerAddRenameRemoveDoTheSameInTheWorkingCopy()
+        // §4 #22 next / previous change in the editor, #18 revert the whole file to its committed text.
+        public void QuickDiffGoesFromChangeToChangeAndRevertsTheFile()
         {
-            string bar2 = Path.Combine(App, "Bar2.cs");
+            string committed = File.ReadAllText(Foo);
             InVs((vs, output) =>
             {
-                Until(() => vs.GetPathStatus(Foo) != PathStatus.None, "the status of Foo.cs");
-                File.WriteAllText(Baz, "class Baz\n{\n}\n");
-                Assert.True(vs.ExplorerAdd(Baz));
-                Assert.True(vs.ExplorerRename(Bar, bar2));
-                Assert.True(vs.ExplorerRemove(Foo));
-            });
-            Assert.Equal("A       " + Baz, Status(Baz));
-            Assert.Equal("A  +    " + bar2, Status(bar2));
-            Assert.Equal("D       " + Bar, Status(Bar));
-            Assert.Equal("D       " + Foo, Status(Foo));
-        }
-
-        // §5b QueryEdit of a svn:needs-lock file: the program asks TortoiseSVN for the lock; with none taken, no edit.
-        [Fact]
-        public void EditingANeedsLockFileAsksForTheLock()
-        {
-            WorkerFixture.Svn("propset", "svn:needs-lock", "*", Foo);
-            WorkerFixture.Svn("commit", "-m", "needs lock", Wc);
-            WorkerFixture.Svn("update", Wc);
-            InVs((vs, output) =>
-            {
-                Until(() => vs.GetPathStatus(Foo) != PathStatus.None, "the status of Foo.cs");
-                VSQueryEditResultFlags flags;
-                Assert.Equal(VSQueryEditResult.QER_EditNotOK, vs.QueryEdit(Foo, out flags));
-                Assert.True(flags.HasFlag(VSQueryEditResultFlags.QER_CheckoutCanceledOrFailed));
-                Assert.Equal(VSQueryEditResult.QER_EditOK, vs.QueryEdit(Bar, out flags));
-            });
-            Assert.Equal(new[] { "TortoiseProc.exe /command:lock /path:" + Foo + " /notempfile" }, Tortoise());
-        }
-
-        // §5b quick diff markers on an edited document, §4 #21 revert the changed block and #18 revert the whole file.
-        [Fact]
-        public void QuickDiffMarksTheEditAndRevertsABlockAndTheFile()
-        {
-            string original = File.ReadAllText(Foo);
-            InVs((vs, output) =>
-            {
-                Until(() => vs.GetPathStatus(Foo) != PathStatus.None, "the status of Foo.cs");
-                Program.Do(vs, new[] { "--type", Foo + ":3", "    int a2;" }, 0);
-                HostTextBuffer buffer = vs.Editor.Find(Foo);
-                Until(() => buffer.Markers.Length == 1, "one quick diff marker");
-                Assert.Equal(2, buffer.Markers[0].ModifiedStart);
-
-                buffer.CaretLine = 2;
-                vs.Exec(Commands.QuickDiffRevert, null);
-                Assert.Equal(original, buffer.Text);
-                Until(() => buffer.Markers.Length == 0, "no quick diff marker");
-
+                Until(() => vs.GetPathStatus(Foo) == PathStatus.Green, "the status of Foo.cs");
                 Program.Do(vs, new[] { "--type", Foo + ":1", "class Foo2" }, 0);
                 Program.Do(vs, new[] { "--type", Foo + ":4", "    int b2;" }, 0);
+                HostTextBuffer buffer = vs.Editor.Find(Foo);
                 Until(() => buffer.Markers.Length == 2, "two quick diff markers");
+
+                buffer.CaretLine = 0;
+                vs.Exec(Commands.QuickDiffNext, null);
+                Assert.Equal(3, buffer.CaretLine);
+                vs.Exec(Commands.QuickDiffPrev, null);
+                Assert.Equal(0, buffer.CaretLine);
+
                 vs.Exec(Commands.CodeRevert, null);
-                Assert.Equal(original, buffer.Text);
+                Assert.Equal(committed, buffer.Text);
             });
-        }
-
-        // §5 Pending Changes list (#35) and §4 #19 revert from Pending Changes: svn status is clean afterwards.
-        [Fact]
-        public void PendingChangesListsTheChangesAndRevertsThem()
-        {
-            File.AppendAllText(Foo, "// edited\n");
-            InVs((vs, output) =>
-            {
-                Until(() => vs.PendingChanges.Items.Any(i => i.FullPath == Foo), "Foo.cs in Pending Changes");
-                Assert.DoesNotContain(vs.PendingChanges.Items, i => i.FullPath == Bar);
-
-                vs.PendingChanges.Select(Foo);
-                WhenShown<Form>(box => box.AcceptButton.PerformClick());
-                vs.Exec(Commands.PendingChangesRevert, null);
-                Until(() => !vs.PendingChanges.Items.Any(), "an empty Pending Changes list");
-            });
-            Assert.Equal("", WorkerFixture.Svn("status", Wc).Trim());
-        }
-
-        // §4 #26 Add, #27 Exclude (unversioned, file kept, ignored) from Solution Explorer.
-        [Fact]
-        public void AddAndExcludeTheSelectedItems()
-        {
-            File.WriteAllText(Baz, "class Baz\n{\n}\n");
-            InVs((vs, output) =>
-            {
-                Until(() => vs.GetPathStatus(Bar) != PathStatus.None, "the status of Bar.cs");
-                vs.Select(Baz);
-                vs.Exec(Commands.ItemAdd, null);
-                vs.Select(Bar);
-                vs.Exec(Commands.ItemExclude, null);
-            });
-            Assert.Equal("A       " + Baz, Status(Baz));
-            Assert.Equal("D       " + Bar, Status(Bar));
-            Assert.True(File.Exists(Bar));
-            Assert.Equal("Bar.cs", WorkerFixture.Svn("propget", "svn:ignore", App).Trim());
-        }
-
-        // §4 #28 Add to ignore list from Pending Changes: the parent folder's svn:ignore names the file.
-        [Fact]
-        public void AddToIgnoreListSetsSvnIgnore()
-        {
-            File.WriteAllText(Baz, "class Baz\n{\n}\n");
-            InVs((vs, output) =>
-            {
-                Until(() => vs.PendingChanges.Items.Any(i => i.FullPath == Baz), "Baz.cs in Pending Changes");
-                vs.PendingChanges.Select(Baz);
-                vs.Exec(Commands.PendingChangesAddToIgnoreList, null);
-            });
-            Assert.Equal("Baz.cs", WorkerFixture.Svn("propget", "svn:ignore", App).Trim());
         }
 
         // §4 #24 Edit conflicts of a real text conflict through the internal merge model: accepted, it is resolved.
-        [Fact]
         public void EditConflictsMergesAndResolves()
         {
-            string other = Path.Combine(Dir, "other");
-            WorkerFixture.Svn("checkout", RepoUrl + "/trunk", other);
-            string otherFoo = Path.Combine(other, "Demo", "App", "Foo.cs");
-            File.WriteAllText(otherFoo, File.ReadAllText(otherFoo).Replace("int a;", "int theirs;"));
-            WorkerFixture.Svn("commit", "-m", "theirs", other);
-            File.WriteAllText(Foo, File.ReadAllText(Foo).Replace("int a;", "int mine;"));
-            WorkerFixture.Svn("update", "--accept", "postpone", Wc);
-            Assert.StartsWith("C", Status(Foo));
-
+            MakeConflict();
             InVs((vs, output) =>
             {
                 Until(() => vs.GetPathStatus(Foo) == PathStatus.Red, "the conflict of Foo.cs");
@@ -184,6 +99,105 @@ namespace PriveLix.Tests
             });
             Assert.Equal("M       " + Foo, Status(Foo));
             Assert.Contains("int both;", File.ReadAllText(Foo));
+        }
+
+        // §4 #25 Mark resolved: offered for the conflicted file; TortoiseProc resolve of it.
+        public void MarkResolved()
+        {
+            MakeConflict();
+            InVs((vs, output) =>
+            {
+                vs.Select(Foo);
+                Until(() => vs.GetPathStatus(Foo) == PathStatus.Red, "the conflict of Foo.cs");
+                vs.Exec(Commands.ItemResolved, null);
+                Until(() => Tortoise().Length > 0, "TortoiseProc");
+            });
+            Assert.Equal(new[] { "TortoiseProc.exe /command:resolve /path:" + Foo + " /notempfile" }, Tortoise());
+        }
+
+        // §4 #30 open a file from Pending Changes, #32 view it in Solution Explorer.
+        public void PendingChangesOpenAndViewInSolutionExplorer()
+        {
+            File.AppendAllText(Foo, "// changed\n");
+            InVs((vs, output) =>
+            {
+                Until(() => vs.PendingChanges.Items.Any(i => i.FullPath == Foo), "Foo.cs in Pending Changes");
+                vs.PendingChanges.Select(Foo);
+                vs.Exec(Commands.PendingChangesOpen, null);
+                Assert.Equal(Foo, vs.GetActiveDocumentFrame().GetDocumentName());
+                vs.Exec(Commands.PendingChangesViewInSolutionExplorer, null);
+                Assert.Equal(new[] { Foo }, vs.Explorer.Selected);
+            });
+        }
+
+        // §4 #31 double-click in Pending Changes (by default: the changes, in the VS diff window against the committed
+        // text), #34 next changed file (opened, the caret on its first change).
+        public void PendingChangesDoubleClickAndNextFile()
+        {
+            File.WriteAllText(Bar, File.ReadAllText(Bar).Replace("}", "    int c;\n}"));
+            File.AppendAllText(Foo, "// changed\n");
+            InVs((vs, output) =>
+            {
+                Until(() => new[] { Bar, Foo }.All(f => vs.PendingChanges.Items.Any(i => i.FullPath == f)), "Bar.cs and Foo.cs in Pending Changes");
+                vs.PendingChanges.Select(Foo);
+                vs.Exec(Commands.PendingChangesPrimaryAction, null);
+                HostDiffWindow diff = vs.Diff.DiffWindows.Single();
+                Assert.Equal(Foo, diff.FilePath);
+                Assert.DoesNotContain("// changed", File.ReadAllText(diff.BasePath));
+
+                vs.PendingChanges.Select(Bar);
+                vs.Exec(Commands.PendingChangesToolbarNextFile, null);
+                Until(() => vs.GetActiveDocumentFrame()?.GetDocumentName() == Foo, "Foo.cs opened");
+                Until(() => vs.Editor.Find(Foo).CaretLine == 5, "the caret on the change");
+            });
+        }
+
+        // §4 #20 revert folder properties only, from Pending Changes (confirmed): the folder's property change goes.
+        public void PendingChangesRevertFolderProperties()
+        {
+            WorkerFixture.Svn("propset", "svn:ignore", "*.log", App);
+            File.AppendAllText(Foo, "// changed\n");
+            InVs((vs, output) =>
+            {
+                Until(() => vs.PendingChanges.Items.Any(i => i.FullPath == App), "App in Pending Changes");
+                vs.PendingChanges.Select(App);
+                Click("OK");
+                vs.Exec(Commands.PendingChangesRevertProperties, null);
+            });
+            Assert.Equal("", Status(App));
+            Assert.StartsWith("M", Status(Foo));
+        }
+
+        // §4 #33 show unversioned files in Pending Changes, #29 delete an unversioned one (to the trash).
+        public void PendingChangesShowUnversionedAndDelete()
+        {
+            File.WriteAllText(Baz, "class Baz {}\n");
+            new PriveLix.Core.OptionsAccessor().SetShowUnversionedFilesInPendingChanges(false);
+            InVs((vs, output) =>
+            {
+                Until(() => vs.GetPathStatus(Foo) == PathStatus.Green, "the status of Foo.cs");
+                Assert.DoesNotContain(vs.PendingChanges.Items, i => i.FullPath == Baz);
+                vs.Exec(Commands.PendingChangesShowUnversioned, null);
+                Until(() => vs.PendingChanges.Items.Any(i => i.FullPath == Baz), "Baz.cs in Pending Changes");
+                vs.PendingChanges.Select(Baz);
+                vs.Exec(Commands.PendingChangesDelete, null);
+                Until(() => !vs.PendingChanges.Items.Any(i => i.FullPath == Baz), "Baz.cs gone from Pending Changes");
+                vs.Exec(Commands.PendingChangesShowUnversioned, null);
+            });
+            Assert.False(File.Exists(Baz));
+        }
+
+        // A text conflict on Foo.cs line 3: committed as "theirs" from another working copy, changed here as "mine".
+        void MakeConflict()
+        {
+            string other = Path.Combine(Dir, "other");
+            WorkerFixture.Svn("checkout", RepoUrl + "/trunk", other);
+            string otherFoo = Path.Combine(other, "Demo", "App", "Foo.cs");
+            File.WriteAllText(otherFoo, File.ReadAllText(otherFoo).Replace("int a;", "int theirs;"));
+            WorkerFixture.Svn("commit", "-m", "theirs", other);
+            File.WriteAllText(Foo, File.ReadAllText(Foo).Replace("int a;", "int mine;"));
+            WorkerFixture.Svn("update", "--accept", "postpone", Wc);
+            Assert.StartsWith("C", Status(Foo));
         }
     }
 }
