@@ -150,11 +150,12 @@ namespace PriveLix.Tests
                 formatAfterNo = Format(db);
                 yes = true;
                 vs.Exec(Commands.UpgradeWcFormat, null);
+                VsHost.Program.Pump(); // the worker thread's last call back to the UI thread (AfterUpgrade)
                 Until(() => ComboText(vs) == RepoUrl + "/trunk", "the upgraded working copy");
             });
 
             Assert.Equal(2, messages.Count);
-            Assert.All(messages, m => Assert.Contains(Wc, m));
+            Assert.All(messages, m => Assert.EndsWith("Do you want to upgrade the working copy '" + Wc + "'?", m));
             Assert.Equal(29, formatAfterNo);
             Assert.Equal(31, Format(db));
             Assert.Equal("", WorkerFixture.Svn("status", Wc).Trim());

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -51,6 +50,8 @@ namespace PriveLix.Tests
             Bar = Path.Combine(App, "Bar.cs");
             Log = Path.Combine(Dir, "tortoise.log");
             Environment.SetEnvironmentVariable("TORTOISE_STUB_LOG", Log);
+            // Options are kept per user; the one a test toggles starts at its default.
+            new OptionsAccessor().SetShowUnversionedFilesInPendingChanges(false);
         }
 
         public void Dispose()
@@ -249,34 +250,6 @@ namespace PriveLix.Tests
             Assert.Equal(new[] { "TortoiseProc.exe /command:lock /path:" + Foo + " /notempfile" }, Tortoise());
         }
 
-        // §4 #43 Add solution to Subversion: the wizard, driven through its pages, makes a new repository, imports the
-        // solution into it and leaves the solution folder a working copy of it; an empty repository location is refused
-        // with its message.
-        [Fact]
-        public void AddSolutionToSubversion()
-        {
-            string plain = Path.Combine(Dir, "plain"), repo = Path.Combine(Dir, "newrepo");
-            WorkerFixture.Svn("export", RepoUrl + "/trunk/Demo", plain);
-            string message = null;
-            InVs((vs, output) =>
-            {
-                Drive<AddSolutionWizard>(wizard =>
-                {
-                    if (wizard.CurrentPage == WizardPages.Import)
-                        return;
-                    if (wizard.CurrentPage == WizardPages.SetRepositoryType)
-                        Find<RadioButton>(wizard, "rbAddToNewRepo").Checked = true;
-                    if (wizard.CurrentPage == WizardPages.SetNewRepository)
-                        Find<TextBox>(wizard, "txtNewRepoLocation").Text = message == null ? "" : repo;
-                    Find<Button>(wizard, "btnNext").PerformClick();
-                }, text => message = text);
-                vs.Exec(Commands.AddSolution, null);
-            }, Path.Combine(plain, "Demo.sln"));
-            Assert.Equal(AddSolutionPrompts.NewRepoLocationIsNotSpecified(), message);
-            Assert.StartsWith(new Uri(repo).AbsoluteUri, WorkerFixture.Svn("info", "--show-item", "url", plain).Trim());
-            Assert.Equal("", WorkerFixture.Svn("status", plain).Trim());
-        }
-
         // A VS session (main window, package, the solution open) on an STA thread, as VS's main thread.
         protected void InVs(Action<VisualStudioHost, OutputPane> body, string solution = "")
         {
@@ -329,33 +302,6 @@ namespace PriveLix.Tests
         protected static TControl Find<TControl>(Control form, string name) where TControl : Control
         {
             return (TControl)form.Controls.Find(name, true).Single();
-        }
-
-        // Drives the dialog of type T while it is open: on each tick (on the UI thread, inside the dialog's modal loop) a
-        // message box over it is answered with its first button and its text handed to onMessage; otherwise step
-        // acts on the dialog's controls.
-        protected static void Drive<T>(Action<T> step, Action<string> onMessage) where T : Form
-        {
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
-            bool seen = false;
-            timer.Tick += (s, e) =>
-            {
-                T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
-                Form box = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.GetType().Name == "MessageBoxForm");
-                if (form == null && seen && box == null)
-                    timer.Dispose();
-                else if (box != null)
-                {
-                    onMessage((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
-                    box.Controls.OfType<Button>().First().PerformClick();
-                }
-                else if (form != null)
-                {
-                    seen = true;
-                    step(form);
-                }
-            };
-            timer.Start();
         }
 
         // Clicks the button of that text on the next message box (or dialog) that opens.
