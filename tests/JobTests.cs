@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -65,25 +67,27 @@ namespace PriveLix.Tests
             }
         }
 
-        // §4 TortoiseSVN commands: TortoiseProc gets the verb and the path the command takes from Solution Explorer's
-        // selection (Foo.cs), the active document (Foo.cs, caret on line 3) or the working-copy root (main menu).
+        // §4 TortoiseSVN commands: TortoiseProc (TortoiseMerge for a patch) gets the verb and the path the command takes
+        // from Solution Explorer's selection (Foo.cs), the active document (Foo.cs, caret on line 3) or the working-copy
+        // root (main menu).
         [Theory]
-        [InlineData("ItemShowHistory", "/command:log /path:{0} /notempfile")]
-        [InlineData("ItemUpdate", "/command:update /path:{0} /notempfile")]
-        [InlineData("ItemUpdateToRevision", "/command:update /path:{0} /notempfile /rev")]
-        [InlineData("ItemCommit", "/command:commit /path:{0} /notempfile")]
-        [InlineData("CodeBlame", "/command:blame /path:{0} /notempfile /line:3")]
-        [InlineData("ItemRepoBrowser", "/command:repobrowser /path:{0} /notempfile")]
-        [InlineData("ItemGetLock", "/command:lock /path:{0} /notempfile")]
-        [InlineData("ItemMerge", "/command:merge /path:{0} /notempfile")]
-        [InlineData("ItemRevert", "/command:revert /path:{0} /notempfile")]
-        [InlineData("ItemProperties", "/command:properties /path:{0} /notempfile")]
-        [InlineData("MainMenuCreatePatch", "/command:createpatch /path:{1} /notempfile")]
-        [InlineData("Branch", "/command:copy /path:{1} /notempfile")]
-        [InlineData("Switch", "/command:switch /path:{1} /notempfile")]
-        [InlineData("CleanupWorkingCopy", "/command:cleanup /path:{1} /notempfile")]
-        [InlineData("SolutionShowChanges", "/command:repostatus /path:{1} /notempfile")]
-        public void TortoiseSvnCommand(string command, string arguments)
+        [InlineData("ItemShowHistory", "TortoiseProc.exe /command:log /path:{0} /notempfile")]
+        [InlineData("ItemUpdate", "TortoiseProc.exe /command:update /path:{0} /notempfile")]
+        [InlineData("ItemUpdateToRevision", "TortoiseProc.exe /command:update /path:{0} /notempfile /rev")]
+        [InlineData("ItemCommit", "TortoiseProc.exe /command:commit /path:{0} /notempfile")]
+        [InlineData("CodeBlame", "TortoiseProc.exe /command:blame /path:{0} /notempfile /line:3")]
+        [InlineData("ItemRepoBrowser", "TortoiseProc.exe /command:repobrowser /path:{0} /notempfile")]
+        [InlineData("ItemGetLock", "TortoiseProc.exe /command:lock /path:{0} /notempfile")]
+        [InlineData("ItemMerge", "TortoiseProc.exe /command:merge /path:{0} /notempfile")]
+        [InlineData("ItemRevert", "TortoiseProc.exe /command:revert /path:{0} /notempfile")]
+        [InlineData("ItemProperties", "TortoiseProc.exe /command:properties /path:{0} /notempfile")]
+        [InlineData("MainMenuCreatePatch", "TortoiseProc.exe /command:createpatch /path:{1} /notempfile")]
+        [InlineData("Branch", "TortoiseProc.exe /command:copy /path:{1} /notempfile")]
+        [InlineData("Switch", "TortoiseProc.exe /command:switch /path:{1} /notempfile")]
+        [InlineData("CleanupWorkingCopy", "TortoiseProc.exe /command:cleanup /path:{1} /notempfile")]
+        [InlineData("SolutionShowChanges", "TortoiseProc.exe /command:repostatus /path:{1} /notempfile")]
+        [InlineData("MainMenuApplyPatch", "TortoiseMerge.exe /patchpath:{1}")]
+        public void TortoiseSvnCommand(string command, string commandLine)
         {
             File.AppendAllText(Foo, "// changed\n");
             InVs((vs, output) =>
@@ -93,7 +97,7 @@ namespace PriveLix.Tests
                 vs.Exec(Program.CommandId(command), null);
                 Until(() => Tortoise().Length > 0, "TortoiseProc");
             });
-            Assert.Equal(new[] { "TortoiseProc.exe " + string.Format(arguments, Foo, Wc) }, Tortoise());
+            Assert.Equal(new[] { string.Format(commandLine, Foo, Wc) }, Tortoise());
         }
 
         // §4 #15 Release lock: offered for a file locked in the working copy; TortoiseProc unlock of it.
@@ -250,6 +254,42 @@ namespace PriveLix.Tests
             Assert.Equal(new[] { "TortoiseProc.exe /command:lock /path:" + Foo + " /notempfile" }, Tortoise());
         }
 
+        // §7 Options: Tools > Options shows the General and Code Review pages; on OK each page stores what it shows. An
+        // ignore pattern with a slash is refused with its message and the dialog stays open.
+        [Fact]
+        public void OptionsPagesStoreTheirSettings()
+        {
+            OptionsAccessor options = new OptionsAccessor();
+            string[] ignores = options.GetNewProjectIgnores();
+            bool quickDiff = options.IsQuickDiffEnabled();
+            List<string> messages = null;
+            try
+            {
+                InVs((vs, output) =>
+                {
+                    messages = AnswerOk();
+                    WhenShown<Form>(dialog =>
+                    {
+                        Find<TextBox>(dialog, "edtIgnores").Text = "bin/Debug";
+                        Find<Button>(dialog, "OK").PerformClick();
+                        Assert.True(dialog.Visible);
+                        Find<TextBox>(dialog, "edtIgnores").Lines = new[] { "bin", "obj", "*.tmp" };
+                        Find<CheckBox>(dialog, "chkQuickDiff").Checked = !quickDiff;
+                        Find<Button>(dialog, "OK").PerformClick();
+                    });
+                    vs.Exec(Commands.Options, null);
+                });
+                Assert.Equal(new[] { OptionsPrompts.IgnoreContainsSlash("bin/Debug") }, messages);
+                Assert.Equal(new[] { "bin", "obj", "*.tmp" }, options.GetNewProjectIgnores());
+                Assert.Equal(!quickDiff, options.IsQuickDiffEnabled());
+            }
+            finally
+            {
+                options.SetNewProjectIgnores(ignores);
+                options.SetQuickDiffEnabled(quickDiff);
+            }
+        }
+
         // A VS session (main window, package, the solution open) on an STA thread, as VS's main thread.
         protected void InVs(Action<VisualStudioHost, OutputPane> body, string solution = "")
         {
@@ -302,6 +342,24 @@ namespace PriveLix.Tests
         protected static TControl Find<TControl>(Control form, string name) where TControl : Control
         {
             return (TControl)form.Controls.Find(name, true).Single();
+        }
+
+        // Answers every message box that opens with its first button; returns the list their texts go to.
+        protected static List<string> AnswerOk()
+        {
+            List<string> texts = new List<string>();
+            Type type = typeof(MessageBox).GetNestedType("MessageBoxForm", BindingFlags.NonPublic);
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType() == type && f.Visible).ToList())
+                {
+                    texts.Add((string)type.GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
+                    box.Controls.OfType<Button>().First().PerformClick();
+                }
+            };
+            timer.Start();
+            return texts;
         }
 
         // Clicks the button of that text on the next message box (or dialog) that opens.

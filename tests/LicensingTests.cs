@@ -17,8 +17,20 @@ namespace PriveLix.Tests
     // The licence check as the Coordinator builds it (issue 9), with no licence stored: the evaluation runs from the
     // install date (the last write time of PriveLix.Core.dll, set here and put back afterwards), the gate in
     // Coordinator.OnCommandExec and SubsystemsCoordinator follows it, and a made-up key is refused everywhere.
+    // Not derived from JobTests, so that its own tests do not run again here.
     [Collection("TortoiseSVN")]
-    public class LicenceGateTests : JobTests, IDisposable
+    public class LicenceGateTests : IDisposable
+    {
+        readonly LicenceGate gate = new LicenceGate();
+
+        public void Dispose() { ((IDisposable)gate).Dispose(); }
+
+        [Fact] public void EvaluationFromTheInstallDateLetsLicensedCommandsRun() { gate.EvaluationFromTheInstallDateLetsLicensedCommandsRun(); }
+        [Fact] public void ExpiredEvaluationBlocksLicensedCommandsButNotAboutAndRegistration() { gate.ExpiredEvaluationBlocksLicensedCommandsButNotAboutAndRegistration(); }
+        [Fact] public void LicenceScreenRefusesAMadeUpKey() { gate.LicenceScreenRefusesAMadeUpKey(); }
+    }
+
+    class LicenceGate : JobTests, IDisposable
     {
         internal const string LicenseKeyPath = @"Software\PriveLix\PriveLix";
 
@@ -26,7 +38,7 @@ namespace PriveLix.Tests
 
         private readonly DateTime builtUtc;
 
-        public LicenceGateTests()
+        public LicenceGate()
         {
             builtUtc = File.GetLastWriteTimeUtc(CoreAssembly);
             RemoveStoredLicenses(Registry.CurrentUser);
@@ -39,7 +51,6 @@ namespace PriveLix.Tests
             Dispose();
         }
 
-        [Fact]
         public void EvaluationFromTheInstallDateLetsLicensedCommandsRun()
         {
             File.SetLastWriteTimeUtc(CoreAssembly, DateTime.UtcNow.AddDays(-5));
@@ -56,7 +67,6 @@ namespace PriveLix.Tests
             });
         }
 
-        [Fact]
         public void ExpiredEvaluationBlocksLicensedCommandsButNotAboutAndRegistration()
         {
             File.SetLastWriteTimeUtc(CoreAssembly, DateTime.UtcNow.AddDays(-31));
@@ -82,7 +92,6 @@ namespace PriveLix.Tests
             });
         }
 
-        [Fact]
         public void LicenceScreenRefusesAMadeUpKey()
         {
             File.SetLastWriteTimeUtc(CoreAssembly, DateTime.UtcNow.AddDays(-31));
@@ -172,42 +181,42 @@ namespace PriveLix.Tests
     // The Protector as Coordinator.InitializeProtector builds it, on its own.
     public class ProtectorTests : IDisposable
     {
-        private readonly DateTime builtUtc = File.GetLastWriteTimeUtc(LicenceGateTests.CoreAssembly);
+        private readonly DateTime builtUtc = File.GetLastWriteTimeUtc(LicenceGate.CoreAssembly);
 
         public ProtectorTests()
         {
-            LicenceGateTests.RemoveStoredLicenses(Registry.CurrentUser);
+            LicenceGate.RemoveStoredLicenses(Registry.CurrentUser);
         }
 
         public void Dispose()
         {
-            File.SetLastWriteTimeUtc(LicenceGateTests.CoreAssembly, builtUtc);
-            LicenceGateTests.RemoveStoredLicenses(Registry.CurrentUser);
+            File.SetLastWriteTimeUtc(LicenceGate.CoreAssembly, builtUtc);
+            LicenceGate.RemoveStoredLicenses(Registry.CurrentUser);
         }
 
         [Fact]
         public void ProtectorRefusesAMadeUpKey()
         {
-            Protector protector = LicenceGateTests.CreateProtector();
+            Protector protector = LicenceGate.CreateProtector();
             int changes = 0;
             protector.RegistrationChanged += sender => changes++;
 
-            Assert.Null(protector.ParseKey(LicenceGateTests.MadeUpKey()));
-            Assert.False(protector.RegisterKey(LicenceGateTests.MadeUpKey()));
+            Assert.Null(protector.ParseKey(LicenceGate.MadeUpKey()));
+            Assert.False(protector.RegisterKey(LicenceGate.MadeUpKey()));
             Assert.False(protector.RegisterKey(""));
             Assert.Equal(0, changes);
-            Assert.Null(LicenceGateTests.StoredLicense());
+            Assert.Null(LicenceGate.StoredLicense());
             Assert.Equal(LicenseType.Evaluation, protector.GetCurrentLicense().Type);
         }
 
         [Fact]
         public void AKeyStoredInTheRegistryThatDoesNotVerifyLeavesTheEvaluation()
         {
-            File.SetLastWriteTimeUtc(LicenceGateTests.CoreAssembly, DateTime.UtcNow.AddDays(-31));
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(LicenceGateTests.LicenseKeyPath))
-                key.SetValue("License2", LicenceGateTests.MadeUpKey());
+            File.SetLastWriteTimeUtc(LicenceGate.CoreAssembly, DateTime.UtcNow.AddDays(-31));
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(LicenceGate.LicenseKeyPath))
+                key.SetValue("License2", LicenceGate.MadeUpKey());
 
-            Protector protector = LicenceGateTests.CreateProtector();
+            Protector protector = LicenceGate.CreateProtector();
             License license = protector.GetCurrentLicense();
             Assert.Equal(LicenseType.Evaluation, license.Type);
             Assert.True(LicenseVerificator.IsExpired(license, DateTime.UtcNow));
@@ -218,8 +227,8 @@ namespace PriveLix.Tests
         public void EvaluationEndsThirtyDaysAfterTheInstallDate()
         {
             DateTime installed = DateTime.UtcNow.Date.AddDays(-29);
-            File.SetLastWriteTimeUtc(LicenceGateTests.CoreAssembly, installed.AddHours(12));
-            Protector protector = LicenceGateTests.CreateProtector();
+            File.SetLastWriteTimeUtc(LicenceGate.CoreAssembly, installed.AddHours(12));
+            Protector protector = LicenceGate.CreateProtector();
             License license = protector.GetCurrentLicense();
 
             Assert.Equal(installed, license.StartTime);

@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
@@ -264,7 +265,11 @@ namespace VsHost
 
         public bool OpenMainMenu() { throw new NotSupportedException("The PriveLix main menu is a WPF menu of the VS main window."); }
 
-        /// <summary>Tools > Options with the PriveLix pages, as VS shows them (the pages come from RequestOptionPage).</summary>
+        /// <summary>
+        /// Tools > Options with the PriveLix pages, as VS shows them: the pages come from RequestOptionPage, and OK sends
+        /// each page PSN_APPLY in a WM_NOTIFY, as a property sheet does; a page that answers other than PSNRET_NOERROR
+        /// keeps the dialog open.
+        /// </summary>
         public void ShowOptionsPage()
         {
             using (Form dialog = new Form { Text = "Options", Size = new Size(640, 480), StartPosition = FormStartPosition.CenterParent })
@@ -280,11 +285,37 @@ namespace VsHost
                     tab.Controls.Add(page);
                     tabs.TabPages.Add(tab);
                 }
-                Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Dock = DockStyle.Bottom };
+                Button ok = new Button { Name = "OK", Text = "OK", Dock = DockStyle.Bottom };
+                ok.Click += (sender, e) =>
+                {
+                    if (tabs.TabPages.Cast<TabPage>().All(tab => Apply(tab.Controls[0])))
+                        dialog.DialogResult = DialogResult.OK;
+                };
                 dialog.Controls.Add(tabs);
                 dialog.Controls.Add(ok);
                 dialog.AcceptButton = ok;
                 dialog.ShowDialog(mainWindow);
+                foreach (TabPage tab in tabs.TabPages)
+                    tab.Controls.Clear();
+            }
+        }
+
+        static bool Apply(Control page)
+        {
+            const int WM_NOTIFY = 0x4E, PSN_APPLY = -202;
+            IntPtr header = Marshal.AllocHGlobal(IntPtr.Size * 2 + 8);
+            try
+            {
+                Marshal.WriteIntPtr(header, page.Handle);
+                Marshal.WriteIntPtr(header, IntPtr.Size, IntPtr.Zero);
+                Marshal.WriteInt32(header, IntPtr.Size * 2, PSN_APPLY);
+                Message message = Message.Create(page.Handle, WM_NOTIFY, IntPtr.Zero, header);
+                page.WindowTarget.OnMessage(ref message);
+                return message.Result == IntPtr.Zero;
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(header);
             }
         }
 
