@@ -145,6 +145,11 @@ namespace PriveLix.Tests
                 Assert.Equal(Foo, diff.FilePath);
                 Assert.DoesNotContain("// changed", File.ReadAllText(diff.BasePath));
 
+                // The caret goes to the first change the quick diff knows: let it know Foo.cs's changes first, as it
+                // does for a file that has been open before.
+                vs.OpenDocument(Foo);
+                Until(() => vs.Editor.Find(Foo).Markers.Length > 0, "the quick diff of Foo.cs");
+                vs.OpenDocument(Bar);
                 vs.PendingChanges.Select(Bar);
                 vs.Exec(Commands.PendingChangesToolbarNextFile, null);
                 Until(() => vs.GetActiveDocumentFrame()?.GetDocumentName() == Foo, "Foo.cs opened");
