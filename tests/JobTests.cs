@@ -7,6 +7,7 @@ using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
 using PriveLix.Core;
+using PriveLix.UI;
 using PriveLix.VS.Interface;
 using PriveLix.VS.UI;
 using VsHost;
@@ -262,6 +263,7 @@ namespace PriveLix.Tests
             OptionsAccessor options = new OptionsAccessor();
             string[] ignores = options.GetNewProjectIgnores();
             bool quickDiff = options.IsQuickDiffEnabled();
+            StatusIconsStyle iconsStyle = options.GetStatusIconsStyle();
             List<string> messages = null;
             try
             {
@@ -275,6 +277,7 @@ namespace PriveLix.Tests
                         Assert.True(dialog.Visible);
                         Find<TextBox>(dialog, "edtIgnores").Lines = new[] { "bin", "obj", "*.tmp" };
                         Find<CheckBox>(dialog, "chkQuickDiff").Checked = !quickDiff;
+                        Find<RadioButton>(dialog, iconsStyle == StatusIconsStyle.HighContrast ? "rbTrafficLights" : "rbHighContrast").Checked = true;
                         Find<Button>(dialog, "OK").PerformClick();
                     });
                     vs.Exec(Commands.Options, null);
@@ -282,9 +285,11 @@ namespace PriveLix.Tests
                 Assert.Equal(new[] { OptionsPrompts.IgnoreContainsSlash("bin/Debug") }, messages);
                 Assert.Equal(new[] { "bin", "obj", "*.tmp" }, options.GetNewProjectIgnores());
                 Assert.Equal(!quickDiff, options.IsQuickDiffEnabled());
+                Assert.NotEqual(iconsStyle, options.GetStatusIconsStyle());
             }
             finally
             {
+                options.SetStatusIconsStyle(iconsStyle);
                 options.SetNewProjectIgnores(ignores);
                 options.SetQuickDiffEnabled(quickDiff);
             }

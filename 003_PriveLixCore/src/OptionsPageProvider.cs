@@ -7,7 +7,7 @@ namespace PriveLix.Core
 {
     /// <summary>
     /// Hands Visual Studio the controls of the PriveLix pages in Tools > Options (General and
-    /// Code Review). Each page is made once, with its controller, and reloaded from the options
+    /// Code Review; the General page also holds the status icon style). Each page is made once, with its controller, and reloaded from the options
     /// each time Visual Studio asks for it.
     /// </summary>
     public class OptionsPageProvider
@@ -20,6 +20,7 @@ namespace PriveLix.Core
 
         private GeneralOptionsPage generalPage;
         private GeneralOptionsPageController generalController;
+        private StatusIconsOptionsPageController statusIconsController;
         private CodeReviewOptionsPage codeReviewPage;
         private CodeReviewOptionsPageController codeReviewController;
 
@@ -64,8 +65,11 @@ namespace PriveLix.Core
                         this.generalPage = new GeneralOptionsPage();
                         this.generalController = new GeneralOptionsPageController(this.visualStudio, this.tortoiseSvnClient,
                             this.optionsAccessor, this.generalPage);
+                        this.statusIconsController = new StatusIconsOptionsPageController(this.visualStudioStatusIcons,
+                            this.optionsAccessor, this.generalPage);
                     }
                     this.generalController.ActivatePage();
+                    this.statusIconsController.ActivatePage();
                     return this.generalPage;
 
                 case OptionsPageType.CodeReview:
