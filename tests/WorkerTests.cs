@@ -398,6 +398,7 @@ namespace PriveLix.Tests
             var offered = new List<P.ConflictOption>();
             svnClient.ResolveConflicts(b, option => { offered.Add(option); return option; }, CancellationToken.None);
             Assert.Equal(P.ConflictOption.AcceptCurrentWcState, offered.Single());
+            Assert.Contains(notes, n => n.Path == b && n.Action == NotifyAction.ResolvedTree);
             Assert.False(Status(b, true)[b].Conflict.HasFlag(ConflictKind.Tree));
         }
     }

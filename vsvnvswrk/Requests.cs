@@ -116,7 +116,7 @@ namespace PriveLix.Worker
         static readonly Dictionary<string, int> lineActions = new Dictionary<string, int>
         {
             ["Restored"] = 3, ["Reverted"] = 4, ["Resolved conflicted state of"] = 6, ["Skipped"] = 7,
-            ["Fetching external item into"] = 12, ["Upgraded"] = 50,
+            ["Fetching external item into"] = 12, ["Upgraded"] = 50, ["Merge conflicts in"] = 80, ["Tree conflict at"] = 82,
         };
 
         /// <summary>Turns svn's output lines into notifications (5): "A    path", "Reverted 'path'", "Checked out revision 3." ...</summary>
@@ -127,7 +127,7 @@ namespace PriveLix.Worker
                 Match m;
                 if ((m = Regex.Match(line, @"^(?:Checked out|Updated to|At) revision (\d+)\.$")).Success)
                     Ipc.SendNotify(target, 11, DiskKind(target), 1, 1, int.Parse(m.Groups[1].Value));
-                else if ((m = Regex.Match(line, @"^(Reverted|Restored|Upgraded|Resolved conflicted state of|Skipped|Fetching external item into) '(.*)'")).Success)
+                else if ((m = Regex.Match(line, @"^(Reverted|Restored|Upgraded|Resolved conflicted state of|Skipped|Fetching external item into|Merge conflicts in|Tree conflict at) '(.*)'")).Success)
                     Ipc.SendNotify(m.Groups[2].Value, lineActions[m.Groups[1].Value], DiskKind(m.Groups[2].Value), 0, 0, -1);
                 else if (update && (m = Regex.Match(line, @"^([ADUCGER ])([ UCG])([ B])([ C]) (.+)$")).Success && line.Substring(0, 4).Trim().Length > 0)
                 {
