@@ -30,7 +30,7 @@ namespace PriveLix.Core
             IOptionsAccessor optionsAccessor, IInternalDiffController internalDiffController,
             IInternalDiffCommandExecutor internalDiffCommandExecutor, IRepositoryConfigurator repositoryConfigurator)
             : this(visualStudio, tortoiseSvn, logger, coordinator, new WCRootInfoProvider(coordinator), statusProvider, wcRootControl, protector, ignoresProvider,
-                  optionsAccessor, internalDiffController, internalDiffCommandExecutor, repositoryConfigurator, null, visualStudio.UIFactory, null, null,
+                  optionsAccessor, internalDiffController, internalDiffCommandExecutor, repositoryConfigurator, visualStudio.WorkspaceExplorer, visualStudio.UIFactory, null, null,
                   coordinator.OutputWindow, System.TimeProvider.System)
         {
         }

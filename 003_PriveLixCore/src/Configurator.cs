@@ -68,6 +68,7 @@ namespace PriveLix.Core
 			CreateMainMenuCommands(ctx);
 			CreateSolutionCommands(ctx);
 			CreateItemCommands(ctx);
+			CreateWorkspaceExplorerCommands(ctx);
 			CreateEditorCommands(ctx);
 			CreatePendingChangesCommands(ctx);
 		}
@@ -202,6 +203,39 @@ namespace PriveLix.Core
             commandsHandler.AddCommand(Commands.ItemRevert, new RevertCommand(ctx, provider));
 
             commandsHandler.AddCommand(Commands.ItemProperties, new PropertiesCommand(ctx, provider));
+		}
+
+		private void CreateWorkspaceExplorerCommands(CommandContext ctx)
+		{
+			ICommandTargetProvider provider = new WorkspaceExplorerCommandTargetProvider(ctx.WorkspaceExplorer);
+
+			commandsHandler.AddCommand(Commands.WSEItemUpdate, new UpdateCommand(ctx, provider));
+			commandsHandler.AddCommand(Commands.WSEItemCommit, new CommitCommand(ctx, provider));
+			commandsHandler.AddCommand(Commands.WSEItemShowChanges, new ShowChangesCommand(ctx, provider, internalDiffExecutor));
+			commandsHandler.AddCommand(Commands.WSEItemShowHistory, new ShowLogCommand(ctx, provider));
+			commandsHandler.AddCommand(Commands.WSEItemBlame, new BlameCommand(ctx, provider));
+
+			commandsHandler.AddCommand(Commands.WSEItemDiskBrowser, new DiskBrowserCommand(ctx, provider, externalCommandExecutor));
+			commandsHandler.AddCommand(Commands.WSEItemRepoBrowser, new RepoBrowserCommand(ctx, provider));
+			commandsHandler.AddCommand(Commands.WSEItemRepoCfg, new RepoCfgCommand(ctx, provider));
+			commandsHandler.AddCommand(Commands.WSEItemOpenWebInterface, new OpenWebInterfaceCommand(ctx, provider, new OpenWebInterfaceExecutor()));
+
+			commandsHandler.AddCommand(Commands.WSEItemGetLock, new LockCommand(ctx, provider));
+			commandsHandler.AddCommand(Commands.WSEItemReleaseLock, new ReleaseLockCommand(ctx, provider));
+
+			commandsHandler.AddCommand(Commands.WSEItemMerge, new MergeCommand(ctx, provider));
+			commandsHandler.AddCommand(Commands.WSEItemUpdateToRevision, new UpdateToRevisionCommand(ctx, provider));
+			// AddItemsFromSolutionExplorerCommand reads Solution Explorer's selection; Folder View's nodes are the provider's targets.
+			commandsHandler.AddCommand(Commands.WSEItemAdd, new AddItemsCommand(ctx, provider));
+			commandsHandler.AddCommand(Commands.WSEItemExclude, new ExcludeCommand(ctx, provider));
+			commandsHandler.AddCommand(Commands.WSEItemEditConflicts, new EditConflictsCommand(ctx, provider, internalMergeExecutor));
+			commandsHandler.AddCommand(Commands.WSEItemResolved, new ResolvedCommand(ctx, provider));
+			commandsHandler.AddCommand(Commands.WSEItemRevert, new RevertCommand(ctx, provider));
+
+			commandsHandler.AddCommand(Commands.WSEItemProperties, new PropertiesCommand(ctx, provider));
+
+			commandsHandler.AddCommand(Commands.WSEContextUpgradeWcFormat, new HideWhenDisabledCommandProxy(
+				new UpgradeWcCommand(ctx)));
 		}
 
         private void CreatePendingChangesCommands(CommandContext ctx)

@@ -26,6 +26,7 @@ namespace PriveLix.VS
                                "{B0EF6201-D709-4533-8F30-FA8C06FEBD9A}")]
   [ProvideService(typeof(TextMarkerTypeProvider), ServiceName = "PriveLix Text Marker Service")]
   [ProvideService(typeof(SSccProviderService), ServiceName = "PriveLix Scc Provider Service")]
+  [ProvideService(typeof(SWorkspaceExplorerService), ServiceName = "PriveLix Workspace Explorer Service")]
   [ProvideMenuResource(1000, 1)]
   [SolutionPropsRegistration("PriveLix")]
   [SettingsPageRegistration("74E2C0B0-8415-46b9-8CD0-9D760CD5D434", "PriveLix", "General", 7000, 7001)]

@@ -75,6 +75,10 @@ namespace PriveLix.VS
                 SccProviderService sccProviderService = new SccProviderService(this);
                 services.ServiceContainer.AddService(typeof(SSccProviderService), sccProviderService, true);
 
+                // Folder View's command handler (WorkspaceExplorerNodeExtender) looks this service up
+                WorkspaceExplorer = new WorkspaceExplorer(this);
+                services.ServiceContainer.AddService(typeof(SWorkspaceExplorerService), WorkspaceExplorer, true);
+
                 if (!vsCapabilities.HasMefBasedQuickDiff)
                 {
                     // Register marker glyphs
@@ -420,6 +424,8 @@ namespace PriveLix.VS
         {
             get { return _solutionExplorer; }
         }
+
+        public IWorkspaceExplorer WorkspaceExplorer { get; }
 
         public IUIContextManager UIContextManager
         {

@@ -5,7 +5,7 @@
 //   VsHost.exe [Solution.sln] [action ...]
 //     CommandName[=value] | 0xID[=value]   run a command (a PriveLix.VS.UI.Commands name or id) as VS does: its state
 //                                          is asked first, and it runs only when enabled; value is the command's input
-//     --select path[,path...]              select items in Solution Explorer
+//     --select path[,path...]              select items in Solution Explorer (and Folder View)
 //     --doc path[:line]                    open a document (or bring it to front) with the caret on line (from 1)
 //     --type path:line text                the user types: line (from 1) becomes text; \n in text breaks lines
 //     --pc path                            select the row of path in the Pending Changes window

@@ -2,7 +2,7 @@
 // It implements the host interface PriveLix.VS.Interface.IVisualStudio (in VS: 009_PriveLixVS/src/VisualStudio.cs)
 // and the interfaces it hands out over a solution file and its folders on disk: the solution and its projects
 // (read from the .sln; a project's items are its <... Include> entries, or every file under its folder for an
-// SDK-style project), the Solution Explorer selection, open documents as text buffers over their files, the active
+// SDK-style project), the Solution Explorer selection (also Folder View's), open documents as text buffers over their files, the active
 // document and its caret line, the Output pane (printed to stdout), the Pending Changes window (its rows kept in
 // memory), the user and solution property bags (in memory), and the VS diff and merge windows (they record the
 // files they are asked to show). It raises the events VS raises for what Program.cs is told to do.
@@ -51,6 +51,7 @@ namespace VsHost
         public ITextManager TextManager { get { return textManager; } }
         public IVisualStudioStatusIcons VisualStudioStatusIcons { get { return StatusIcons; } }
         public ISolutionExplorer SolutionExplorer { get { return solutionExplorer; } }
+        public IWorkspaceExplorer WorkspaceExplorer { get { return solutionExplorer; } }
         public IUIContextManager UIContextManager { get; } = new HostUIContextManager();
         public IUIFactory UIFactory { get { return uiFactory; } }
         public ISolutionPropertyBag SolutionPropertyBag { get; } = new HostSolutionPropertyBag();
@@ -497,7 +498,7 @@ namespace VsHost
         public bool IsRoot() { return Path == null; }
     }
 
-    public class HostSolutionExplorer : ISolutionExplorer
+    public class HostSolutionExplorer : ISolutionExplorer, IWorkspaceExplorer
     {
         readonly VisualStudioHost host;
 
@@ -518,6 +519,9 @@ namespace VsHost
         }
 
         public ProjectInfo GetSelectedProjectInfo() { return Selected.Length == 0 ? null : host.ProjectOf(Selected[0]); }
+
+        /// <summary>Folder View shows in the Solution Explorer window: its nodes are the same selection, any file or folder on disk.</summary>
+        public WorkspaceExplorerNode[] GetSelectedNodes() { return Selected.Select(p => new WorkspaceExplorerNode(p, Directory.Exists(p))).ToArray(); }
 
         /// <summary>The project's items below a project or folder node, depth first.</summary>
         public SelectedItemInfo[] GetItemChilds(SelectedItemInfo root)

@@ -17,6 +17,9 @@ namespace PriveLix.VS.Interface
 
         ISolutionExplorer SolutionExplorer { get; }
 
+        // Folder View: the nodes its context menu was opened on.
+        IWorkspaceExplorer WorkspaceExplorer { get; }
+
         IUIContextManager UIContextManager { get; }
 
         IUIFactory UIFactory { get; }

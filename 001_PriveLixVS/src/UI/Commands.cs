@@ -90,6 +90,28 @@ namespace PriveLix.VS.UI {
     public const int ItemProperties = C.cmdidItemProps;
     public const int ItemOpenWebInterface = C.cmdidItemOpenWebInterface;
 
+    // Folder View (workspace explorer) context menu. cmdidWSEItemPriveLix is the submenu, as cmdidItemPriveLix.
+    public const int WSEItemShowChanges = C.cmdidWSEItemStatus;
+    public const int WSEItemUpdate = C.cmdidWSEItemUpdate;
+    public const int WSEItemCommit = C.cmdidWSEItemCommit;
+    public const int WSEItemShowHistory = C.cmdidWSEItemShowHistory;
+    public const int WSEItemBlame = C.cmdidWSEItemBlame;
+    public const int WSEItemDiskBrowser = C.cmdidWSEItemDiskBrowser;
+    public const int WSEItemRepoBrowser = C.cmdidWSEItemRepoBrowser;
+    public const int WSEItemRepoCfg = C.cmdidWSEItemRepoCfg;
+    public const int WSEItemGetLock = C.cmdidWSEItemGetLock;
+    public const int WSEItemReleaseLock = C.cmdidWSEItemReleaseLock;
+    public const int WSEItemMerge = C.cmdidWSEItemMerge;
+    public const int WSEItemUpdateToRevision = C.cmdidWSEItemUpdateToRevision;
+    public const int WSEItemAdd = C.cmdidWSEItemAdd;
+    public const int WSEItemExclude = C.cmdidWSEItemExclude;
+    public const int WSEItemEditConflicts = C.cmdidWSEItemEditConflicts;
+    public const int WSEItemResolved = C.cmdidWSEItemResolved;
+    public const int WSEItemRevert = C.cmdidWSEItemRevert;
+    public const int WSEItemProperties = C.cmdidWSEItemProps;
+    public const int WSEItemOpenWebInterface = C.cmdidWSEItemOpenWebInterface;
+    public const int WSEContextUpgradeWcFormat = C.cmdidWSEContextUpgradeWcFormat;
+
     // Code window context menu and quick diff.
     public const int CodeShowChanges = C.cmdidCodeStatus;
     public const int CodeUpdate = C.cmdidCodeUpdate;
