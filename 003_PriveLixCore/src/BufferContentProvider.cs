@@ -29,5 +29,27 @@ namespace PriveLix.Core
 			return result.ToArray();
 		}
 
+		public static LineData[] GetBufferContent(ITextBufferSnapshot snapshot)
+		{
+			int lineCount = snapshot.GetLineCount();
+			List<LineData> result = new List<LineData>(lineCount);
+
+			for (int i = 0; i != lineCount; ++i)
+			{
+				result.Add(snapshot.GetLine(i));
+			}
+
+			if (result.Count > 0)
+			{
+				LineData lastLine = result[lineCount - 1];
+				if (lastLine.Text.Length == 0 && lastLine.EolType == EolType.Eof)
+				{
+					result.RemoveAt(lineCount - 1);
+				}
+			}
+
+			return result.ToArray();
+		}
+
 	}
 }

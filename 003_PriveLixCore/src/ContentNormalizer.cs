@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using PriveLix.VS.Interface;
 using ManagedSVN;
 
@@ -18,6 +19,16 @@ namespace PriveLix.Core
 			}
 
 			return MergeLinesText(source, linesText);
+		}
+
+		public static LineData[] NormalizeKeywords(PriveLix.Subversion.SvnClient client, LineData[] source, string[] keywords)
+		{
+			if (keywords.Length <= 0)
+				return source;
+
+			IReadOnlyList<string> linesText = client.CollapseKeywords(ExtractLinesText(source), keywords);
+
+			return MergeLinesText(source, new List<string>(linesText).ToArray());
 		}
 
 		private static string[] ExtractLinesText(LineData[] lines)

@@ -9,7 +9,7 @@ using PriveLix.Utils;
 
 namespace PriveLix.Core
 {
-    public class EditedStatusHolder : IEditedStatusHolder
+    public class EditedStatusHolder : IEditedStatusHolder, IEditedStatusProvider
     {
         internal class FileStatus
         {
@@ -83,6 +83,14 @@ namespace PriveLix.Core
             }
         }
 
+        public void MarkAsEdited(string path, bool? edited)
+        {
+            if (edited.HasValue)
+                MarkAsEdited(path, edited.Value);
+            else
+                Cleanup(path);
+        }
+
         /// <summary>
         /// Removing an entry makes the state Unknown; an event fires only if it was Edited or
         /// NotEdited before.
@@ -120,6 +128,16 @@ namespace PriveLix.Core
                 return fileStatus.GetEditedStatus();
             }
             return EditedStatus.Unknown;
+        }
+
+        /// <summary>
+        /// Callers that change the holder lock it (QuickDiffUpdater), so the status updater's thread
+        /// reads under the same lock.
+        /// </summary>
+        public EditedStatus GetEditedStatus(string path)
+        {
+            lock (this)
+                return IsFileEdited(path);
         }
 
         /// <summary>

@@ -1,10 +1,12 @@
 using System.IO;
 using System.Text;
 using System.Collections.Generic;
+using System.Threading;
 
 using ManagedSVN;
 
 using PriveLix.VS.Interface;
+using SvnClient = PriveLix.Subversion.SvnClient;
 
 namespace PriveLix.Core {
 
@@ -15,14 +17,21 @@ namespace PriveLix.Core {
             if (!File.Exists(pristineFileName))
                 return new LineData[] { };
 
-            return ReadFile(pristineFileName, encoding);
+            return ReadFile(File.OpenRead(pristineFileName), encoding);
         }
 
-        private static LineData[] ReadFile(string fileName, Encoding encoding) {
+        /// <summary>
+        /// The pristine content as the worker reads it (keywords not expanded, as in the pristine file).
+        /// </summary>
+        public static LineData[] GetTextBase(SvnClient client, string fileName, Encoding encoding, CancellationToken cancellationToken) {
+            return ReadFile(client.GetTextBase(fileName, false, true, cancellationToken), encoding);
+        }
+
+        private static LineData[] ReadFile(Stream stream, Encoding encoding) {
 
             var lines = new List<LineData>();
 
-            using (var reader = new StreamReader(fileName, encoding)) {
+            using (var reader = new StreamReader(stream, encoding)) {
                 var text = new StringBuilder(1024);
                 while (true) {
 

@@ -6,6 +6,11 @@ namespace PriveLix.Core
 
         void MarkAsEdited(string path, bool edited);
 
+        /// <summary>
+        /// Null forgets the path (as Cleanup does): the quick diff no longer follows its document.
+        /// </summary>
+        void MarkAsEdited(string path, bool? edited);
+
         void Cleanup(string path);
 
         void CleanupAll();

@@ -74,6 +74,19 @@ namespace PriveLix.Core
 		}
 		
 		/// <summary>
+		/// Calculates marks between the pristine content and the content of a buffer snapshot, both read
+		/// already (the newer quick diff reads them through SvnClient and ITextBufferSnapshot).
+		/// </summary>
+		public static PriveLix.VS.Interface.Marker[] BuildMarkers( IReadOnlyList<LineData> originalContent, IReadOnlyList<LineData> modifiedContent, bool compareEol )
+		{
+			LineData[] original = new List<LineData>( originalContent ).ToArray();
+			LineDataComparer comparer = new LineDataComparer( compareEol );
+			Diff.DiffChunk[] chunks = Diff.GetDiff( original, new List<LineData>( modifiedContent ).ToArray(), comparer );
+
+			return Convert( chunks, original );
+		}
+
+		/// <summary>
 		/// Comparer for line data. Provides lines comparing for marker builder.
 		/// </summary>
 		class LineDataComparer : IDiffTokenComparer, IComparer, IEqualityComparer

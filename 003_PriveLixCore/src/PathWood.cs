@@ -14,6 +14,14 @@ namespace PriveLix.Core
 		{
 		}
 
+		/// <summary>
+		/// The items no other item's path holds, their paths read by getPath.
+		/// </summary>
+		public static T[] GetWoodRoots<T>(IEnumerable<T> items, PathWoodT<T>.GetPathDelegate getPath)
+		{
+			return new PathWoodT<T>(items, getPath).GetWoodRoots();
+		}
+
 		private static string GetPathImpl(string item)
 		{
 			return item;

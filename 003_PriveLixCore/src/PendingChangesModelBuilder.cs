@@ -91,6 +91,22 @@ namespace PriveLix.Core
             return model;
         }
 
+        /// <summary>
+        /// The row of one changed path below wcroot, as Create makes it (the multi-root status holder
+        /// hands its changes on in these rows).
+        /// </summary>
+        public static PendingChangesItem CreateItem(string wcroot, PathRawStatus change)
+        {
+            ItemStatusIcons treeImageIndex;
+            string statusDescription;
+            GetStatusDescription(change.Status, out treeImageIndex, out statusDescription);
+
+            TreePendingChangesItem item = change.Status.NodeKind == SvnNodeKind.Dir
+                ? CreateFolderItem(wcroot, change.FullPath, change.Status, statusDescription, treeImageIndex)
+                : CreateFileItem(wcroot, change.FullPath, change.Status, statusDescription, treeImageIndex);
+            return item.Item;
+        }
+
         private static IList<IPendingChangesItem> FlattenTree(TreePendingChangesItem root)
         {
             IList<IPendingChangesItem> flattenedItems = new List<IPendingChangesItem>();

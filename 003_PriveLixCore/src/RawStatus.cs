@@ -95,6 +95,20 @@ namespace PriveLix.Core
 							     svnStatus.CopiedFromRevision, editStatus);
 		}
 
+		/// <summary>
+		/// A status from the newer client; the edited state is kept beside it (RecursiveStatus.EditedStatus).
+		/// </summary>
+		public static RawStatus Create(PriveLix.Subversion.Status svnStatus)
+		{
+			string deleteUrl = null;
+			if (svnStatus.NodeStatus == WcStatusKind.Deleted || svnStatus.NodeStatus == WcStatusKind.Replaced)
+				deleteUrl = svnStatus.Url;
+
+			return new RawStatus(svnStatus.WcNodeKind, svnStatus.NodeStatus, svnStatus.CompatTextStatus, svnStatus.CompatPropStatus,
+							     svnStatus.Revision, deleteUrl, svnStatus.IsLocked, svnStatus.Copied, svnStatus.CopiedFromURL,
+							     svnStatus.CopiedFromRevision, EditedStatus.Unknown);
+		}
+
 		public static RawStatus UnknownStatus = new RawStatus(SvnNodeKind.Unknown, WcStatusKind.None, WcStatusKind.None, WcStatusKind.None, -1, null, false, false, null, -1, EditedStatus.Unknown);
     }
 }

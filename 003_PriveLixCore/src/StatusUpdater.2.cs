@@ -119,7 +119,7 @@ namespace PriveLix.Core
         }
 
         private readonly object locker;
-        private readonly IStatusHolder holder;
+        private readonly IMultiRootStatusHolder holder;
         private int activeProcessesCount;
 
         private readonly StatusUpdaterQueue queue;
@@ -131,7 +131,7 @@ namespace PriveLix.Core
         {
             locker = new object();
 
-            holder = new StatusHolder(wcRoots.AllRootsPath);
+            holder = new MultiRootStatusHolder(wcRoots.AllRootsPath);
             activeProcessesCount = 0;
 
             queue = new StatusUpdaterQueue();
@@ -378,7 +378,7 @@ namespace PriveLix.Core
             }
         }
 
-        private RawStatus LoadRawStatus(IStatusHolder lockedHolder, string path, bool loadStatusFromDisk, CancellationToken cancellationToken)
+        private RawStatus LoadRawStatus(IMultiRootStatusHolder lockedHolder, string path, bool loadStatusFromDisk, CancellationToken cancellationToken)
         {
             if (loadStatusFromDisk)
             {
@@ -443,8 +443,8 @@ namespace PriveLix.Core
                 using (var client = new SvnClient())
                 {
                     var correctedPath = FileNameCaseResolver.CorrectPath(path);
-                    var statusReceiver = new FileStatusReceiver(client, correctedPath, SvnDepth.Empty, cancellationToken);
-                    if (statusReceiver.Statuses.TryGetValue(correctedPath, out var status))
+                    var status = FileStatusReceiver.GetStatus(client, correctedPath, cancellationToken);
+                    if (status != null)
                     {
                         return RawStatus.Create(status);
                     }

@@ -80,6 +80,11 @@ namespace PriveLix.Core
 				FullRefresh = fullRefresh;
 				RootURLChanged = rootURLChanged;
 			}
+
+			public ProcessResults(string[] paths, bool fullRefresh)
+				: this(paths, fullRefresh, false)
+			{
+			}
 		}
 
         public event IsPathEditedHandler IsPathEdited;

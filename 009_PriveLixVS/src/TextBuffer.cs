@@ -7,6 +7,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.VisualStudio.TextManager.Interop;
@@ -36,6 +37,12 @@ namespace PriveLix.VS
     private uint lineCookie;
 
     private TextChangedHandler onTextChanged;
+
+    /// <summary>
+    /// Counts the changes, as the version of the snapshots GetCurrentSnapshot takes.
+    /// </summary>
+    private int version;
+    private readonly StrongBox<LineSpan> editedArea = new StrongBox<LineSpan>();
 
     public AbstractTextBuffer(IVsTextLines textLines, IVsTextManager vsTextManager, ITextManager textManager, Thread mainThread)
     {
@@ -128,6 +135,7 @@ namespace PriveLix.VS
     /// </summary>
     public void OnChangeLineText(TextLineChange[] pTextLineChange, int fLast)
     {
+      System.Threading.Interlocked.Increment(ref this.version);
       try
       {
         if (onTextChanged != null)
@@ -207,6 +215,25 @@ namespace PriveLix.VS
     }
 
     protected abstract void DoSuppressTrackChanges(bool suppress);
+
+    /// <summary>
+    /// A buffer that is not a disk file (an output or console pane) has no document.
+    /// </summary>
+    public PriveLix.VS.Interface.ITextDocument Document
+    {
+      get
+      {
+        using (ILockedTextBuffer lockedBuffer = GetReadLock())
+        {
+          return lockedBuffer.IsDiskFile() ? new LockedTextBufferDocument(this) : null;
+        }
+      }
+    }
+
+    public ITextBufferSnapshot GetCurrentSnapshot()
+    {
+      return new LockedTextBufferSnapshot(this, System.Threading.Volatile.Read(ref this.version), this.editedArea);
+    }
 
     protected void AssertMainThread()
     {

@@ -645,6 +645,8 @@ namespace VsHost
         readonly HostTextManager manager;
         Encoding encoding;
         bool suppressEvents;
+        int version;
+        readonly System.Runtime.CompilerServices.StrongBox<LineSpan> editedArea = new System.Runtime.CompilerServices.StrongBox<LineSpan>();
 
         public HostTextBuffer(HostTextManager manager, string path)
         {
@@ -669,6 +671,7 @@ namespace VsHost
                 Text = reader.ReadToEnd();
                 encoding = reader.CurrentEncoding;
             }
+            version++;
             SetDirty(false);
         }
 
@@ -705,6 +708,8 @@ namespace VsHost
         public ITextView[] GetViews() { return new ITextView[] { View }; }
         public ILockedTextBuffer GetReadLock() { return this; }
         public void SuppressTrackChanges(bool suppress) { suppressEvents = suppress; }
+        public ITextDocument Document { get { return new LockedTextBufferDocument(this); } }
+        public ITextBufferSnapshot GetCurrentSnapshot() { return new LockedTextBufferSnapshot(this, version, editedArea); }
 
         // ILockedTextBuffer
         public void Dispose() { }
@@ -738,6 +743,7 @@ namespace VsHost
         {
             int start = Offset(startLine, startPos);
             Text = Text.Substring(0, start) + origText + Text.Substring(Offset(stopLine, stopPos));
+            version++;
             SetDirty(true);
             if (!suppressEvents)
                 manager.OnChanged(this, startLine, startLine + LineBreak.Matches(origText).Count);

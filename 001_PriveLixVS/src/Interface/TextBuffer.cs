@@ -50,5 +50,12 @@ namespace PriveLix.VS.Interface
         /// until currently locked TextBuffer object is Disposed.
         /// </summary>
         void SuppressTrackChanges( bool suppress );
+
+        /// <summary>
+        /// The document the buffer shows, or null for a buffer without one (output and console panes).
+        /// </summary>
+        ITextDocument Document { get; }
+
+        ITextBufferSnapshot GetCurrentSnapshot();
     }
 }
