@@ -68,5 +68,17 @@ namespace PriveLix.Core
 
         bool ScrollToFirstChange ();
         void SetScrollToFirstChange (bool enabled);
+
+        // The rating prompt info bar (RatingPromptController).
+        event Action RatingPromptDeclinedAtChanged;
+        event Action RatingPromptPostponedAtChanged;
+        DateTime? GetRatingPromptDeclinedAt();
+        DateTime? GetRatingPromptPostponedAt();
+        System.Threading.Tasks.Task SetRatingPromptDeclinedAtAsync(DateTime time);
+        System.Threading.Tasks.Task SetRatingPromptPostponedAtAsync(DateTime time);
+
+        // The licence info bar the user closed (LicenseNotificationController).
+        bool CheckLicenseNotificationState(LicenseNotificationKind kind, Licensing.License license);
+        void SetLicenseNotificationState(LicenseNotificationKind kind, Licensing.License license);
     }
 }

@@ -47,11 +47,11 @@ namespace PriveLix.Core
 			}
 		}
 
-		private void OnPathStatusLoaded(object sender, PathStatusLoadedEventArgs e)
+		private void OnPathStatusLoaded(string[] paths, bool fullRefresh)
 		{
 			try
 			{
-				if (e.Paths.Length > 0 || e.FullRefresh)
+				if (paths.Length > 0 || fullRefresh)
 				{
 					foreach (InfoBarWindowFrameController controller in this.controllers)
 					{
@@ -80,7 +80,7 @@ namespace PriveLix.Core
 			}
 		}
 
-		public void ConnectSubsystem(WcRootSet wcroots)
+		public void ConnectSubsystem(string wcroot)
 		{
 			this.controllers.Clear();
 			foreach (IWindowFrame windowFrame in this.visualStudio.GetDocumentWindowFrames())
@@ -90,12 +90,12 @@ namespace PriveLix.Core
 
 			this.visualStudio.DocumentWindowFrameCreated += OnDocumentWindowFrameCreated;
 			this.visualStudio.DocumentTable.MkDocumentChanged += OnMkDocumentChanged;
-			this.statusProvider.PathStatusLoaded += OnPathStatusLoaded;
+			this.statusProvider.PathStatusChanged += OnPathStatusLoaded;
 		}
 
 		public void DisconnectSubsystem(bool keepSolution)
 		{
-			this.statusProvider.PathStatusLoaded -= this.OnPathStatusLoaded;
+			this.statusProvider.PathStatusChanged -= this.OnPathStatusLoaded;
 			this.visualStudio.DocumentTable.MkDocumentChanged -= this.OnMkDocumentChanged;
 			this.visualStudio.DocumentWindowFrameCreated -= this.OnDocumentWindowFrameCreated;
 			this.controllers.Clear();

@@ -38,6 +38,9 @@ namespace PriveLix.Core {
 		private const string DisableInternalMergeKeyName = "DisableInternalMerge";
 		private const string DisableScrollToFirstChangeKeyName = "DisableScrollToFirstChange";
 		private const string DisableInternalUpdateKeyName = "DisableInternalUpdate";
+		private const string RatingPromptDeclinedAtKeyName = "RatingPromptDeclinedAt";
+		private const string RatingPromptPostponedAtKeyName = "RatingPromptPostponedAt";
+		private const string LicenseNotificationStateKeyName = "LicenseNotificationState";
 		private const string TopLevelMenuEnabledKeyName = "TopLevelMenuEnabled";
 
 		private const StatusIconsStyle DefaultIconsStyle = StatusIconsStyle.TrafficLights;
@@ -360,6 +363,51 @@ namespace PriveLix.Core {
 
 			WriteBool(TopLevelMenuEnabledKeyName, enabled);
 
+		}
+
+		public event Action RatingPromptDeclinedAtChanged;
+		public event Action RatingPromptPostponedAtChanged;
+
+		public DateTime? GetRatingPromptDeclinedAt() {
+			return ReadOptionalDate(RatingPromptDeclinedAtKeyName);
+		}
+
+		public DateTime? GetRatingPromptPostponedAt() {
+			return ReadOptionalDate(RatingPromptPostponedAtKeyName);
+		}
+
+		public System.Threading.Tasks.Task SetRatingPromptDeclinedAtAsync(DateTime time) {
+			WriteDate(RatingPromptDeclinedAtKeyName, time);
+			RatingPromptDeclinedAtChanged?.Invoke();
+			return System.Threading.Tasks.Task.CompletedTask;
+		}
+
+		public System.Threading.Tasks.Task SetRatingPromptPostponedAtAsync(DateTime time) {
+			WriteDate(RatingPromptPostponedAtKeyName, time);
+			RatingPromptPostponedAtChanged?.Invoke();
+			return System.Threading.Tasks.Task.CompletedTask;
+		}
+
+		private DateTime? ReadOptionalDate(string valueName) {
+			DateTime date = ReadDate(valueName, DateTime.MinValue);
+			return date == DateTime.MinValue ? (DateTime?)null : date;
+		}
+
+		/// <summary>
+		/// True when the user closed the licence info bar of this kind for this licence.
+		/// </summary>
+		public bool CheckLicenseNotificationState(LicenseNotificationKind kind, Licensing.License license) {
+			return ReadString(LicenseNotificationStateKeyName, string.Empty) == LicenseNotificationState(kind, license);
+		}
+
+		public void SetLicenseNotificationState(LicenseNotificationKind kind, Licensing.License license) {
+			WriteString(LicenseNotificationStateKeyName, LicenseNotificationState(kind, license));
+		}
+
+		private static string LicenseNotificationState(LicenseNotificationKind kind, Licensing.License license) {
+			if (license == null)
+				return kind.ToString();
+			return string.Format(CultureInfo.InvariantCulture, "{0}|{1}|{2}|{3}", kind, license.Type, license.Key, license.EndTime.Ticks);
 		}
 
 		

@@ -17,6 +17,8 @@ namespace PriveLix.Core
         public readonly string CopiedFromURL;
         public readonly int CopiedFromRev;
         public readonly EditedStatus Edited;
+        /// <summary>The conflicts Subversion records on the node (the conflict info bars read them).</summary>
+        public readonly PriveLix.Subversion.ConflictKind Conflict;
 
         public RawStatus(SvnNodeKind nodeKind, WcStatusKind nodeStatus, WcStatusKind textStatus, WcStatusKind propStatus, int revision, string deletedUrl, bool isLocked, bool copied, string copiedFromURL, int copiedFromRev, EditedStatus edited)
         {
@@ -31,6 +33,13 @@ namespace PriveLix.Core
             this.CopiedFromURL = copiedFromURL;
             this.CopiedFromRev = copiedFromRev;
             this.Edited = edited;
+            this.Conflict = PriveLix.Subversion.ConflictKind.None;
+        }
+
+        public RawStatus(SvnNodeKind nodeKind, WcStatusKind nodeStatus, WcStatusKind textStatus, WcStatusKind propStatus, int revision, string deletedUrl, bool isLocked, bool copied, string copiedFromURL, int copiedFromRev, EditedStatus edited, PriveLix.Subversion.ConflictKind conflict)
+            : this(nodeKind, nodeStatus, textStatus, propStatus, revision, deletedUrl, isLocked, copied, copiedFromURL, copiedFromRev, edited)
+        {
+            this.Conflict = conflict;
         }
 
 		public override bool Equals(object obj)
@@ -60,7 +69,8 @@ namespace PriveLix.Core
 					this.Copied == other.Copied && 
 					this.CopiedFromURL == other.CopiedFromURL &&
 					this.CopiedFromRev == other.CopiedFromRev &&
-					this.Edited == other.Edited;
+					this.Edited == other.Edited &&
+					this.Conflict == other.Conflict;
 		}
 
 		public override int GetHashCode()
@@ -92,7 +102,7 @@ namespace PriveLix.Core
 
 			return new RawStatus(svnStatus.WcNodeKind, svnStatus.NodeStatus, svnStatus.CompatTextStatus, svnStatus.CompatPropStatus, 
 							     svnStatus.Revision, deleteUrl, svnStatus.IsLocked, svnStatus.Copied, svnStatus.CopiedFromURL,
-							     svnStatus.CopiedFromRevision, editStatus);
+							     svnStatus.CopiedFromRevision, editStatus, (PriveLix.Subversion.ConflictKind)svnStatus.Conflict);
 		}
 
 		public static RawStatus UnknownStatus = new RawStatus(SvnNodeKind.Unknown, WcStatusKind.None, WcStatusKind.None, WcStatusKind.None, -1, null, false, false, null, -1, EditedStatus.Unknown);

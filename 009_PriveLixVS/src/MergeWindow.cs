@@ -22,6 +22,14 @@ namespace PriveLix.VS
         readonly int mergeWindowCookie;
         IDisposable frameNotifySubscription;
 
+        // The frames of the merge windows open now (WindowFrame.IsMergeWindow).
+        static readonly System.Collections.Generic.HashSet<IVsWindowFrame> openFrames = new System.Collections.Generic.HashSet<IVsWindowFrame>();
+
+        internal static bool IsOpenMergeWindowFrame(IVsWindowFrame frame)
+        {
+            return openFrames.Contains(frame);
+        }
+
         public MergeWindow(WindowFrame windowFrame, IVsFileMergeService mergeService, int mergeWindowCookie)
         {
             this.windowFrame = windowFrame;
@@ -29,6 +37,7 @@ namespace PriveLix.VS
             this.mergeWindowCookie = mergeWindowCookie;
 
             this.frameNotifySubscription = this.windowFrame.Subscribe(this);
+            openFrames.Add(windowFrame.Frame);
         }
 
         public void SetCaption(string caption)
@@ -104,6 +113,7 @@ namespace PriveLix.VS
                 frameNotifySubscription.Dispose();
                 frameNotifySubscription = null;
             }
+            openFrames.Remove(windowFrame.Frame);
 
             var jtf = ThreadHelper.JoinableTaskFactory;
             jtf.RunAsync(async () =>

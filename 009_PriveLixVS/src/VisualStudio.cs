@@ -33,7 +33,7 @@ using QueryEditFilesHandler = PriveLix.VS.Interface.QueryEditFilesHandler;
 
 namespace PriveLix.VS
 {
-    internal class VisualStudio : IVisualStudio, IVisualStudioStatusIcons, IVsTrackProjectDocumentsEvents2, IVsSolutionEvents, IVsSelectionEvents, INativeExtenderCallback, IDisposable, ISccStatusProvider
+    internal partial class VisualStudio : IVisualStudio, IVisualStudioStatusIcons, IVsTrackProjectDocumentsEvents2, IVsSolutionEvents, IVsSelectionEvents, INativeExtenderCallback, IDisposable, ISccStatusProvider
     {
         private const int E_HIERARCHY_NOT_INTERCEPTED = -2147220991;
         private const int E_OUT_OF_THUNKS = -2147220990;
@@ -1946,6 +1946,7 @@ namespace PriveLix.VS
             _textManager.Dispose();
 
             DisconnectEvents();
+            DisconnectDocumentWindowEvents();
 
             VisualStudioExtender.Instance.DetachAll();
 

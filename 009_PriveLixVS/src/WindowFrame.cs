@@ -29,23 +29,74 @@ namespace PriveLix.VS
         }
 
         private readonly AbstractTextManager textManager;
+        private readonly Microsoft.VisualStudio.Shell.IVsHierarchyItemManager hierarchyItemManager;
+        private readonly IVsInfoBarUIFactory infoBarUIFactory;
 
         internal IVsWindowFrame Frame => this.frame;
 
         /// <summary>
-        /// The editor form: views of the frame come through the text manager's adapters. The hierarchy item
-        /// manager and info bar factory serve members that nothing here calls.
+        /// The editor form: views of the frame come through the text manager's adapters; the hierarchy item
+        /// manager and info bar factory serve the frame's conflict info bars (GetHierarchyItemInfo, GetInfoBarHost).
         /// </summary>
         public WindowFrame(IVsWindowFrame frame, Microsoft.VisualStudio.Shell.IVsHierarchyItemManager hierarchyItemManager,
             IVsInfoBarUIFactory infoBarUIFactory, AbstractTextManager textManager)
             : this(frame)
         {
             this.textManager = textManager;
+            this.hierarchyItemManager = hierarchyItemManager;
+            this.infoBarUIFactory = infoBarUIFactory;
         }
 
         public ISubscription Subscribe(IWindowFrameEvents events)
         {
             return CookieBasedSubscription.Create<IVsWindowFrameNotify>(new VsWindowFrameNotifyAdapter(events), frame2.Advise, frame2.Unadvise);
+        }
+
+        IDisposable IWindowFrame.Subscribe(IWindowFrameEvents events)
+        {
+            return Subscribe(events);
+        }
+
+        public bool IsOnScreen()
+        {
+            int onScreen;
+            NativeMethods.ThrowOnFailure(frame.IsOnScreen(out onScreen));
+            return onScreen != 0;
+        }
+
+        /// <summary>
+        /// A diff window (IVsDifferenceService) shows an IVsDifferenceCodeWindow.
+        /// </summary>
+        public bool IsDiffWindow()
+        {
+            return VsWindowFrameHelpers.GetCodeWindow(frame) is Microsoft.VisualStudio.Editor.IVsDifferenceCodeWindow;
+        }
+
+        /// <summary>
+        /// A merge window that InternalMergeService opened and that is still open.
+        /// </summary>
+        public bool IsMergeWindow()
+        {
+            return MergeWindow.IsOpenMergeWindowFrame(frame);
+        }
+
+        public IInfoBarHost GetInfoBarHost()
+        {
+            object host;
+            NativeMethods.ThrowOnFailure(frame.GetProperty((int)__VSFPROPID7.VSFPROPID_InfoBarHost, out host));
+            return new InfoBarHost((IVsInfoBarHost)host, infoBarUIFactory);
+        }
+
+        /// <summary>
+        /// The Solution Explorer item of the frame's document; null when the frame has none.
+        /// </summary>
+        public IHierarchyItemInfo GetHierarchyItemInfo()
+        {
+            object hierarchy, itemId;
+            if (frame.GetProperty((int)__VSFPROPID.VSFPROPID_Hierarchy, out hierarchy) != VSConstants.S_OK || !(hierarchy is IVsHierarchy)
+                || frame.GetProperty((int)__VSFPROPID.VSFPROPID_ItemID, out itemId) != VSConstants.S_OK || itemId == null)
+                return null;
+            return HierarchyItemInfo.Create(hierarchyItemManager, (IVsHierarchy)hierarchy, unchecked((uint)Convert.ToInt64(itemId)));
         }
 
         public string GetDocumentName()

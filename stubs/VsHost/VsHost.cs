@@ -4,8 +4,9 @@
 // (read from the .sln; a project's items are its <... Include> entries, or every file under its folder for an
 // SDK-style project), the Solution Explorer selection, open documents as text buffers over their files, the active
 // document and its caret line, the Output pane (printed to stdout), the Pending Changes window (its rows kept in
-// memory), the user and solution property bags (in memory), and the VS diff and merge windows (they record the
-// files they are asked to show). It raises the events VS raises for what Program.cs is told to do.
+// memory), the user and solution property bags (in memory), the VS diff and merge windows (they record the
+// files they are asked to show), and the info bars of the main window and of the document windows (kept in lists). It
+// raises the events VS raises for what Program.cs is told to do.
 // Members no PriveLix caller needs here throw NotSupportedException.
 using System;
 using System.Collections.Generic;
@@ -208,6 +209,23 @@ namespace VsHost
         public IWindowFrame OpenDocument(string fileName) { return textManager.Open(fileName); }
 
         public IWindowFrame OpenDocumentInPreviewTab(string fileName) { return OpenDocument(fileName); }
+
+        public HostDocumentTable Documents { get; } = new HostDocumentTable();
+        public IDocumentTable DocumentTable { get { return Documents; } }
+
+        /// <summary>The windows of the open documents.</summary>
+        public IWindowFrame[] GetDocumentWindowFrames() { return textManager.Buffers.ToArray<IWindowFrame>(); }
+
+        public event EventHandler<DocumentWindowFrameCreatedEventArgs> DocumentWindowFrameCreated;
+
+        internal void OnDocumentWindowFrameCreated(IWindowFrame frame) { DocumentWindowFrameCreated?.Invoke(this, new DocumentWindowFrameCreatedEventArgs(frame)); }
+
+        /// <summary>The info bars of the main window, which stands from the start.</summary>
+        public HostInfoBarHost MainWindowInfoBars { get; } = new HostInfoBarHost();
+        public IInfoBarHost GetMainWindowInfoBarHost() { return MainWindowInfoBars; }
+#pragma warning disable 67
+        public event EventHandler MainWindowInfoBarHostChanged;
+#pragma warning restore 67
 
         public void CloseDocuments(string[] documentFileNames)
         {
@@ -565,6 +583,8 @@ namespace VsHost
                 buffers.Add(buffer);
                 BufferCreated?.Invoke(buffer);
                 ViewCreated?.Invoke(buffer.View);
+                host.Documents.OnOpened(buffer);
+                host.OnDocumentWindowFrameCreated(buffer);
             }
             active = buffer;
             return buffer;
@@ -582,6 +602,8 @@ namespace VsHost
             BufferDestroyed?.Invoke(buffer);
             if (buffer.Dirty)
                 DocClosedNoSave?.Invoke(buffer.GetDocumentPath());
+            host.Documents.OnClosed(buffer);
+            buffer.OnWindowClosed();
         }
 
         public void CloseAll()
@@ -594,12 +616,21 @@ namespace VsHost
         {
             HostTextBuffer buffer = Find(oldPath);
             if (buffer != null)
+            {
                 buffer.Path = newPath;
+                host.Documents.OnRenamed(buffer);
+            }
         }
 
         internal void OnChanged(HostTextBuffer buffer, int startLine, int stopLine) { BufferChanged?.Invoke(buffer, startLine, stopLine); }
 
-        internal void OnDirtyChanged(HostTextBuffer buffer) { DocDirtyChanged?.Invoke(buffer.GetDocumentPath(), buffer.Dirty); }
+        internal void OnDirtyChanged(HostTextBuffer buffer)
+        {
+            DocDirtyChanged?.Invoke(buffer.GetDocumentPath(), buffer.Dirty);
+            host.Documents.OnDirtyChanged(buffer);
+        }
+
+        internal void OnSaved(HostTextBuffer buffer) { host.Documents.OnSaved(buffer); }
 
         public ITextBuffer[] GetBuffers() { return buffers.ToArray(); }
         public int GetMarkerColor(MarkerType markerType) { return 0; }
@@ -678,6 +709,7 @@ namespace VsHost
                 return;
             File.WriteAllText(Path, Text, encoding);
             SetDirty(false);
+            manager.OnSaved(this);
         }
 
         void SetDirty(bool dirty)
@@ -749,10 +781,120 @@ namespace VsHost
             ReplaceTextLines(startLine, 0, stopLine, 0, text);
         }
 
-        // IWindowFrame
+        // IWindowFrame: every open document is on screen; its info bars are kept in a list.
         public string GetDocumentName() { return Path; }
         public ITextView GetPrimaryView() { return View; }
         public ITextView GetLastActiveView() { return View; }
+        public bool IsOnScreen() { return true; }
+        public bool IsDiffWindow() { return false; }
+        public bool IsMergeWindow() { return false; }
+        public HostInfoBarHost InfoBars { get; } = new HostInfoBarHost();
+        public IInfoBarHost GetInfoBarHost() { return InfoBars; }
+        public IHierarchyItemInfo GetHierarchyItemInfo() { return null; }
+        readonly HostWindowFrameEvents frameEvents = new HostWindowFrameEvents();
+        public IDisposable Subscribe(IWindowFrameEvents events) { return frameEvents.Subscribe(events); }
+        internal void OnWindowClosed() { frameEvents.OnClose(); }
+    }
+
+    /// <summary>The subscribers to a window frame's notifications.</summary>
+    public class HostWindowFrameEvents
+    {
+        readonly List<IWindowFrameEvents> subscribers = new List<IWindowFrameEvents>();
+
+        public IDisposable Subscribe(IWindowFrameEvents events)
+        {
+            subscribers.Add(events);
+            return new Unsubscribe(() => subscribers.Remove(events));
+        }
+
+        public void OnClose()
+        {
+            foreach (IWindowFrameEvents events in subscribers.ToArray())
+                events.OnClose();
+        }
+
+        class Unsubscribe : IDisposable
+        {
+            Action action;
+            public Unsubscribe(Action action) { this.action = action; }
+            public void Dispose() { action?.Invoke(); action = null; }
+        }
+    }
+
+    /// <summary>The running document table's events for the open documents; a document's cookie is its number.</summary>
+    public class HostDocumentTable : IDocumentTable
+    {
+        readonly Dictionary<HostTextBuffer, uint> cookies = new Dictionary<HostTextBuffer, uint>();
+        uint nextCookie = 1;
+
+        internal void OnOpened(HostTextBuffer buffer)
+        {
+            cookies[buffer] = nextCookie++;
+            FileDocumentOpened?.Invoke(buffer.GetDocumentPath());
+        }
+
+        internal void OnRenamed(HostTextBuffer buffer) { MkDocumentChanged?.Invoke(cookies[buffer]); }
+        internal void OnDirtyChanged(HostTextBuffer buffer) { DocDirtyChanged?.Invoke(buffer.GetDocumentPath(), buffer.Dirty); }
+        internal void OnSaved(HostTextBuffer buffer) { DocSaved?.Invoke(buffer.GetDocumentPath()); }
+
+        internal void OnClosed(HostTextBuffer buffer)
+        {
+            cookies.Remove(buffer);
+            DocClosed?.Invoke(buffer.GetDocumentPath());
+        }
+
+        public void ConnectEvents() { }
+        public void DisconnectEvents() { }
+
+        public event FileDocumentOpenedEventHandler FileDocumentOpened;
+        public event DocumentAttributeChangedEventHandler MkDocumentChanged;
+#pragma warning disable 67
+        public event DocumentAttributeChangedEventHandler DocumentHierarchyIdentityChanged;
+#pragma warning restore 67
+        public event DocDirtyChangedEventHandler DocDirtyChanged;
+        public event DocSavedEventHandler DocSaved;
+        public event DocClosedEventHandler DocClosed;
+    }
+
+    /// <summary>The info bars a window shows, in the order they were added; the user clicks an action or closes one.</summary>
+    public class HostInfoBarHost : IInfoBarHost
+    {
+        public readonly List<HostInfoBar> InfoBars = new List<HostInfoBar>();
+
+        HostInfoBar Add(string text)
+        {
+            HostInfoBar infoBar = new HostInfoBar(this, text);
+            InfoBars.Add(infoBar);
+            return infoBar;
+        }
+
+        public IInfoBar AddLicenseNotificationInfoBar(VsIcon icon, string text, string actionLink) { return Add(text); }
+        public IInfoBar AddConflictInfoBar(ConflictInfoBarKind kind, string fileName) { return Add(kind + ": " + fileName); }
+        public IInfoBar AddRatingPromptInfoBar() { return Add("Rating prompt"); }
+        public IInfoBar AddQuickDiffErrorInfoBar(string text) { return Add(text); }
+    }
+
+    public class HostInfoBar : IInfoBar
+    {
+        readonly HostInfoBarHost host;
+
+        public HostInfoBar(HostInfoBarHost host, string text) { this.host = host; Text = text; }
+
+        public string Text { get; }
+
+        public event EventHandler<InfoBarActionItemClickedEventArgs> ActionItemClicked;
+        public event EventHandler Closed;
+
+        public void Click(object actionContext) { ActionItemClicked?.Invoke(this, new InfoBarActionItemClickedEventArgs(actionContext)); }
+
+        /// <summary>The user closes the bar with its close button.</summary>
+        public void Close()
+        {
+            host.InfoBars.Remove(this);
+            Closed?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void Dispose() { host.InfoBars.Remove(this); }
     }
 
     public class HostTextView : ITextView
@@ -853,7 +995,20 @@ namespace VsHost
         public string GetDocumentName() { return FilePath; }
         public ITextView GetPrimaryView() { return null; }
         public ITextView GetLastActiveView() { return null; }
-        public void Close() { Closed?.Invoke(this); }
+        public bool IsOnScreen() { return true; }
+        public bool IsDiffWindow() { return true; }
+        public bool IsMergeWindow() { return false; }
+        public HostInfoBarHost InfoBars { get; } = new HostInfoBarHost();
+        public IInfoBarHost GetInfoBarHost() { return InfoBars; }
+        public IHierarchyItemInfo GetHierarchyItemInfo() { return null; }
+        readonly HostWindowFrameEvents frameEvents = new HostWindowFrameEvents();
+        public IDisposable Subscribe(IWindowFrameEvents events) { return frameEvents.Subscribe(events); }
+
+        public void Close()
+        {
+            Closed?.Invoke(this);
+            frameEvents.OnClose();
+        }
     }
 
     public class HostMergeWindow : IMergeWindow

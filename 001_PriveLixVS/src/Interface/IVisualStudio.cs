@@ -87,6 +87,14 @@ namespace PriveLix.VS.Interface
 
         IWindowFrame OpenDocument( string fileName );
         IWindowFrame OpenDocumentInPreviewTab(string fileName);
+
+        // Document windows and the info bars of the main window (InfoBarStatusSubsystem, LicenseNotificationController,
+        // RatingPromptController).
+        IDocumentTable DocumentTable { get; }
+        IWindowFrame[] GetDocumentWindowFrames();
+        event EventHandler<DocumentWindowFrameCreatedEventArgs> DocumentWindowFrameCreated;
+        IInfoBarHost GetMainWindowInfoBarHost();
+        event EventHandler MainWindowInfoBarHostChanged;
     
         System.Windows.Forms.IWin32Window GetMainWindow();
         void EnableModeless( bool enable );

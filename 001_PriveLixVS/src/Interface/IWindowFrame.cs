@@ -5,5 +5,13 @@ namespace PriveLix.VS.Interface
         string GetDocumentName();
         ITextView GetPrimaryView();
         ITextView GetLastActiveView();
+
+        // The conflict info bars of a document window (InfoBarWindowFrameController).
+        bool IsOnScreen();
+        bool IsDiffWindow();
+        bool IsMergeWindow();
+        IInfoBarHost GetInfoBarHost();
+        IHierarchyItemInfo GetHierarchyItemInfo();
+        System.IDisposable Subscribe(IWindowFrameEvents events);
     }
 }

@@ -14,8 +14,4 @@ namespace PriveLix.VS.Interface
         void ConnectEvents();
         void DisconnectEvents();
     }
-
-    public delegate void FileDocumentOpenedEventHandler(string fileName);
-
-    public delegate void DocumentAttributeChangedEventHandler(uint docCookie);
 }

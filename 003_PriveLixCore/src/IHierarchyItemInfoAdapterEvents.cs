@@ -1,0 +1,7 @@
+namespace PriveLix.Core
+{
+	internal interface IHierarchyItemInfoAdapterEvents
+	{
+		void OnChildDocumentNamesChanged();
+	}
+}

@@ -1,0 +1,10 @@
+namespace PriveLix.Core
+{
+    public interface IRatingPromptInfoBarAdapterEvents
+    {
+        void OnRateClicked();
+        void OnPostponeClicked();
+        void OnDeclineClicked();
+        void OnClosed();
+    }
+}

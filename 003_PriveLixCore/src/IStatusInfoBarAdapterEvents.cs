@@ -1,0 +1,7 @@
+namespace PriveLix.Core
+{
+	public interface IStatusInfoBarAdapterEvents
+	{
+		void OnEditConflictsClicked(string path);
+	}
+}
