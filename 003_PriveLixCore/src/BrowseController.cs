@@ -14,6 +14,15 @@ namespace PriveLix.Core
 
         private string selectedUrl;
 
+        private readonly PriveLix.VS.Interface.IUIFactory uiFactory;
+
+        // The newer form: logins are asked in the host's credentials view.
+        public BrowseController(PriveLix.VS.Interface.IUIFactory uiFactory, string initialUrl, IBrowseDialog browseDialog, IWin32Window parentWindow)
+            : this(initialUrl, browseDialog, parentWindow)
+        {
+            this.uiFactory = uiFactory;
+        }
+
         public BrowseController(string initialUrl, IBrowseDialog browseDialog, IWin32Window parentWindow)
         {
             this.initialUrl = initialUrl;
@@ -66,6 +75,19 @@ namespace PriveLix.Core
 
         private SimpleCredentials OnSimpleAuth(string realm, SimpleCredentials initialCreds)
         {
+            if (uiFactory != null)
+            {
+                try
+                {
+                    var creds = PromptCredentials.AskSimpleCredentials(uiFactory, realm, new PriveLix.Subversion.SimpleCredentials(initialCreds?.User, initialCreds?.Pass, initialCreds != null && initialCreds.MaySave));
+                    return new SimpleCredentials(creds.User, creds.Pass, creds.MaySave);
+                }
+                catch (OperationCanceledException)
+                {
+                    return new SimpleCredentials();
+                }
+            }
+
             IWin32Window win = this.browseDialog.Window ?? parentWindow;
             return SimpleAuthDialog.AskSimpleCredentials(win, realm, initialCreds);
         }

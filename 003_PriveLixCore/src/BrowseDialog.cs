@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using PriveLix.UI;
 using PriveLix.Utils;
+using PriveLix.VS.Interface;
 
 namespace PriveLix.Core
 {
@@ -27,6 +28,32 @@ namespace PriveLix.Core
             Int32 minimalHeight = imageList.ImageSize.Height + SystemInformation.BorderSize.Height * 2;
             if (ctlTreeView.ItemHeight < minimalHeight)
                 ctlTreeView.ItemHeight = minimalHeight;
+        }
+
+        /// <summary>
+        /// The dialog as the newer host makes it: its window made in a system-aware DPI scope (Windows scales a
+        /// WinForms window in a per-monitor-aware VS), its folder image from the host's image service.
+        /// </summary>
+        public static BrowseDialog Create(IDpiHelper dpiHelper, IImageService imageService)
+        {
+            BrowseDialog dialog = new BrowseDialog();
+            try
+            {
+                using (dpiHelper.EnterDpiScope(DpiAwarenessMode.System))
+                {
+                    IntPtr handle = dialog.Handle;
+                }
+                using (ImageList folderImages = imageService.GetImageList(ImageListId.Folder, 16, 16, dialog.DeviceDpi, dialog.ctlTreeView.BackColor))
+                {
+                    dialog.imageList.Images[0] = folderImages.Images[0];
+                }
+                return dialog;
+            }
+            catch
+            {
+                dialog.Dispose();
+                throw;
+            }
         }
 
         protected override void Dispose(Boolean disposing)

@@ -272,6 +272,7 @@ namespace PriveLix.Core
 			commandsHandler.AddCommand( Commands.QuickDiffPrev, new QuickDiffMarkerCommand( QuickDiffMarkerCommand.Kind.PreviousMarker, ctx, 
                                                                 targetProvider, quickDiffExecutor, internalDiffExecutor ) );
             commandsHandler.AddCommand(Commands.QuickDiffRevert, new QuickDiffRevertCommand(ctx, targetProvider, quickDiffExecutor));
+            commandsHandler.AddCommand(Commands.QuickDiffCommit, new QuickDiffCommitCommand(ctx, targetProvider, quickDiffExecutor));
 
             commandsHandler.AddCommand(Commands.CodeShowHistory, new ShowLogCommand(ctx, targetProvider));
 			commandsHandler.AddCommand(Commands.CodeBlame, new BlameActiveDocumentCommand(ctx, targetProvider));

@@ -68,5 +68,14 @@ namespace PriveLix.Core
 
         bool ScrollToFirstChange ();
         void SetScrollToFirstChange (bool enabled);
+
+        PriveLix.VS.Interface.WindowPlacement GetSwitchWindowPlacement();
+        void SetSwitchWindowPlacement(PriveLix.VS.Interface.WindowPlacement placement);
+
+        PriveLix.VS.Interface.WindowPlacement GetQuickCommitWindowPlacement();
+        void SetQuickCommitWindowPlacement(PriveLix.VS.Interface.WindowPlacement placement);
+
+        bool IsQuickCommitSideBySideMode();
+        void SetQuickCommitSideBySideMode(bool sideBySide);
     }
 }

@@ -17,6 +17,9 @@ namespace PriveLix.Core
 
         bool HasSelection { get; }
 
+        bool IsCommitSelectionAvailable { get; }
+        void CommitSelection(CommandContext context);
+
         /// <summary>The line of the pristine text that the buffer's line stands for, or null when the buffer has no quick diff.</summary>
         int? MapLineToOriginal(ITextBuffer textBuffer, int line, System.Threading.CancellationToken cancellationToken);
     }

@@ -154,7 +154,7 @@ namespace PriveLix.Core
 		}
 
 		// IThreadHelper over a JoinableTaskContext whose main thread is the one that starts the operation.
-		private sealed class MainThreadHelper : IThreadHelper
+		internal sealed class MainThreadHelper : IThreadHelper
 		{
 			private readonly JoinableTaskContext context;
 

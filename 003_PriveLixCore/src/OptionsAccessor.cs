@@ -4,6 +4,7 @@ using System.Globalization;
 using Microsoft.Win32;
 using PriveLix.Utils;
 using PriveLix.UI;
+using PriveLix.VS.Interface;
 
 namespace PriveLix.Core {
     public class OptionsAccessor : IOptionsAccessor {
@@ -39,6 +40,9 @@ namespace PriveLix.Core {
 		private const string DisableScrollToFirstChangeKeyName = "DisableScrollToFirstChange";
 		private const string DisableInternalUpdateKeyName = "DisableInternalUpdate";
 		private const string TopLevelMenuEnabledKeyName = "TopLevelMenuEnabled";
+		private const string SwitchWindowPlacementKeyName = "SwitchWindowPlacement";
+		private const string QuickCommitWindowPlacementKeyName = "QuickCommitWindowPlacement";
+		private const string QuickCommitSideBySideKeyName = "QuickCommitSideBySide";
 
 		private const StatusIconsStyle DefaultIconsStyle = StatusIconsStyle.TrafficLights;
         private const PendingChangesDoubleClickAction DefaultPendingChangesDoubleClickAction = PendingChangesDoubleClickAction.ShowChanges;
@@ -142,6 +146,19 @@ namespace PriveLix.Core {
         private void WriteDate(string valueName, DateTime val) {
             string date = val.ToString("d", CultureInfo.InvariantCulture);
             WriteString(valueName, date);
+        }
+
+        // A window's size as "width;height;maximized".
+        private WindowPlacement ReadWindowPlacement(string valueName, WindowPlacement defaultValue) {
+            string[] parts = ReadString(valueName, string.Empty).Split(';');
+            if (parts.Length != 3)
+                return defaultValue;
+
+            return new WindowPlacement(double.Parse(parts[0], CultureInfo.InvariantCulture), double.Parse(parts[1], CultureInfo.InvariantCulture), parts[2] == "1");
+        }
+
+        private void WriteWindowPlacement(string valueName, WindowPlacement val) {
+            WriteString(valueName, string.Format(CultureInfo.InvariantCulture, "{0};{1};{2}", val.Width, val.Height, val.IsMaximized ? 1 : 0));
         }
 
         public bool IsNtfsReplicatorEnabled() {
@@ -360,6 +377,32 @@ namespace PriveLix.Core {
 
 			WriteBool(TopLevelMenuEnabledKeyName, enabled);
 
+		}
+
+		// The Switch dialog keeps only its width (0: the width it is made with).
+		public WindowPlacement GetSwitchWindowPlacement() {
+			return ReadWindowPlacement(SwitchWindowPlacementKeyName, new WindowPlacement(0.0, 0.0, false));
+		}
+
+		public void SetSwitchWindowPlacement(WindowPlacement placement) {
+			WriteWindowPlacement(SwitchWindowPlacementKeyName, placement);
+		}
+
+		// The Quick Commit panel opens at 800 x 600 (QuickCommitView.xaml) until it is resized.
+		public WindowPlacement GetQuickCommitWindowPlacement() {
+			return ReadWindowPlacement(QuickCommitWindowPlacementKeyName, new WindowPlacement(800.0, 600.0, false));
+		}
+
+		public void SetQuickCommitWindowPlacement(WindowPlacement placement) {
+			WriteWindowPlacement(QuickCommitWindowPlacementKeyName, placement);
+		}
+
+		public bool IsQuickCommitSideBySideMode() {
+			return ReadBool(QuickCommitSideBySideKeyName, false);
+		}
+
+		public void SetQuickCommitSideBySideMode(bool sideBySide) {
+			WriteBool(QuickCommitSideBySideKeyName, sideBySide);
 		}
 
 		

@@ -151,7 +151,7 @@ namespace PriveLix.Core
                 this.CommitInProgress = false;
 
                 this.context.OutputWindow.WriteLine("Committed revision {0}.", commitResult.Revision);
-                this.context.VisualStudio.SetStatusText(string.Format("Committed revision {0}", commitResult.Revision), updateCommandUI: false);
+                this.context.VisualStudio.SetStatusText(string.Format("Committed revision {0}", commitResult.Revision), false);
 
                 if (commitResult.PostCommitHookError != null)
                 {

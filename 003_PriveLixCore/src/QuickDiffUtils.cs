@@ -59,7 +59,7 @@ namespace PriveLix.Core
                 else
                 {
                     var original = new List<string>();
-                    foreach (var lineData in marker.GetOriginalText())
+                    foreach (var lineData in marker.OriginalText)
                     {
                         original.Add(lineData.Text + lineData.EolText);
                     }

@@ -130,7 +130,7 @@ namespace PriveLix.Core
                 {
                     using (client.WithItemOperationCallback(notify =>
                     {
-                        _ = context.ThreadHelper.Run(async () =>
+                        context.ThreadHelper.Run(async () =>
                         {
                             var relativePath = NotifyMessageBuilder.GetRelativePath(this.WcRootPath, notify.Path);
                             site.SetProgress($"Path: {relativePath}");

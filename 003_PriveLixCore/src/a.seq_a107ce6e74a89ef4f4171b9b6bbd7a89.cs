@@ -476,6 +476,67 @@ namespace PriveLix.Core {
             }
         }
 
+        /// <summary>
+        /// A block can be committed where one can be reverted: a change under the selection or the caret line.
+        /// </summary>
+        public bool IsCommitSelectionAvailable {
+            get { return IsRevertAvailable; }
+        }
+
+        /// <summary>
+        /// Quick Commit: the file's text with the changes under the selection (or the caret line), and the committed
+        /// text of its other blocks, is shown beside the committed text; on Commit the worker commits that text and
+        /// the working file keeps all its changes. As around the other modal commands, automatic status updates
+        /// pause meanwhile and the quick diff is rebuilt afterwards.
+        /// </summary>
+        public void CommitSelection(CommandContext context) {
+            ITextView textView;
+            ITextBuffer buffer = GetCurrentBuffer(out textView);
+            if (buffer == null) {
+                return;
+            }
+            TextPosition selectionStart, selectionEnd;
+            textManager.GetSelection(textView, out selectionStart, out selectionEnd);
+            if (selectionStart.Equals(selectionEnd)) {
+                selectionStart = selectionEnd = textManager.GetCaretPosition(textView);
+            }
+            LineSpan selection = new LineSpan(selectionStart.Line, selectionEnd.Line);
+            Marker[] markers = quickDiffManager.GetActualMarkers(buffer);
+
+            string path, originalText, modifiedText, wcRoot;
+            Encoding encoding;
+            PriveLix.Subversion.SvnPathUrls wcRootUrls;
+            ProjectProperties projectProperties;
+            using (PriveLix.Subversion.SvnClient client = new PriveLix.Subversion.SvnClient()) {
+                using (ILockedTextBuffer lockedBuffer = buffer.GetReadLock()) {
+                    path = lockedBuffer.GetDocumentPath();
+                    encoding = lockedBuffer.GetEncoding();
+                    LockedTextBufferSnapshot snapshot = new LockedTextBufferSnapshot(buffer, lockedBuffer);
+                    PriveLix.Subversion.TranslationParams translationParams = client.GetTranslateStringsParams(path);
+                    originalText = QuickDiffUtils.GetOriginalText(snapshot, markers, client, translationParams);
+                    modifiedText = QuickDiffUtils.GetModifiedText(snapshot, markers, selection, client, translationParams);
+                }
+                wcRoot = client.GetWcRoot(path).RootPath;
+                wcRootUrls = client.GetPathUrls(wcRoot);
+                projectProperties = new ProjectProperties(client.GetPropertyList(path, true));
+            }
+
+            // The view model answers the worker's notifications and prompts on the thread that shows the view.
+            if (context.ThreadHelper == null) {
+                context = context with { ThreadHelper = new ModalOperationSite.MainThreadHelper(new Microsoft.VisualStudio.Threading.JoinableTaskContext()) };
+            }
+            ModalOperationWrapper.Run(() => {
+                QuickCommitViewModel viewModel = new QuickCommitViewModel(context, path, modifiedText, encoding, wcRoot, wcRootUrls.Url, wcRootUrls.RepoRoot, projectProperties);
+                try {
+                    using (IQuickCommitView view = context.UIFactory.CreateQuickCommitView(viewModel, path, textView, originalText, modifiedText)) {
+                        view.ShowModal();
+                    }
+                } finally {
+                    viewModel.Dispose();
+                }
+            }, context.VisualStudio, context.Coordinator, context.InternalDiffController, context.InternalDiffCommandExecutor, false);
+        }
+
         public int? MapLineToOriginal(ITextBuffer textBuffer, int line, System.Threading.CancellationToken cancellationToken) {
             if (quickDiffManager == null || textBuffer == null) {
                 return null;

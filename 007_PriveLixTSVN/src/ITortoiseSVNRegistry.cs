@@ -7,5 +7,8 @@ namespace PriveLix.TSVN
 
         string GetTortoiseProcPath();
         string GetTortoiseMergePath();
+
+        string GetSpellChecker();
+        string GetLogMessageHistoryItem(string uuid, int index);
     }
 }

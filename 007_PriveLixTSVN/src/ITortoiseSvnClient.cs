@@ -63,5 +63,9 @@ namespace PriveLix.TSVN
         string[] GetRepoURLHistory(string uuid);
 
         void AddUrlToRepoHistory(string uuid, string url);
+
+        TortoiseSvnSpellCheckMode GetSpellCheckMode();
+
+        string[] GetRecentLogMessages(string uuid);
     }
 }

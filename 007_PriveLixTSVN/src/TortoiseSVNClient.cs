@@ -318,6 +318,21 @@ namespace PriveLix.TSVN
                 if (item != url) tsvnRegistry.SetUrlHistoryItem(uuid, i++, item);
         }
 
+        public TortoiseSvnSpellCheckMode GetSpellCheckMode()
+        {
+            string value = tsvnRegistry.GetSpellChecker();
+            return value == null || value == "0" ? TortoiseSvnSpellCheckMode.Always : TortoiseSvnSpellCheckMode.IfLanguageSpecified;
+        }
+
+        public string[] GetRecentLogMessages(string uuid)
+        {
+            List<string> messages = new List<string>();
+            string item;
+            for (int i = 0; !string.IsNullOrEmpty(item = tsvnRegistry.GetLogMessageHistoryItem(uuid, i)); i++)
+                messages.Add(item);
+            return messages.ToArray();
+        }
+
         #endregion
     }
 }

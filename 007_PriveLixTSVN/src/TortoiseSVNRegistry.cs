@@ -7,6 +7,8 @@ namespace PriveLix.TSVN
     public class TortoiseSVNRegistry : ITortoiseSVNRegistry
     {
         private const string RegUrlHistory = @"SOFTWARE\TortoiseSVN\History\repoURLS";
+        // TortoiseSVN's commit dialog keeps its recent log messages per repository, as logmsgs0, logmsgs1, ...
+        private const string RegCommitHistory = @"SOFTWARE\TortoiseSVN\History\commit";
 
         public string GetUrlHistoryItem(string uuid, int index)
         {
@@ -26,6 +28,17 @@ namespace PriveLix.TSVN
         public string GetTortoiseMergePath()
         {
             return GetMachineLMValue(@"SOFTWARE\TortoiseSVN", "TMergePath");
+        }
+
+        /// <summary>TortoiseSVN's "Spellchecker" setting: 0 (or unset) spell-checks every log message, 1 only for projects with tsvn:projectlanguage.</summary>
+        public string GetSpellChecker()
+        {
+            return GetCurrentUserValue(@"SOFTWARE\TortoiseSVN", "Spellchecker");
+        }
+
+        public string GetLogMessageHistoryItem(string uuid, int index)
+        {
+            return GetCurrentUserValue(RegCommitHistory + uuid, "logmsgs" + index.ToString());
         }
 
         private string GetMachineLMValue(string path, string name)

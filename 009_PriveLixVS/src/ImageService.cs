@@ -94,6 +94,9 @@ namespace PriveLix.VS
                         KnownMonikers.FolderOpened
                     };
 
+                case ImageListId.Folder:
+                    return new[] { KnownMonikers.FolderClosed };
+
                 default:
                     throw new InvalidOperationException();
             }

@@ -22,7 +22,8 @@ namespace PriveLix.VS
             string leftContents,
             string rightContents)
         {
-            var vsTextView = ((TextViewAdapter)textView).VsTextView;
+            // Both the wired text manager's TextView and the newer TextViewAdapter hold the IVsTextView as Internal.
+            var vsTextView = (Microsoft.VisualStudio.TextManager.Interop.IVsTextView)textView.Internal;
             return QuickCommitView.Create(viewModel, documentPath, vsTextView, leftContents, rightContents, services.ComponentModel, services.RunningDocumentTable, services.ServiceProvider);
         }
 

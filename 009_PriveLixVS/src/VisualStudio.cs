@@ -1886,6 +1886,10 @@ namespace PriveLix.VS
 
         public IUIFactory UIFactory { get; }
 
+        public IDpiHelper DpiHelper { get; } = new DpiHelper();
+
+        public IImageService ImageService => new ImageService((IVsImageService2)_services.ServiceContainer.GetService(typeof(SVsImageService)));
+
         private Microsoft.VisualStudio.Workspace.VSIntegration.Contracts.IVsFolderWorkspaceService FolderWorkspaceService
         {
             get { return _services.ServiceContainer.GetCompositionService<Microsoft.VisualStudio.Workspace.VSIntegration.Contracts.IVsFolderWorkspaceService>(); }

@@ -53,6 +53,8 @@ namespace VsHost
         public ISolutionExplorer SolutionExplorer { get { return solutionExplorer; } }
         public IUIContextManager UIContextManager { get; } = new HostUIContextManager();
         public IUIFactory UIFactory { get { return uiFactory; } }
+        public IDpiHelper DpiHelper { get; } = new HostDpiHelper();
+        public IImageService ImageService { get { throw new NotSupportedException("The Visual Studio image catalog is not here."); } }
         public ISolutionPropertyBag SolutionPropertyBag { get; } = new HostSolutionPropertyBag();
         public IUserPropertyBag UserPropertyBag { get; } = new HostUserPropertyBag();
         public IPendingChangesWindow PendingChangesWindow { get { return PendingChanges; } }
@@ -985,6 +987,12 @@ namespace VsHost
         }
 
         public void Activate(bool activatePane, ActivateWindow activateWindow) { }
+    }
+
+    /// <summary>DPI awareness scopes (in VS DpiAwareness.EnterDpiScope); Mono's WinForms on X11 has no thread DPI awareness to set.</summary>
+    public class HostDpiHelper : IDpiHelper
+    {
+        public IDisposable EnterDpiScope(DpiAwarenessMode awarenessMode) { return new NoAction(); }
     }
 
     class NoAction : IDisposable

@@ -35,5 +35,9 @@ namespace PriveLix.VS.Interface
         Float = ShowAndActivate,
         OnlyIfHasPendingText = ShowAndActivate,
         OnlyIfRecentlyWritten = ShowAndActivate,
+
+        // The Quick Commit panel's names: the log shown when the "always show" option is on; otherwise only the pane is activated.
+        AlwaysVisible = ShowNoActivate,
+        Activate = None,
     }
 }

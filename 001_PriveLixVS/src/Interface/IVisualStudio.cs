@@ -21,6 +21,10 @@ namespace PriveLix.VS.Interface
 
         IUIFactory UIFactory { get; }
 
+        IDpiHelper DpiHelper { get; }
+
+        IImageService ImageService { get; }
+
         /// <summary>
         /// Gets the currently open solution file name, or empty string if no solution is open.
         /// </summary>

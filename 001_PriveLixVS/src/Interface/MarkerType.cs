@@ -12,7 +12,8 @@ namespace PriveLix.VS.Interface
 
         // Other names the quick-diff code uses for the same kinds.
         InsertedContent = Added,
-        InsertedText = Added,
+        // The point where deleted lines go back in: a Deleted marker covers no line of the buffer (QuickDiffUtils).
+        InsertedText = Deleted,
         UpdatedContent = Changed,
         Modified = Changed,
         DeletedContent = Deleted,

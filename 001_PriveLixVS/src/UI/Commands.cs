@@ -111,6 +111,7 @@ namespace PriveLix.VS.UI {
     public const int QuickDiffNext = C.cmdidQuickDiffNext;
     public const int QuickDiffPrev = C.cmdidQuickDiffPrev;
     public const int QuickDiffRevert = C.cmdidQuickDiffRevert;
+    public const int QuickDiffCommit = C.cmdidQuickDiffCommit;
 
     // Pending Changes window: context menu, toolbar and list actions.
     public const int PendingChangesShowChanges = C.cmdidPCStatus;

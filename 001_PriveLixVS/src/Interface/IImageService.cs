@@ -14,6 +14,7 @@ namespace PriveLix.VS.Interface
         Status,
         StatusHighContrast,
         StatusShaped,
-        PendingChanges
+        PendingChanges,
+        Folder
     }
 }
