@@ -27,6 +27,8 @@ namespace PriveLix.Core {
             try {
                 // Ensure PriveLix SVN C# library is initialized
                 MSVN.Initialize();
+                // ... and the newer one (PriveLix.Subversion.SvnClient), which the newer classes use.
+                PriveLix.Subversion.MSVN.Initialize();
 
                 try {
                     // Ensure that it is OK to work without SVN config folder.
@@ -174,6 +176,7 @@ namespace PriveLix.Core {
 
                 // Ensure ManagedSVN is terminated.
                 MSVN.Terminate();
+                PriveLix.Subversion.MSVN.Terminate();
             }
         }
 
