@@ -80,5 +80,14 @@ namespace PriveLix.Core
         // The licence info bar the user closed (LicenseNotificationController).
         bool CheckLicenseNotificationState(LicenseNotificationKind kind, Licensing.License license);
         void SetLicenseNotificationState(LicenseNotificationKind kind, Licensing.License license);
+
+        PriveLix.VS.Interface.WindowPlacement GetSwitchWindowPlacement();
+        void SetSwitchWindowPlacement(PriveLix.VS.Interface.WindowPlacement placement);
+
+        PriveLix.VS.Interface.WindowPlacement GetQuickCommitWindowPlacement();
+        void SetQuickCommitWindowPlacement(PriveLix.VS.Interface.WindowPlacement placement);
+
+        bool IsQuickCommitSideBySideMode();
+        void SetQuickCommitSideBySideMode(bool sideBySide);
     }
 }
