@@ -9,6 +9,11 @@ namespace PriveLix.Core
 {
     public abstract class AbstractShowChangesCommand : TortoiseSvnVirtualSingleCommand
     {
+        protected AbstractShowChangesCommand(CommandContext ctx, ICommandTargetProvider targetProvider)
+            : base(ctx.TortoiseSvn.Diff, ctx, targetProvider, false)
+        {
+        }
+
         protected override string CommandNamePattern
         {
             get
@@ -37,7 +42,7 @@ namespace PriveLix.Core
 
             if (this.Context.OptionsAccessor.IsInternalDiffEnabled() && this.Context.InternalDiffCommandExecutor.IsDiffAvailable(path))
             {
-                using (OperationStatusViewModel model = new OperationStatusViewModel("Show Differences", showTotalProgress: true, "Cancelling..."))
+                using (OperationStatusViewModel model = new OperationStatusViewModel("Show Differences", true, "Cancelling..."))
                 {
                     IOperationStatusView view = this.Context.UIFactory.CreateOperationStatusView(model);
                     ModalOperationSite.Execute((site, ct) => ShowInternalDiffForTargetAsync(site, path, ct), view, model, this.Context.VisualStudio, ProgressDialogDelay.Short);
@@ -54,11 +59,11 @@ namespace PriveLix.Core
             Target[] targets = TargetProvider.GetTargets();
             if (targets[0].Kind == TargetKind.File)
             {
-                InvokeTortoiseExecutor(Context.TortoiseSvn.Diff(targets[0].Path));
+                InvokeTortoiseExecutor(Context.TortoiseSvn.Diff(targets[0].Path), false);
             }
             else
             {
-                InvokeTortoiseExecutor(Context.TortoiseSvn.RepoStatusSync(new string[] { targets[0].Path }), refreshPaths: true);
+                InvokeTortoiseExecutor(Context.TortoiseSvn.RepoStatusSync(new string[] { targets[0].Path }), true);
             }
         }
     }

@@ -96,6 +96,7 @@ namespace PriveLix.Core
 
 		    commandsHandler.AddCommand(Commands.AddSolution, new AddSolutionCommand(ctx));
             commandsHandler.AddCommand( Commands.GetSolution, new OpenSolutionCommand(ctx) );
+			commandsHandler.AddCommand(Commands.FileMenuGetSolution, new GetSolutionCommand(ctx));
 
 			commandsHandler.AddCommand(Commands.UpgradeWcFormat, new UpgradeWcCommand(ctx));
 

@@ -144,7 +144,7 @@ namespace PriveLix.Core
 
             switch (repoPathStatus)
             {
-                case SvnClient.PathStatus.NonExistent:
+                case SvnClient.PathStatus.NotFound:
                     throw new GetSolutionRepositoryURLException(GetSolutionRepositoryURLExceptionReason.NotExists, "The repository path does not exist.");
                 case SvnClient.PathStatus.File:
                     throw new GetSolutionRepositoryURLException(GetSolutionRepositoryURLExceptionReason.Folder, "The repository path points to a file.");
@@ -230,7 +230,7 @@ namespace PriveLix.Core
                 ? ActivateWindow.OnlyIfVisible
                 : ActivateWindow.No;
             context.OutputWindow.Clear();
-            context.OutputWindow.Activate(focus: true, activateWindow: outputWindowActivation);
+            context.OutputWindow.Activate(activatePane: true, activateWindow: outputWindowActivation);
             context.OutputWindow.Write(messageBuilder.GetSolutionStart(GetRepositoryUrl()));
 
             try
@@ -274,7 +274,7 @@ namespace PriveLix.Core
                 var message = ExceptionMessageRetriever.GetMessage(exception);
 
                 context.OutputWindow.Write("Get solution failed: {0}", message);
-                context.OutputWindow.Activate(focus: true, activateWindow: ActivateWindow.OnlyIfRecentlyWritten);
+                context.OutputWindow.Activate(activatePane: true, activateWindow: ActivateWindow.OnlyIfRecentlyWritten);
 
                 throw;
             }

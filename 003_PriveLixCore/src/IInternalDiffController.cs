@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using ManagedSVN;
 using PriveLix.VS.Interface;
@@ -11,6 +13,9 @@ namespace PriveLix.Core
 
         void ShowDiff(string filePath);
         void ShowDiff(string filePath, ITextView activeTextView);
+
+        // The newer commands' form (PendingChangesOpenCommand), run by ModalOperationSite.Execute.
+        Task ShowDiffAsync(IOperationExecutorSite site, string filePath, CancellationToken cancellationToken);
 
         bool IsGoToAvailable { get; }
         void GoToNextDifference();

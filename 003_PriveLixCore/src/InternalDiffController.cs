@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
 using ManagedSVN;
 using PriveLix.Utils;
 using PriveLix.VS.Interface;
@@ -102,6 +104,15 @@ namespace PriveLix.Core {
         textManager.GetVisibleLines(activeTextView, out firstVisibleLine, out lastVisibleLine);
         controller.SetViewState(firstVisibleLine, lastVisibleLine, textManager.GetCaretPosition(activeTextView));
       }
+    }
+
+    /// <summary>
+    /// Runs on the thread that called ModalOperationSite.Execute; the diff window reads the base file
+    /// itself, so the diff is shown at once.
+    /// </summary>
+    public Task ShowDiffAsync(IOperationExecutorSite site, string filePath, CancellationToken cancellationToken) {
+      ShowDiff(filePath);
+      return Task.CompletedTask;
     }
 
     public bool IsGoToAvailable {

@@ -91,6 +91,129 @@ namespace PriveLix.Core
             return model;
         }
 
+        /// <summary>
+        /// The form PendingChangesViewModel (the WPF tool window) reads: a tree per working-copy root of the set, as item view
+        /// models in the order their CompareTo gives; ChangeCount counts the changed paths shown.
+        /// </summary>
+        public static (IReadOnlyList<IPendingChangesItemViewModel> Items, int ChangeCount, bool HasFiles) Create(
+            IEnumerable<PathRawStatus> paths, bool includeUnversionedFiles, WcRootSet wcRoots)
+        {
+            var changes = new List<PathRawStatus>();
+            var folderStatuses = new Dictionary<string, RawStatus>();
+            foreach (PathRawStatus item in paths)
+            {
+                if (!includeUnversionedFiles && item.Status.NodeStatus == WcStatusKind.Unversioned)
+                    continue;
+                if (wcRoots.FindRoot(item.FullPath) == null)
+                    continue;
+
+                changes.Add(item);
+                if (item.Status.NodeKind == SvnNodeKind.Dir)
+                    folderStatuses[item.FullPath] = item.Status;
+            }
+
+            var items = new List<IPendingChangesItemViewModel>();
+            var roots = new Dictionary<string, PendingChangesItemViewModel>();
+            var folders = new Dictionary<string, PendingChangesItemViewModel>();
+            bool hasFiles = false;
+
+            foreach (WcRootSet.WcRoot root in wcRoots.AllRoots)
+            {
+                RawStatus rootStatus;
+                if (!folderStatuses.TryGetValue(root.RootPath, out rootStatus))
+                    rootStatus = UnmodifiedFolderStatus;
+
+                var rootItem = new PendingChangesItemViewModel(null, null, PendingChangesItemType.Directory, GetItemStatus(rootStatus),
+                    (int)Indentation.Root, root.RootPath, root.RootPath, true, root == wcRoots.PrimaryRoot, IsPropertyModified(rootStatus), false, false);
+                roots[root.RootPath] = rootItem;
+                folders[root.RootPath] = rootItem;
+                items.Add(rootItem);
+            }
+
+            foreach (PathRawStatus item in changes)
+            {
+                string rootPath = wcRoots.FindRootPath(item.FullPath);
+                PendingChangesItemViewModel rootItem = roots[rootPath];
+
+                if (item.Status.NodeKind == SvnNodeKind.Dir)
+                {
+                    if (!folders.ContainsKey(item.FullPath))
+                    {
+                        PendingChangesItemViewModel folderItem = CreateFolderItemViewModel(rootItem, item.FullPath, item.Status);
+                        folders.Add(item.FullPath, folderItem);
+                        items.Add(folderItem);
+                    }
+                }
+                else
+                {
+                    string parent = FileUtils.GetParentName(item.FullPath);
+
+                    PendingChangesItemViewModel folderItem;
+                    if (FileUtils.ArePathsEqual(rootPath, parent))
+                    {
+                        folderItem = rootItem;
+                    }
+                    else if (!folders.TryGetValue(parent, out folderItem))
+                    {
+                        RawStatus parentStatus;
+                        if (!folderStatuses.TryGetValue(parent, out parentStatus))
+                            parentStatus = UnmodifiedFolderStatus;
+
+                        folderItem = CreateFolderItemViewModel(rootItem, parent, parentStatus);
+                        folders.Add(parent, folderItem);
+                        items.Add(folderItem);
+                    }
+
+                    items.Add(new PendingChangesItemViewModel(rootItem, folderItem, PendingChangesItemType.File, GetItemStatus(item.Status),
+                        (int)(folderItem == rootItem ? Indentation.Folder : Indentation.File), FileUtils.GetFileName(item.FullPath), item.FullPath,
+                        false, false, IsPropertyModified(item.Status), false, false));
+                    hasFiles = true;
+                }
+            }
+
+            items.Sort((x, y) => x.CompareTo(y));
+            return (items, changes.Count, hasFiles);
+        }
+
+        private static PendingChangesItemViewModel CreateFolderItemViewModel(PendingChangesItemViewModel rootItem, string fullPath, RawStatus rawStatus)
+        {
+            return new PendingChangesItemViewModel(rootItem, rootItem, PendingChangesItemType.Directory, GetItemStatus(rawStatus),
+                (int)Indentation.Folder, FileUtils.GetRelativePath(rootItem.Path, fullPath), fullPath, false, false, IsPropertyModified(rawStatus), false, false);
+        }
+
+        private static bool IsPropertyModified(RawStatus status)
+        {
+            return status.PropStatus == WcStatusKind.Modified;
+        }
+
+        // The same reading of a status as GetStatusDescription, as the item view models' status.
+        private static PendingChangesItemStatus GetItemStatus(RawStatus status)
+        {
+            if (IsPathConsideredCopied(status))
+                return PendingChangesItemStatus.Copied;
+
+            switch (GetEffectiveStatus(status))
+            {
+                case WcStatusKind.None: return PendingChangesItemStatus.None;
+                case WcStatusKind.Unversioned: return PendingChangesItemStatus.Unversioned;
+                case WcStatusKind.Normal: return PendingChangesItemStatus.Unmodified;
+                case WcStatusKind.Added: return PendingChangesItemStatus.Added;
+                case WcStatusKind.Missing: return PendingChangesItemStatus.Missing;
+                case WcStatusKind.Deleted: return PendingChangesItemStatus.Deleted;
+                case WcStatusKind.Replaced: return PendingChangesItemStatus.Replaced;
+                case WcStatusKind.Modified: return PendingChangesItemStatus.Modified;
+                case WcStatusKind.Merged: return PendingChangesItemStatus.Merged;
+                case WcStatusKind.Conflicted: return PendingChangesItemStatus.Conflicted;
+                case WcStatusKind.Ignored: return PendingChangesItemStatus.Ignored;
+                case WcStatusKind.Obstructed: return PendingChangesItemStatus.Obstructed;
+                case WcStatusKind.External: return PendingChangesItemStatus.External;
+                case WcStatusKind.Incomplete: return PendingChangesItemStatus.Incomplete;
+                default:
+                    Log.Error("Unknown node status: {0}", status.NodeStatus);
+                    return PendingChangesItemStatus.None;
+            }
+        }
+
         private static IList<IPendingChangesItem> FlattenTree(TreePendingChangesItem root)
         {
             IList<IPendingChangesItem> flattenedItems = new List<IPendingChangesItem>();

@@ -6,6 +6,13 @@ namespace PriveLix.VS.Interface {
     NoUrl,
     File,
     DoesNotExist,
-    Error
+    Error,
+
+    // GetSolutionContentViewModel.CheckRepositoryUrlAsync's names for the same failures (its messages say which):
+    // Folder is thrown for "the repository path points to a file" (a folder is wanted), None for any other error.
+    EmptyURL = NoUrl,
+    Folder = File,
+    NotExists = DoesNotExist,
+    None = Error
   }
 }

@@ -8,6 +8,14 @@ namespace PriveLix.VS.Interface {
     InvalidPath,
     File,
     DoesNotExist,
-    NotEmpty
+    NotEmpty,
+
+    // GetSolutionContentViewModel.ValidateWcRoot's names for the same causes (its messages say which).
+    EmptyName = NoName,
+    EmptyLocation = NoLocation,
+    InvalidWcRoot = InvalidPath,
+    WcRootIsFile = File,
+    WcRootParentDoesNotExist = DoesNotExist,
+    WcRootIsNonEmptyDirectory = NotEmpty
   }
 }

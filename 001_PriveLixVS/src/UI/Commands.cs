@@ -25,6 +25,7 @@ namespace PriveLix.VS.UI {
     public const int Switch = C.cmdidMainMenuSwitch;
     public const int AddSolution = C.cmdidAddSolution;
     public const int GetSolution = C.cmdidGetSolution;
+    public const int FileMenuGetSolution = C.cmdidFileMenuGetSolution;
     public const int UpgradeWcFormat = C.cmdidUpgradeWcFormat;
     public const int CleanupWorkingCopy = C.cmdidCleanup;
     public const int ConfigureDirectories = C.cmdidConfigureDirs;
