@@ -62,7 +62,9 @@ namespace PriveLix.Core
 			                                        wcRootControl, protector, ignoresProvider, optionsAccessor, internalDiffController,
 			                                        internalDiffExecutor, repositoryConfigurator)
 			{
-				QuickDiffCommandExecutor = quickDiffExecutor
+				QuickDiffCommandExecutor = quickDiffExecutor,
+				// The newer commands' view models (GetSolutionCommand) reach the main thread through it.
+				ThreadHelper = new ModalOperationSite.MainThreadHelper(new Microsoft.VisualStudio.Threading.JoinableTaskContext())
 			};
 
 			CreateMainMenuCommands(ctx);

@@ -27,6 +27,8 @@ namespace PriveLix.Core {
             try {
                 // Ensure PriveLix SVN C# library is initialized
                 MSVN.Initialize();
+                // The newer classes' client (PriveLix.Subversion.SvnClient) draws on a worker pool of its own.
+                this.subversionInitializer = new MSVNInitializer();
 
                 try {
                     // Ensure that it is OK to work without SVN config folder.
@@ -174,6 +176,7 @@ namespace PriveLix.Core {
 
                 // Ensure ManagedSVN is terminated.
                 MSVN.Terminate();
+                this.subversionInitializer?.Dispose();
             }
         }
 
@@ -509,6 +512,8 @@ namespace PriveLix.Core {
         private EvaluationReminder evaluationReminder;
 
         private readonly IRepositoryConfigurator repositoryConfigurator;
+
+        private MSVNInitializer subversionInitializer;
 
         private bool disposed;
     }

@@ -153,8 +153,9 @@ namespace PriveLix.Core
 			}
 		}
 
-		// IThreadHelper over a JoinableTaskContext whose main thread is the one that starts the operation.
-		private sealed class MainThreadHelper : IThreadHelper
+		// IThreadHelper over a JoinableTaskContext whose main thread is the one that starts the operation
+		// (also the commands' one, made by Configurator on the main thread).
+		internal sealed class MainThreadHelper : IThreadHelper
 		{
 			private readonly JoinableTaskContext context;
 

@@ -932,8 +932,11 @@ namespace VsHost
         public IDialogView CreateSwitchView(ISwitchViewModel viewModel) { throw Wpf(); }
         public IDialogView CreateWcConflictView(IWcConflictViewModel viewModel) { throw Wpf(); }
         public IOperationStatusView CreateOperationStatusView(IOperationStatusViewModel viewModel) { throw Wpf(); }
-        public IDialogView CreateGetSolutionView(IGetSolutionContentViewModel viewModel) { throw Wpf(); }
-        public IDialogView CreateSelectSolutionView(ISelectSolutionViewModel viewModel) { throw Wpf(); }
+        // The Get Solution wizard and the solution list: whoever drives the host (a test) may act the user's part at them.
+        public Func<IGetSolutionContentViewModel, IDialogView> GetSolutionView;
+        public Func<ISelectSolutionViewModel, IDialogView> SelectSolutionView;
+        public IDialogView CreateGetSolutionView(IGetSolutionContentViewModel viewModel) { if (GetSolutionView == null) throw Wpf(); return GetSolutionView(viewModel); }
+        public IDialogView CreateSelectSolutionView(ISelectSolutionViewModel viewModel) { if (SelectSolutionView == null) throw Wpf(); return SelectSolutionView(viewModel); }
         public void ShowOutdatedLicenseMessageBox(string linkHref) { throw Wpf(); }
         public ThemedMessageBoxResult ShowThemedMessageBox(IntPtr parentWindow, string mainInstruction, string text, ThemedMessageBoxConstants.Icon icon,
             ThemedMessageBoxConstants.CommonButton commonButtons, ThemedMessageBoxButton[] customButtons = null, bool useLinks = false, bool canBeSuppressed = false) { throw Wpf(); }
