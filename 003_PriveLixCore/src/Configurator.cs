@@ -62,7 +62,9 @@ namespace PriveLix.Core
 			                                        wcRootControl, protector, ignoresProvider, optionsAccessor, internalDiffController,
 			                                        internalDiffExecutor, repositoryConfigurator)
 			{
-				QuickDiffCommandExecutor = quickDiffExecutor
+				QuickDiffCommandExecutor = quickDiffExecutor,
+				// The newer commands' view models (GetSolutionCommand, Quick Commit) reach the main thread through it.
+				ThreadHelper = new ModalOperationSite.MainThreadHelper(new Microsoft.VisualStudio.Threading.JoinableTaskContext())
 			};
 
 			CreateMainMenuCommands(ctx);
@@ -97,6 +99,7 @@ namespace PriveLix.Core
 
 		    commandsHandler.AddCommand(Commands.AddSolution, new AddSolutionCommand(ctx));
             commandsHandler.AddCommand( Commands.GetSolution, new OpenSolutionCommand(ctx) );
+			commandsHandler.AddCommand(Commands.FileMenuGetSolution, new GetSolutionCommand(ctx));
 
 			commandsHandler.AddCommand(Commands.UpgradeWcFormat, new UpgradeWcCommand(ctx));
 

@@ -521,10 +521,6 @@ namespace PriveLix.Core {
                 projectProperties = new ProjectProperties(client.GetPropertyList(path, true));
             }
 
-            // The view model answers the worker's notifications and prompts on the thread that shows the view.
-            if (context.ThreadHelper == null) {
-                context = context with { ThreadHelper = new ModalOperationSite.MainThreadHelper(new Microsoft.VisualStudio.Threading.JoinableTaskContext()) };
-            }
             ModalOperationWrapper.Run(() => {
                 QuickCommitViewModel viewModel = new QuickCommitViewModel(context, path, modifiedText, encoding, wcRoot, wcRootUrls.Url, wcRootUrls.RepoRoot, projectProperties);
                 try {

@@ -67,6 +67,7 @@ namespace VsHost
         {
             using (Form mainWindow = new Form { Text = "Visual Studio" })
             {
+                WindowsFormsSynchronizationContext.AutoInstall = false;
                 SynchronizationContext.SetSynchronizationContext(new MainThreadContext(mainWindow));
                 VisualStudioHost visualStudio = new VisualStudioHost(mainWindow);
                 OutputPane outputWindow = new OutputPane();
@@ -195,7 +196,7 @@ namespace VsHost
         /// <summary>
         /// VS's main thread runs what other threads post to it through its message loop. (Mono's
         /// WindowsFormsSynchronizationContext posts to the thread that first used it, which is not this one when
-        /// sessions run one after another on new threads, as the tests run them.)
+        /// sessions run one after another on new threads, as the tests run them; so WinForms does not install it.)
         /// </summary>
         class MainThreadContext : SynchronizationContext
         {
