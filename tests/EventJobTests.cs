@@ -193,7 +193,7 @@ namespace PriveLix.Tests
         }
 
         // A text conflict on Foo.cs line 3: committed as "theirs" from another working copy, changed here as "mine".
-        void MakeConflict()
+        protected void MakeConflict()
         {
             string other = Path.Combine(Dir, "other");
             WorkerFixture.Svn("checkout", RepoUrl + "/trunk", other);

@@ -56,6 +56,8 @@ namespace PriveLix.Core
 			this.repositoryConfigurator = repositoryConfigurator;
 		}
 
+		public IEditConflictsExecutor EditConflictsExecutor { get; private set; }
+
 		public void CreateCommands()
 		{
 			CommandContext ctx = new CommandContext(visualStudio, tortoiseSvnClient, logger, coordinator, statusProvider,
@@ -66,6 +68,8 @@ namespace PriveLix.Core
 				// The newer commands' view models (GetSolutionCommand, Quick Commit) reach the main thread through it.
 				ThreadHelper = new ModalOperationSite.MainThreadHelper(new Microsoft.VisualStudio.Threading.JoinableTaskContext())
 			};
+
+			EditConflictsExecutor = new EditConflictsExecutor(ctx, internalMergeExecutor);
 
 			CreateMainMenuCommands(ctx);
 			CreateSolutionCommands(ctx);

@@ -74,6 +74,7 @@ namespace PriveLix.Core {
 
                 this.ConnectSubsystem(this.InitializeLockingSubsystem(this.optionsAccessor));
                 this.ConnectSubsystem(new UIContextSubsystem(visualStudio.UIContextManager));
+                this.ConnectSubsystem(new InfoBarStatusSubsystem(visualStudio, this.statusManager, configurator.EditConflictsExecutor));
 
                 this.visualStudioStatusIcons.SetHighContrastIcons(StatusIconsStyle.HighContrast == this.optionsAccessor.GetStatusIconsStyle());
                 if (this.optionsAccessor.GetTopLevelMenuEnabled())
