@@ -8,17 +8,12 @@ namespace PriveLix.Tests
 {
     // The conflict info bar of open documents (shared/notes/jobs.md, event-driven jobs): the Coordinator's
     // InfoBarStatusSubsystem shows a bar on a conflicted document's window, and its action edits the conflicts (§4 #24).
-    [Collection("TortoiseSVN")]
-    public class ConflictInfoBarTests : System.IDisposable
+    public partial class EventJobTests
     {
-        readonly ConflictInfoBarJobs jobs = new ConflictInfoBarJobs();
-
-        public void Dispose() { jobs.Dispose(); }
-
         [Fact] public void ConflictInfoBarEditsConflicts() { jobs.ConflictInfoBarEditsConflicts(); }
     }
 
-    class ConflictInfoBarJobs : EventJobs
+    partial class EventJobs
     {
         // Foo.cs text-conflicted and open in the editor: its window shows the bar; its action opens the merge window;
         // accepted, the file is resolved and the bar goes.

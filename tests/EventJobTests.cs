@@ -13,7 +13,7 @@ namespace PriveLix.Tests
     // (trunk/Demo/Demo.sln, Demo/App/App.csproj, Foo.cs, Bar.cs), the worker doing the Subversion work. Not derived
     // from JobTests, so that its own tests do not run again here.
     [Collection("TortoiseSVN")]
-    public class EventJobTests : IDisposable
+    public partial class EventJobTests : IDisposable
     {
         readonly EventJobs jobs = new EventJobs();
 
@@ -30,7 +30,7 @@ namespace PriveLix.Tests
         [Fact] public void PendingChangesShowUnversionedAndDelete() { jobs.PendingChangesShowUnversionedAndDelete(); }
     }
 
-    class EventJobs : JobTests
+    partial class EventJobs : JobTests
     {
         string Baz => Path.Combine(App, "Baz.cs");
 

@@ -14,19 +14,13 @@ namespace PriveLix.Tests
     // §4 #44 from the File menu (FileMenuGetSolution): the newer Get Solution, GetSolutionCommand over
     // GetSolutionContentViewModel. Its wizard and solution list are WPF views; here the test acts the user's part at
     // their view models, calling them as the wizard pages do (009 GetSolutionRepositoryURLPage, GetSolutionWcLocationPage,
-    // WizardConfirmationPage). The jobs run in a working copy made as JobTests makes it (not derived, so that its
-    // own tests do not run again here).
-    [Collection("TortoiseSVN")]
-    public class GetSolutionTests : IDisposable
+    // WizardConfirmationPage). One of the EventJobTests, in the working copy JobTests makes.
+    public partial class EventJobTests
     {
-        readonly GetSolutionJobs jobs = new GetSolutionJobs();
-
-        public void Dispose() { jobs.Dispose(); }
-
         [Fact] public void GetSolutionFromTheFileMenu() { jobs.GetSolutionFromTheFileMenu(); }
     }
 
-    class GetSolutionJobs : JobTests
+    partial class EventJobs
     {
         // Checkout into location\name through the worker, then VS opens the solution picked from the list. Mistakes: a URL
         // with nothing behind it, a URL naming a file, no working-copy name (the reasons the pages read).

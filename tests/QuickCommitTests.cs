@@ -14,17 +14,12 @@ namespace PriveLix.Tests
     // the parts under it do: the command offered on a block of the program's quick diff, the text to commit built
     // from the markers (QuickDiffUtils over the locked editor buffer, as QuickDiffController.CommitSelection builds
     // it), and the worker's partial commit of that text.
-    [Collection("TortoiseSVN")]
-    public class QuickCommitTests : IDisposable
+    public partial class EventJobTests
     {
-        readonly QuickCommitJobs jobs = new QuickCommitJobs();
-
-        public void Dispose() { jobs.Dispose(); }
-
         [Fact] public void CommitThisBlockCommitsOnlyTheBlockUnderTheCaret() { jobs.CommitThisBlockCommitsOnlyTheBlockUnderTheCaret(); }
     }
 
-    class QuickCommitJobs : JobTests
+    partial class EventJobs
     {
         // Foo.cs gets a changed, a deleted and an added block; with the caret on the deletion, only the deletion is
         // committed: the changed line and the added line go back to their committed text in what is committed,
