@@ -25,6 +25,7 @@ namespace PriveLix.Tests
         [Fact] public void EditConflictsMergesAndResolves() { jobs.EditConflictsMergesAndResolves(); }
         [Fact] public void MarkResolved() { jobs.MarkResolved(); }
         [Fact] public void PendingChangesOpenAndViewInSolutionExplorer() { jobs.PendingChangesOpenAndViewInSolutionExplorer(); }
+        [Fact] public void PendingChangesBranchAWorkingCopyRoot() { jobs.PendingChangesBranchAWorkingCopyRoot(); }
         [Fact] public void PendingChangesDoubleClickAndNextFile() { jobs.PendingChangesDoubleClickAndNextFile(); }
         [Fact] public void PendingChangesRevertFolderProperties() { jobs.PendingChangesRevertFolderProperties(); }
         [Fact] public void PendingChangesShowUnversionedAndDelete() { jobs.PendingChangesShowUnversionedAndDelete(); }
@@ -128,6 +129,24 @@ namespace PriveLix.Tests
                 vs.Exec(Commands.PendingChangesViewInSolutionExplorer, null);
                 Assert.Equal(new[] { Foo }, vs.Explorer.Selected);
             });
+        }
+
+        // §4 #38/#39 Branch and Switch from Pending Changes: Branch only on a working-copy root row.
+        public void PendingChangesBranchAWorkingCopyRoot()
+        {
+            File.AppendAllText(Foo, "// changed\n");
+            InVs((vs, output) =>
+            {
+                Until(() => vs.PendingChanges.Items.Any(i => i.FullPath == Foo), "Foo.cs in Pending Changes");
+                vs.PendingChanges.Select(Foo);
+                Assert.NotEqual(CommandStatus.Enabled, vs.QueryCommandStatus(Commands.PendingChangesBranch));
+                vs.PendingChanges.Select(Wc);
+                vs.Exec(Commands.PendingChangesBranch, null);
+                vs.Exec(Commands.PendingChangesSwitch, null);
+                Until(() => Tortoise().Length == 2, "TortoiseProc");
+            });
+            Assert.Equal(new[] { "TortoiseProc.exe /command:copy /path:" + Wc + " /notempfile",
+                "TortoiseProc.exe /command:switch /path:" + Wc + " /notempfile" }, Tortoise());
         }
 
         // §4 #31 double-click in Pending Changes (by default: the changes, in the VS diff window against the committed

@@ -85,6 +85,7 @@ namespace PriveLix.Tests
         [InlineData("MainMenuCreatePatch", "TortoiseProc.exe /command:createpatch /path:{1} /notempfile")]
         [InlineData("Branch", "TortoiseProc.exe /command:copy /path:{1} /notempfile")]
         [InlineData("Switch", "TortoiseProc.exe /command:switch /path:{1} /notempfile")]
+        [InlineData("MainMenuProperties", "TortoiseProc.exe /command:properties /path:{1} /notempfile")]
         [InlineData("CleanupWorkingCopy", "TortoiseProc.exe /command:cleanup /path:{1} /notempfile")]
         [InlineData("SolutionShowChanges", "TortoiseProc.exe /command:repostatus /path:{1} /notempfile")]
         [InlineData("MainMenuApplyPatch", "TortoiseMerge.exe /patchpath:{1}")]

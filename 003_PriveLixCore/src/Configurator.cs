@@ -97,11 +97,13 @@ namespace PriveLix.Core
 			commandsHandler.AddCommand(Commands.MainMenuRepoBrowser, new RepoBrowserMainMenuCommand(ctx, targetProviderByWorkingCopyRoot));
 			commandsHandler.AddCommand(Commands.MainMenuRepoCfg, new RepoCfgMainMenuCommand(ctx, targetProviderByWorkingCopyRoot));
 			commandsHandler.AddCommand(Commands.MainMenuOpenWebInterface, new OpenWebInterfaceRootCommand(ctx, targetProviderByWorkingCopyRoot, new OpenWebInterfaceExecutor()));
+			commandsHandler.AddCommand(Commands.MainMenuProperties, new PropertiesCommand(ctx, targetProviderByWorkingCopyRoot));
 
 			commandsHandler.AddCommand(Commands.Branch, new BranchCommmand(ctx, targetProviderByWorkingCopyRoot));
 			commandsHandler.AddCommand(Commands.Switch, new SwitchCommand(ctx, targetProviderByWorkingCopyRoot));
 
 		    commandsHandler.AddCommand(Commands.AddSolution, new AddSolutionCommand(ctx));
+		    commandsHandler.AddCommand(Commands.AddSolutionInAddToScc, new AddSolutionCommand(ctx));
             commandsHandler.AddCommand( Commands.GetSolution, new OpenSolutionCommand(ctx) );
 			commandsHandler.AddCommand(Commands.FileMenuGetSolution, new GetSolutionCommand(ctx));
 
@@ -275,6 +277,9 @@ namespace PriveLix.Core
 			commandsHandler.AddCommand(Commands.PendingChangesRevertProperties, new PendingChangesRevertPropertiesCommand(ctx, pendingChangesController));
 
 			commandsHandler.AddCommand(Commands.PendingChangesProperties, new PropertiesCommand(ctx, targetProvider));
+			// Branch needs a working-copy root row; Switch any versioned row.
+			commandsHandler.AddCommand(Commands.PendingChangesBranch, new BranchCommand(ctx, targetProvider));
+			commandsHandler.AddCommand(Commands.PendingChangesSwitch, new SwitchCommand(ctx, targetProvider));
 			commandsHandler.AddCommand(Commands.PendingChangesDelete, new DeleteUnversionedItemCommand(ctx, targetProvider));
             commandsHandler.AddCommand(Commands.PendingChangesAddToIgnoreList, new HideWhenDisabledCommandProxy(new AddToIgnoreListCommand(ctx, targetProvider)));
 

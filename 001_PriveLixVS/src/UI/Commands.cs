@@ -18,12 +18,14 @@ namespace PriveLix.VS.UI {
     public const int MainMenuDiskBrowser = C.cmdidMainMenuDiskBrowser;
     public const int MainMenuRepoBrowser = C.cmdidMainMenuRepoBrowser;
     public const int MainMenuRepoCfg = C.cmdidMainMenuRepoCfg;
+    public const int MainMenuProperties = C.cmdidMainMenuProps;
     public const int MainMenuMerge = C.cmdidMainMenuMerge;
     public const int MainMenuUpdateToRevision = C.cmdidMainMenuUpdateToRevision;
     public const int MainMenuRevertChanges = C.cmdidMainMenuRevert;
     public const int Branch = C.cmdidMainMenuBranch;
     public const int Switch = C.cmdidMainMenuSwitch;
     public const int AddSolution = C.cmdidAddSolution;
+    public const int AddSolutionInAddToScc = C.cmdidAddSolutionInAddToScc;
     public const int GetSolution = C.cmdidGetSolution;
     public const int FileMenuGetSolution = C.cmdidFileMenuGetSolution;
     public const int UpgradeWcFormat = C.cmdidUpgradeWcFormat;
@@ -154,6 +156,8 @@ namespace PriveLix.VS.UI {
     public const int PendingChangesRevert = C.cmdidPCRevert;
     public const int PendingChangesRevertProperties = C.cmdidPCRevertProperties;
     public const int PendingChangesProperties = C.cmdidPCProps;
+    public const int PendingChangesBranch = C.cmdidPCBranch;
+    public const int PendingChangesSwitch = C.cmdidPCSwitch;
     public const int PendingChangesOpenWebInterface = C.cmdidPCOpenWebInterface;
     public const int PendingChangesAdd = C.cmdidPCAdd;
     public const int PendingChangesExclude = C.cmdidPCExclude;
