@@ -56,7 +56,7 @@ namespace PriveLix.Tests
             string root = Path.Combine(Path.GetTempPath(), "multiroot");
             string nested = Path.Combine(root, "lib");
             string file = Path.Combine(nested, "x.cs");
-            var holder = new MultiRootStatusHolder(new[] { root, nested });
+            var holder = new MultiRootStatusHolder(new WcRootSet(new WcRootSet.WcRoot(root, () => null), new[] { new WcRootSet.WcRoot(nested, () => null) }));
 
             var resolved = holder.TryResolvePath(file);
             Assert.Equal(nested, resolved.Root.RootPath);

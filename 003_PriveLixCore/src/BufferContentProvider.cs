@@ -17,16 +17,7 @@ namespace PriveLix.Core
 				result.Add(new LineData(text, eolType));
 			}
 
-			if (result.Count > 0)
-			{
-				LineData lastLine = result[lineCount - 1];
-				if (lastLine.Text.Length == 0 && lastLine.EolType == EolType.Eof)
-				{
-					result.RemoveAt(lineCount - 1);
-				}
-			}
-
-			return result.ToArray();
+			return WithoutEmptyLastLine(result);
 		}
 
 		public static LineData[] GetBufferContent(ITextBufferSnapshot snapshot)
@@ -39,12 +30,17 @@ namespace PriveLix.Core
 				result.Add(snapshot.GetLine(i));
 			}
 
+			return WithoutEmptyLastLine(result);
+		}
+
+		private static LineData[] WithoutEmptyLastLine(List<LineData> result)
+		{
 			if (result.Count > 0)
 			{
-				LineData lastLine = result[lineCount - 1];
+				LineData lastLine = result[result.Count - 1];
 				if (lastLine.Text.Length == 0 && lastLine.EolType == EolType.Eof)
 				{
-					result.RemoveAt(lineCount - 1);
+					result.RemoveAt(result.Count - 1);
 				}
 			}
 

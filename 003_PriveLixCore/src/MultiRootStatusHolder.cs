@@ -150,15 +150,16 @@ namespace PriveLix.Core
             }
         }
 
+        private readonly WcRootSet wcRoots;
         private readonly List<Root> roots;
 
-        public MultiRootStatusHolder(IEnumerable<string> rootPaths)
+        public MultiRootStatusHolder(WcRootSet wcRoots)
         {
+            this.wcRoots = wcRoots;
             roots = new List<Root>();
-            foreach (var rootPath in rootPaths)
+            foreach (var rootPath in wcRoots.AllRootsPath)
             {
-                if (rootPath != null)
-                    roots.Add(new Root(rootPath));
+                roots.Add(new Root(rootPath));
             }
         }
 
@@ -169,16 +170,8 @@ namespace PriveLix.Core
         /// </summary>
         private Root FindRoot(string path)
         {
-            Root result = null;
-            foreach (var root in roots)
-            {
-                if (FileUtils.IsPathDescendant(root.RootPath, path))
-                {
-                    if (result == null || FileUtils.IsPathDescendant(result.RootPath, root.RootPath))
-                        result = root;
-                }
-            }
-            return result;
+            var rootPath = wcRoots.FindRootPath(path);
+            return rootPath == null ? null : roots.Find(root => root.RootPath == rootPath);
         }
 
         public StatusHolderPath TryResolvePath(string path)

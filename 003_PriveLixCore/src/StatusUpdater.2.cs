@@ -131,7 +131,7 @@ namespace PriveLix.Core
         {
             locker = new object();
 
-            holder = new MultiRootStatusHolder(wcRoots.AllRootsPath);
+            holder = new MultiRootStatusHolder(wcRoots);
             activeProcessesCount = 0;
 
             queue = new StatusUpdaterQueue();

@@ -495,12 +495,7 @@ namespace PriveLix.Core {
             if (buffer == null) {
                 return;
             }
-            TextPosition selectionStart, selectionEnd;
-            textManager.GetSelection(textView, out selectionStart, out selectionEnd);
-            if (selectionStart.Equals(selectionEnd)) {
-                selectionStart = selectionEnd = textManager.GetCaretPosition(textView);
-            }
-            LineSpan selection = new LineSpan(selectionStart.Line, selectionEnd.Line);
+            LineSpan selection = GetSelectedLines(textView);
             Marker[] markers = quickDiffManager.GetActualMarkers(buffer);
 
             string path, originalText, modifiedText, wcRoot;
@@ -576,17 +571,8 @@ namespace PriveLix.Core {
         /// </summary>
         Marker[] FindMarkersUnderSelection(ITextView textView, Marker[] markers) {
             List<Marker> result = new List<Marker>();
-            int firstLine, lastLine;
-            TextPosition selectionStart, selectionEnd;
-            textManager.GetSelection(textView, out selectionStart, out selectionEnd);
-            if (!selectionStart.Equals(selectionEnd)) {
-                firstLine = selectionStart.Line;
-                lastLine = selectionEnd.Line;
-            } else {
-                TextPosition caret = textManager.GetCaretPosition(textView);
-                firstLine = caret.Line;
-                lastLine = caret.Line;
-            }
+            LineSpan selection = GetSelectedLines(textView);
+            int firstLine = selection.StartLine, lastLine = selection.StopLine;
             foreach (Marker marker in markers) {
                 if (marker.Type != MarkerType.Unchanged) {
                     if (firstLine <= marker.ModifiedStart && marker.ModifiedStart <= lastLine
@@ -597,6 +583,18 @@ namespace PriveLix.Core {
                 }
             }
             return result.ToArray();
+        }
+
+        /// <summary>
+        /// The selected lines, or the caret line when nothing is selected.
+        /// </summary>
+        LineSpan GetSelectedLines(ITextView textView) {
+            TextPosition selectionStart, selectionEnd;
+            textManager.GetSelection(textView, out selectionStart, out selectionEnd);
+            if (selectionStart.Equals(selectionEnd)) {
+                selectionStart = selectionEnd = textManager.GetCaretPosition(textView);
+            }
+            return new LineSpan(selectionStart.Line, selectionEnd.Line);
         }
 
         /// <summary>
