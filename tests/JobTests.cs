@@ -188,6 +188,8 @@ namespace PriveLix.Tests
                 vs.Select(baz);
                 Until(() => vs.QueryCommandStatus(Commands.ItemAdd) == CommandStatus.Enabled, "Add enabled");
                 vs.Exec(Commands.ItemAdd, null);
+                Until(() => vs.GetPathStatus(baz) == PathStatus.Yellow, "Baz.cs yellow without Refresh Status");
+                Assert.NotEqual(CommandStatus.Enabled, vs.QueryCommandStatus(Commands.ItemAdd));
             });
             Assert.Equal("A       " + baz, Status(baz));
         }
@@ -199,7 +201,9 @@ namespace PriveLix.Tests
             InVs((vs, output) =>
             {
                 vs.Select(Bar);
+                Until(() => vs.GetPathStatus(Bar) == PathStatus.Green, "Bar.cs green");
                 vs.Exec(Commands.ItemExclude, null);
+                Until(() => vs.GetPathStatus(Bar) == PathStatus.Yellow, "Bar.cs yellow (deleted) without Refresh Status");
             });
             Assert.Equal("D       " + Bar, Status(Bar));
             Assert.True(File.Exists(Bar));
@@ -210,12 +214,15 @@ namespace PriveLix.Tests
         [Fact]
         public void AddToIgnoreListFromPendingChanges()
         {
-            string log = Path.Combine(App, "build.log");
+            string log = Path.Combine(App, "build.log"), obj = Path.Combine(App, "obj");
             File.WriteAllText(log, "x\n");
+            Directory.CreateDirectory(obj);
             InVs((vs, output) =>
             {
                 vs.Exec(Commands.PendingChangesShowUnversioned, null);
                 Until(() => vs.PendingChanges.Items.Any(i => i.FullPath == log), "build.log in Pending Changes");
+                // An unversioned folder is a folder row.
+                Assert.True(vs.PendingChanges.Items.Single(i => i.FullPath == obj).IsFolder);
                 vs.PendingChanges.Select(log);
                 vs.Exec(Commands.PendingChangesAddToIgnoreList, null);
             });

@@ -100,7 +100,7 @@ namespace PriveLix.Core
 			if (svnStatus.NodeStatus == WcStatusKind.Deleted || svnStatus.NodeStatus == WcStatusKind.Replaced)
 				deleteUrl = svnStatus.Url;
 
-			return new RawStatus(svnStatus.WcNodeKind, svnStatus.NodeStatus, svnStatus.CompatTextStatus, svnStatus.CompatPropStatus, 
+			return new RawStatus(svnStatus.NodeStatus == WcStatusKind.Unversioned ? svnStatus.ActualNodeKind : svnStatus.WcNodeKind, svnStatus.NodeStatus, svnStatus.CompatTextStatus, svnStatus.CompatPropStatus, 
 							     svnStatus.Revision, deleteUrl, svnStatus.IsLocked, svnStatus.Copied, svnStatus.CopiedFromURL,
 							     svnStatus.CopiedFromRevision, editStatus, (PriveLix.Subversion.ConflictKind)svnStatus.Conflict);
 		}
@@ -114,7 +114,7 @@ namespace PriveLix.Core
 			if (svnStatus.NodeStatus == WcStatusKind.Deleted || svnStatus.NodeStatus == WcStatusKind.Replaced)
 				deleteUrl = svnStatus.Url;
 
-			return new RawStatus(svnStatus.WcNodeKind, svnStatus.NodeStatus, svnStatus.CompatTextStatus, svnStatus.CompatPropStatus,
+			return new RawStatus(svnStatus.NodeStatus == WcStatusKind.Unversioned ? svnStatus.ActualNodeKind : svnStatus.WcNodeKind, svnStatus.NodeStatus, svnStatus.CompatTextStatus, svnStatus.CompatPropStatus,
 							     svnStatus.Revision, deleteUrl, svnStatus.IsLocked, svnStatus.Copied, svnStatus.CopiedFromURL,
 							     svnStatus.CopiedFromRevision, EditedStatus.Unknown);
 		}

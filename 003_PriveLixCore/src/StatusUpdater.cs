@@ -113,7 +113,8 @@ namespace PriveLix.Core
         /// </summary>
         private string[] FilterQueue(string[] raw)
         {
-            string[] normalized = PathListNormalizer.Normalize(raw);
+            // A change under the administrative folder (.svn/wc.db, ...) reloads the folder it controls.
+            string[] normalized = PathListNormalizer.Normalize(Array.ConvertAll(raw, PathNormalizer.NormalizePath));
             if (normalized.Length == 0)
             {
                 return normalized;
