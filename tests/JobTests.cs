@@ -117,6 +117,33 @@ namespace PriveLix.Tests
             Assert.Equal(new[] { "TortoiseProc.exe /command:unlock /path:" + Foo + " /notempfile" }, Tortoise());
         }
 
+        // Cleanup: greyed with no solution and on one not under version control; on a working copy the main menu offers
+        // it and the solution's context menu hides it, unless the last operation was interrupted (its work queue holds an
+        // item): then both offer it, and after the cleanup the subsystems restart and find the copy versioned again.
+        [Fact]
+        public void CleanupOfferedWhereNeeded()
+        {
+            string workQueue = Path.Combine(Wc, ".svn", "wc.db");
+            InVs((vs, output) => Assert.Equal(CommandStatus.Disabled, vs.QueryCommandStatus(Commands.CleanupWorkingCopy)), null);
+            InVs((vs, output) => Assert.Equal(CommandStatus.Disabled, vs.QueryCommandStatus(Commands.CleanupWorkingCopy)),
+                Path.Combine(Dir, "seed", "Demo", "Demo.sln"));
+            InVs((vs, output) =>
+            {
+                Assert.Equal(CommandStatus.Enabled, vs.QueryCommandStatus(Commands.CleanupWorkingCopy));
+                Assert.Equal(CommandStatus.Invisible, vs.QueryCommandStatus(Commands.ContextCleanup));
+            });
+            Run("sqlite3", workQueue, "insert into WORK_QUEUE(work) values (zeroblob(1))");
+            InVs((vs, output) =>
+            {
+                Assert.Equal(CommandStatus.Enabled, vs.QueryCommandStatus(Commands.ContextCleanup));
+                Assert.Equal(CommandStatus.Enabled, vs.QueryCommandStatus(Commands.CleanupWorkingCopy));
+                Run("sqlite3", workQueue, "delete from WORK_QUEUE");
+                vs.Exec(Commands.ContextCleanup, null);
+                Assert.Equal(CommandStatus.Invisible, vs.QueryCommandStatus(Commands.ContextCleanup));
+            });
+            Assert.Equal(new[] { "TortoiseProc.exe /command:cleanup /path:" + Path.Combine(Wc, "Demo") + " /notempfile" }, Tortoise());
+        }
+
         // §5b Status icons: Solution Explorer shows an unchanged file green and a changed one yellow.
         [Fact]
         public void StatusIconsOfChangedAndUnchangedFiles()

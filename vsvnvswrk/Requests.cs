@@ -163,6 +163,15 @@ namespace PriveLix.Worker
                 // svn reports an unversioned target as a warning before its summary error: the warning is the cause.
                 throw new SvnFailure(f.Chain.Where(e => e.Code != 200009).ToList());
             }
+            // svn info reads a working copy whose last operation was interrupted; a write that changes nothing (deleting
+            // a property no node has) is refused there with "run 'cleanup'" (E155037), which is the answer then.
+            try
+            {
+                Svn.Run("propdel", "-q", "--depth", "empty", "vsvnvswrk:none", path);
+            }
+            catch (SvnFailure f) when (!f.Has(155037))
+            {
+            }
             Ipc.Put(Ipc.Success);
             Ipc.Put(true);
             Ipc.End();

@@ -15,19 +15,19 @@ namespace PriveLix.Core
         public override CommandStatus GetStatus()
 		{
 			if (base.GetStatus() != CommandStatus.Enabled)
-				return CommandStatus.Visible;
+				return CommandStatus.Disabled;
 
             switch (Context.Coordinator.WcRootPathState)
             {
                 case WcPathState.Versioned:
-                    return isMainMenu ? CommandStatus.Enabled : CommandStatus.Visible;
+                    return isMainMenu ? CommandStatus.Enabled : CommandStatus.Disabled;
 
                 case WcPathState.CleanupRequired:
                     return CommandStatus.Enabled;
                 
                 case WcPathState.Unversioned:
                 case WcPathState.UpgradeRequired:
-                    return CommandStatus.Visible;
+                    return CommandStatus.Disabled;
 
                 default:
                     throw new System.Exception("Unknown wc root path state");
