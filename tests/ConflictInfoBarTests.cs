@@ -6,8 +6,8 @@ using Xunit;
 
 namespace PriveLix.Tests
 {
-    // The conflict info bar of open documents (shared/notes/jobs.md, event-driven jobs): the Coordinator's
-    // InfoBarStatusSubsystem shows a bar on a conflicted document's window, and its action edits the conflicts (§4 #24).
+    // The conflict info bar of open documents: the Coordinator's
+    // InfoBarStatusSubsystem shows a bar on a conflicted document's window, and its action edits the conflicts.
     public partial class EventJobTests
     {
         [Fact] public void ConflictInfoBarEditsConflicts() { jobs.ConflictInfoBarEditsConflicts(); }

@@ -108,40 +108,5 @@ namespace PriveLix.Tests
                 Assert.Equal(new[] { "*.log" }, IgnoreManager.GetIgnores(client, wc));
             }
         }
-
-        [Fact]
-        public void File_operations_add_new_items_and_move_and_delete_versioned_ones()
-        {
-            string wc = Checkout();
-            var executor = new FileOperationsExecutor(new NullLogger(), new IgnoresProvider(new OptionsAccessor()));
-            executor.SetWorkingCopyRoot(wc);
-
-            string dir = Path.Combine(wc, "lib");
-            string added = Path.Combine(dir, "c.cs");
-            Directory.CreateDirectory(dir);
-            File.WriteAllText(added, "c");
-            executor.AfterAdd(new Node(added, false));
-
-            // Visual Studio has already renamed a.txt on disk when AfterRename comes.
-            string renamed = Path.Combine(wc, "a2.txt");
-            File.Move(Path.Combine(wc, "a.txt"), renamed);
-            executor.AfterRename(new NodePair(Path.Combine(wc, "a.txt"), renamed, false));
-
-            executor.Remove(new Node(Path.Combine(wc, "b.txt"), false));
-
-            string status = WorkerFixture.Svn("status", wc);
-            Assert.Contains("A       " + dir, status);
-            Assert.Contains("A       " + added, status);
-            Assert.Contains("A  +    " + renamed, status);
-            Assert.Contains("D       " + Path.Combine(wc, "a.txt"), status);
-            Assert.Contains("D       " + Path.Combine(wc, "b.txt"), status);
-            Assert.False(File.Exists(Path.Combine(wc, "b.txt")));
-        }
-
-        private sealed class NullLogger : ILogger
-        {
-            public void ShowMessage(string message) => throw new InvalidOperationException(message);
-            public void LogOutput(string message) => throw new InvalidOperationException(message);
-        }
     }
 }

@@ -11,10 +11,10 @@ using Xunit;
 
 namespace PriveLix.Tests
 {
-    // The dialog jobs (shared/notes/jobs.md §4 #40, #42 to #45), run as VS runs them: VsHost raises the command id,
+    // The dialog jobs, run as VS runs them: VsHost raises the command id,
     // the WinForms dialog opens (under Xvfb) and is driven through its controls, the worker does the Subversion work,
     // and the result is read back with svn or from the program. Each test also makes one mistake the dialog checks for.
-    // #47 (Registration) and #48 (About) are driven in LicensingTests.cs (LicenceGateTests).
+    // Registration and About are driven in LicensingTests.cs (LicenceGateTests).
     // The jobs run in a working copy made as JobTests makes it; the tests are not derived from JobTests, so that its
     // own tests do not run again here.
     [Collection("TortoiseSVN")]
@@ -33,7 +33,7 @@ namespace PriveLix.Tests
 
     class DialogJobs : JobTests
     {
-        // §4 #43: the wizard computes the working-copy root, creates a repository with trunk/branches/tags, checks
+        // The wizard computes the working-copy root, creates a repository with trunk/branches/tags, checks
         // trunk out over the solution folder and adds the solution's files. Mistake: no folder for the repository.
         public void AddSolutionToANewRepository()
         {
@@ -70,7 +70,7 @@ namespace PriveLix.Tests
             Assert.StartsWith("A ", Status(Path.Combine(solutionDir, "Demo.sln")));
         }
 
-        // §4 #44: checkout into location\name, then VS opens the solution found there. Mistake: a URL with nothing behind it.
+        // Checkout into location\name, then VS opens the solution found there. Mistake: a URL with nothing behind it.
         public void GetSolutionFromSubversion()
         {
             string location = Path.Combine(Dir, "get");
@@ -102,7 +102,7 @@ namespace PriveLix.Tests
             Assert.Equal("", WorkerFixture.Svn("status", Path.Combine(location, "Demo")).Trim());
         }
 
-        // §4 #40: "Switch to other branch..." from the working-copy URL combo, then the URL the combo shows.
+        // "Switch to other branch..." from the working-copy URL combo, then the URL the combo shows.
         // Mistake: a branch that does not exist; the switch fails with svn's message and the dialog stays.
         public void SwitchFromTheWorkingCopyUrlCombo()
         {
@@ -134,7 +134,7 @@ namespace PriveLix.Tests
             Assert.Equal(branch, WorkerFixture.Svn("info", "--show-item", "url", Wc).Trim());
         }
 
-        // §4 #42: a working copy as svn 1.7 left it (format 29, no inherited_props column; svn 1.14 makes only its own
+        // A working copy as svn 1.7 left it (format 29, no inherited_props column; svn 1.14 makes only its own
         // format 31). The first confirmation is declined and nothing changes; the second upgrades it.
         public void UpgradeWorkingCopyFormat()
         {
@@ -161,7 +161,7 @@ namespace PriveLix.Tests
             Assert.Equal("", WorkerFixture.Svn("status", Wc).Trim());
         }
 
-        // §4 #45: the root given by hand (the solution folder) is stored in the solution and the program follows it.
+        // The root given by hand (the solution folder) is stored in the solution and the program follows it.
         // Mistake: a folder that is not under Subversion; the warning is answered No and the dialog stays.
         public void SetWorkingCopyRootByHand()
         {

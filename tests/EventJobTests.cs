@@ -8,7 +8,7 @@ using Xunit;
 
 namespace PriveLix.Tests
 {
-    // The event-driven jobs (shared/notes/jobs.md §5b) and the editor and Pending Changes jobs (§4 rows 18-36) that
+    // The event-driven jobs and the editor and Pending Changes jobs that
     // JobTests does not already run, through VsHost and the Coordinator on the JobTests working copy
     // (trunk/Demo/Demo.sln, Demo/App/App.csproj, Foo.cs, Bar.cs), the worker doing the Subversion work. Not derived
     // from JobTests, so that its own tests do not run again here.
@@ -35,7 +35,7 @@ namespace PriveLix.Tests
     {
         string Baz => Path.Combine(App, "Baz.cs");
 
-        // §5b Connect when the solution opens (status known, WC URL known and remembered for the switch combo), and
+        // Connect when the solution opens (status known, WC URL known and remembered for the switch combo), and
         // disconnect when it closes.
         public void ConnectOnOpenAndDisconnectOnClose()
         {
@@ -49,7 +49,7 @@ namespace PriveLix.Tests
             });
         }
 
-        // §5b Auto-refresh: a file changed on disk turns yellow without Refresh Status.
+        // Auto-refresh: a file changed on disk turns yellow without Refresh Status.
         public void StatusFollowsChangesOnDisk()
         {
             InVs((vs, output) =>
@@ -60,7 +60,7 @@ namespace PriveLix.Tests
             });
         }
 
-        // §4 #22 next / previous change in the editor, #18 revert the whole file to its committed text.
+        // Next / previous change in the editor, revert the whole file to its committed text.
         public void QuickDiffGoesFromChangeToChangeAndRevertsTheFile()
         {
             string committed = File.ReadAllText(Foo);
@@ -83,7 +83,7 @@ namespace PriveLix.Tests
             });
         }
 
-        // §4 #24 Edit conflicts of a real text conflict through the internal merge model: accepted, it is resolved.
+        // Edit conflicts of a real text conflict through the internal merge model: accepted, it is resolved.
         public void EditConflictsMergesAndResolves()
         {
             MakeConflict();
@@ -102,7 +102,7 @@ namespace PriveLix.Tests
             Assert.Contains("int both;", File.ReadAllText(Foo));
         }
 
-        // §4 #25 Mark resolved: offered for the conflicted file; TortoiseProc resolve of it.
+        // Mark resolved: offered for the conflicted file; TortoiseProc resolve of it.
         public void MarkResolved()
         {
             MakeConflict();
@@ -116,7 +116,7 @@ namespace PriveLix.Tests
             Assert.Equal(new[] { "TortoiseProc.exe /command:resolve /path:" + Foo + " /notempfile" }, Tortoise());
         }
 
-        // §4 #30 open a file from Pending Changes, #32 view it in Solution Explorer.
+        // Open a file from Pending Changes, view it in Solution Explorer.
         public void PendingChangesOpenAndViewInSolutionExplorer()
         {
             File.AppendAllText(Foo, "// changed\n");
@@ -131,7 +131,7 @@ namespace PriveLix.Tests
             });
         }
 
-        // §4 #38/#39 Branch and Switch from Pending Changes: Branch only on a working-copy root row.
+        // Branch and Switch from Pending Changes: Branch only on a working-copy root row.
         public void PendingChangesBranchAWorkingCopyRoot()
         {
             File.AppendAllText(Foo, "// changed\n");
@@ -149,8 +149,8 @@ namespace PriveLix.Tests
                 "TortoiseProc.exe /command:switch /path:" + Wc + " /notempfile" }, Tortoise());
         }
 
-        // §4 #31 double-click in Pending Changes (by default: the changes, in the VS diff window against the committed
-        // text), #34 next changed file (opened, the caret on its first change).
+        // Double-click in Pending Changes (by default: the changes, in the VS diff window against the committed
+        // text), next changed file (opened, the caret on its first change).
         public void PendingChangesDoubleClickAndNextFile()
         {
             File.WriteAllText(Bar, File.ReadAllText(Bar).Replace("}", "    int c;\n}"));
@@ -176,7 +176,7 @@ namespace PriveLix.Tests
             });
         }
 
-        // §4 #20 revert folder properties only, from Pending Changes (confirmed): the folder's property change goes.
+        // Revert folder properties only, from Pending Changes (confirmed): the folder's property change goes.
         public void PendingChangesRevertFolderProperties()
         {
             WorkerFixture.Svn("propset", "svn:ignore", "*.log", App);
@@ -192,7 +192,7 @@ namespace PriveLix.Tests
             Assert.StartsWith("M", Status(Foo));
         }
 
-        // §4 #33 show unversioned files in Pending Changes, #29 delete an unversioned one (to the trash).
+        // Show unversioned files in Pending Changes, delete an unversioned one (to the trash).
         public void PendingChangesShowUnversionedAndDelete()
         {
             File.WriteAllText(Baz, "class Baz {}\n");

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace PriveLix.Tests
 {
-    // §4 #44 from the File menu (FileMenuGetSolution): the newer Get Solution, GetSolutionCommand over
+    // From the File menu (FileMenuGetSolution): the newer Get Solution, GetSolutionCommand over
     // GetSolutionContentViewModel. Its wizard and solution list are WPF views; here the test acts the user's part at
     // their view models, calling them as the wizard pages do (009 GetSolutionRepositoryURLPage, GetSolutionWcLocationPage,
     // WizardConfirmationPage). One of the EventJobTests, in the working copy JobTests makes.

@@ -19,7 +19,7 @@ using Xunit;
 
 namespace PriveLix.Tests
 {
-    // One short test per job (shared/notes/jobs.md §4 to §7), run as VS runs the program: the Visual Studio stand-in
+    // One short test per job, run as VS runs the program: the Visual Studio stand-in
     // (stubs/VsHost) creates the Coordinator as the package does and opens a solution in a working copy made here
     // with svnadmin/svn; each test raises the command ids and events VS raises, the worker does the Subversion work,
     // and the TortoiseSVN stand-ins record their command lines.
@@ -68,7 +68,7 @@ namespace PriveLix.Tests
             }
         }
 
-        // §4 TortoiseSVN commands: TortoiseProc (TortoiseMerge for a patch) gets the verb and the path the command takes
+        // TortoiseSVN commands: TortoiseProc (TortoiseMerge for a patch) gets the verb and the path the command takes
         // from Solution Explorer's selection (Foo.cs), the active document (Foo.cs, caret on line 3) or the working-copy
         // root (main menu).
         [Theory]
@@ -102,7 +102,7 @@ namespace PriveLix.Tests
             Assert.Equal(new[] { string.Format(commandLine, Foo, Wc) }, Tortoise());
         }
 
-        // §4 #15 Release lock: offered for a file locked in the working copy; TortoiseProc unlock of it.
+        // Release lock: offered for a file locked in the working copy; TortoiseProc unlock of it.
         [Fact]
         public void ReleaseLockOfLockedItem()
         {
@@ -144,7 +144,7 @@ namespace PriveLix.Tests
             Assert.Equal(new[] { "TortoiseProc.exe /command:cleanup /path:" + Path.Combine(Wc, "Demo") + " /notempfile" }, Tortoise());
         }
 
-        // §5b Status icons: Solution Explorer shows an unchanged file green and a changed one yellow.
+        // Status icons: Solution Explorer shows an unchanged file green and a changed one yellow.
         [Fact]
         public void StatusIconsOfChangedAndUnchangedFiles()
         {
@@ -156,7 +156,7 @@ namespace PriveLix.Tests
             });
         }
 
-        // §4 #36 Refresh status: a change made outside VS shows after Refresh Status.
+        // Refresh status: a change made outside VS shows after Refresh Status.
         [Fact]
         public void RefreshStatusShowsOutsideChange()
         {
@@ -169,7 +169,7 @@ namespace PriveLix.Tests
             });
         }
 
-        // §5 Pending Changes: the window lists the changed file; §4 #19 Revert from it (confirmed) reverts the file.
+        // Pending Changes: the window lists the changed file; Revert from it (confirmed) reverts the file.
         [Fact]
         public void PendingChangesListAndRevert()
         {
@@ -185,7 +185,7 @@ namespace PriveLix.Tests
             Assert.Equal("", Status(Foo));
         }
 
-        // §5b Add, rename and delete in Solution Explorer become svn add, move and delete.
+        // Add, rename and delete in Solution Explorer become svn add, move and delete.
         [Fact]
         public void SolutionExplorerAddRenameRemove()
         {
@@ -204,7 +204,7 @@ namespace PriveLix.Tests
             Assert.False(File.Exists(Foo));
         }
 
-        // §4 #26 Add to Subversion of an unversioned file selected in Solution Explorer.
+        // Add to Subversion of an unversioned file selected in Solution Explorer.
         [Fact]
         public void AddSelectedItem()
         {
@@ -221,7 +221,7 @@ namespace PriveLix.Tests
             Assert.Equal("A       " + baz, Status(baz));
         }
 
-        // §4 #27 Exclude: the file leaves version control, stays on disk and is ignored.
+        // Exclude: the file leaves version control, stays on disk and is ignored.
         [Fact]
         public void ExcludeSelectedItem()
         {
@@ -237,7 +237,7 @@ namespace PriveLix.Tests
             Assert.Contains("Bar.cs", WorkerFixture.Svn("propget", "svn:ignore", App));
         }
 
-        // §4 #28 Add to ignore list from Pending Changes: svn:ignore of the parent folder names the file.
+        // Add to ignore list from Pending Changes: svn:ignore of the parent folder names the file.
         [Fact]
         public void AddToIgnoreListFromPendingChanges()
         {
@@ -256,7 +256,7 @@ namespace PriveLix.Tests
             Assert.Contains("build.log", WorkerFixture.Svn("propget", "svn:ignore", App));
         }
 
-        // §5b Quick diff: the changed line of an open document gets a marker; §4 #21 reverting that block brings
+        // Quick diff: the changed line of an open document gets a marker; reverting that block brings
         // back the committed text in the editor.
         [Fact]
         public void QuickDiffMarkerAndRevertBlock()
@@ -274,7 +274,7 @@ namespace PriveLix.Tests
             });
         }
 
-        // §5b QueryEdit on a file with svn:needs-lock: the first edit asks TortoiseProc to lock it.
+        // QueryEdit on a file with svn:needs-lock: the first edit asks TortoiseProc to lock it.
         [Fact]
         public void EditOfNeedsLockFileGetsLock()
         {
@@ -290,7 +290,7 @@ namespace PriveLix.Tests
             Assert.Equal(new[] { "TortoiseProc.exe /command:lock /path:" + Foo + " /notempfile" }, Tortoise());
         }
 
-        // §7 Options: Tools > Options shows the General and Code Review pages; on OK each page stores what it shows. An
+        // Options: Tools > Options shows the General and Code Review pages; on OK each page stores what it shows. An
         // ignore pattern with a slash is refused with its message and the dialog stays open.
         [Fact]
         public void OptionsPagesStoreTheirSettings()

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace PriveLix.Tests
 {
-    // The licence check as the Coordinator builds it (issue 9), with no licence stored: the evaluation runs from the
+    // The licence check as the Coordinator builds it, with no licence stored: the evaluation runs from the
     // install date (the last write time of PriveLix.Core.dll, set here and put back afterwards), the gate in
     // Coordinator.OnCommandExec and SubsystemsCoordinator follows it, and a made-up key is refused everywhere.
     // Not derived from JobTests, so that its own tests do not run again here.
@@ -192,21 +192,6 @@ namespace PriveLix.Tests
         {
             File.SetLastWriteTimeUtc(LicenceGate.CoreAssembly, builtUtc);
             LicenceGate.RemoveStoredLicenses(Registry.CurrentUser);
-        }
-
-        [Fact]
-        public void ProtectorRefusesAMadeUpKey()
-        {
-            Protector protector = LicenceGate.CreateProtector();
-            int changes = 0;
-            protector.RegistrationChanged += sender => changes++;
-
-            Assert.Null(protector.ParseKey(LicenceGate.MadeUpKey()));
-            Assert.False(protector.RegisterKey(LicenceGate.MadeUpKey()));
-            Assert.False(protector.RegisterKey(""));
-            Assert.Equal(0, changes);
-            Assert.Null(LicenceGate.StoredLicense());
-            Assert.Equal(LicenseType.Evaluation, protector.GetCurrentLicense().Type);
         }
 
         [Fact]

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace PriveLix.Tests
 {
-    // §4 #5 Commit one changed block (Quick Diff Commit, 0xA1A). Its panel is a WPF view, which does not run here;
+    // Commit one changed block (Quick Diff Commit, 0xA1A). Its panel is a WPF view, which does not run here;
     // the parts under it do: the command offered on a block of the program's quick diff, the text to commit built
     // from the markers (QuickDiffUtils over the locked editor buffer, as QuickDiffController.CommitSelection builds
     // it), and the worker's partial commit of that text.

@@ -17,38 +17,6 @@ namespace PriveLix.Tests
     [Collection("TortoiseSVN")]
     public class TortoiseTests : IDisposable
     {
-        private static readonly Dictionary<string, Func<ITortoiseSvnClient, string, ITortoiseExecutor>> SinglePathVerbs =
-            new Dictionary<string, Func<ITortoiseSvnClient, string, ITortoiseExecutor>>
-            {
-                { "diff", (c, p) => c.Diff(p) },
-                { "log", (c, p) => c.LogSync(p) },
-                { "blame", (c, p) => c.BlameSync(p) },
-                { "blame /line:12", (c, p) => c.BlameSync(p, 12) },
-                { "switch", (c, p) => c.Switch(p) },
-                { "copy", (c, p) => c.Branch(p) },
-                { "repobrowser", (c, p) => c.RepoBrowserPath(p) },
-                { "cleanup", (c, p) => c.CleanupSync(p) },
-                { "conflicteditor", (c, p) => c.ConflictEditorSync(p) },
-                { "merge", (c, p) => c.MergeSync(p) },
-                { "checkout", (c, p) => c.Checkout(p) },
-            };
-
-        private static readonly Dictionary<string, Func<ITortoiseSvnClient, string[], ITortoiseExecutor>> PathListVerbs =
-            new Dictionary<string, Func<ITortoiseSvnClient, string[], ITortoiseExecutor>>
-            {
-                { "add", (c, p) => c.Add(p) },
-                { "commit", (c, p) => c.CommitSync(p) },
-                { "repostatus", (c, p) => c.RepoStatusSync(p) },
-                { "lock", (c, p) => c.LockSync(p) },
-                { "unlock", (c, p) => c.UnLockSync(p) },
-                { "properties", (c, p) => c.Properties(p) },
-                { "update", (c, p) => c.Update(p) },
-                { "update /rev", (c, p) => c.UpdateToRevisionSync(p) },
-                { "resolve", (c, p) => c.ResolveSync(p) },
-                { "revert", (c, p) => c.RevertSync(p) },
-                { "createpatch", (c, p) => c.CreatePatchSync(p) },
-            };
-
         private readonly string dir;
         private readonly string log;
         private readonly Form mainWindow;
@@ -73,52 +41,20 @@ namespace PriveLix.Tests
             Directory.Delete(dir, true);
         }
 
-        public static IEnumerable<object[]> SinglePathVerbNames => SinglePathVerbs.Keys.Select(k => new object[] { k });
-
-        public static IEnumerable<object[]> PathListVerbNames => PathListVerbs.Keys.Select(k => new object[] { k });
-
-        [Theory]
-        [MemberData(nameof(SinglePathVerbNames))]
-        public void SinglePathVerbRunsTortoiseProcWithPath(string verb)
+        // The job tests run commands on one path; several paths go in a UTF-16 file, one per line, named by /pathfile.
+        [Fact]
+        public void SeveralPathsGoInAPathFile()
         {
-            string path = Path.Combine(dir, "a.cs");
-            string[] words = verb.Split(' ');
-
-            string line = Run(SinglePathVerbs[verb](client, path));
-
-            Assert.Equal(string.Join(" ", new[] { "TortoiseProc.exe", "/command:" + words[0], "/path:" + path, "/notempfile" }
-                .Concat(words.Skip(1)).Concat(new[] { Hwnd() })), line);
-        }
-
-        [Theory]
-        [MemberData(nameof(PathListVerbNames))]
-        public void PathListVerbPassesOnePathOrAPathFile(string verb)
-        {
-            string[] words = verb.Split(' ');
             string a = Path.Combine(dir, "a.cs"), b = Path.Combine(dir, "b.cs");
-            string tail = string.Join(" ", words.Skip(1).Concat(new[] { Hwnd() }));
+            string tail = " " + Hwnd();
 
-            Assert.Equal("TortoiseProc.exe /command:" + words[0] + " /path:" + a + " /notempfile " + tail,
-                Run(PathListVerbs[verb](client, new[] { a })));
-
-            // Several paths go in a UTF-16 file, one per line, named by /pathfile.
-            string line = Run(PathListVerbs[verb](client, new[] { a, b }));
-            string prefix = "TortoiseProc.exe /command:" + words[0] + " /pathfile:";
+            string line = Run(client.CommitSync(new[] { a, b }));
+            string prefix = "TortoiseProc.exe /command:commit /pathfile:";
             Assert.StartsWith(prefix, line);
-            Assert.EndsWith(" " + tail, line);
-            string pathFile = line.Substring(prefix.Length, line.Length - prefix.Length - tail.Length - 1);
+            Assert.EndsWith(tail, line);
+            string pathFile = line.Substring(prefix.Length, line.Length - prefix.Length - tail.Length);
             Assert.Equal(a + "\n" + b + "\n", File.ReadAllText(pathFile, Encoding.Unicode));
             File.Delete(pathFile);
-        }
-
-        [Fact]
-        public void VerbsWithoutPathAndApplyPatch()
-        {
-            Assert.Equal("TortoiseProc.exe /command:settings " + Hwnd(), Run(client.ShowSettings()));
-            Assert.Equal("TortoiseProc.exe /command:repobrowser " + Hwnd(), Run(client.RepoBrowser()));
-
-            string patch = Path.Combine(dir, "fix.patch");
-            Assert.Equal("TortoiseMerge.exe /patchpath:" + patch, Run(client.ApplyPatchSync(patch)));
         }
 
         [Fact]

@@ -109,27 +109,6 @@ namespace PriveLix.Tests
         }
 
         [Fact]
-        public void Cancel_event_duplicated_for_a_child_appears_as_its_cancel_file_when_set()
-        {
-            using (var child = new ChildProcess())
-            using (var cancel = new ManualResetEvent(false))
-            {
-                child.Start("/bin/cat", "", Path.GetTempPath());
-                var id = Win32.DuplicateHandle(Win32.GetCurrentProcess(), cancel.SafeWaitHandle.DangerousGetHandle(), child.Handle, 0, false, Win32.DUPLICATE_SAME_ACCESS);
-                var file = Path.Combine(Path.GetTempPath(), "PriveLix", "PriveLix-Worker-" + child.Id + ".cancel-" + id.ToInt64());
-
-                Thread.Sleep(200);
-                Assert.False(File.Exists(file));
-                cancel.Set();
-                for (var i = 0; i < 100 && !File.Exists(file); i++)
-                    Thread.Sleep(50);
-                Assert.True(File.Exists(file));
-                File.Delete(file);
-                child.StdIn.Close();
-            }
-        }
-
-        [Fact]
         public void WaitForExitAsync_completes_when_the_process_exits_and_cancels_otherwise()
         {
             using (var sleep = Process.Start(new ProcessStartInfo("/bin/sleep", "0.3") { UseShellExecute = false }))

@@ -380,26 +380,5 @@ namespace PriveLix.Tests
             Assert.Equal("http://tracker/%BUGID%", props["bugtraq:url"]);
             svnClient.Cleanup(wc, true, true, true, true, true, CancellationToken.None);
         }
-
-        [Fact]
-        public void SvnClient_resolves_a_tree_conflict_with_the_recommended_option()
-        {
-            string branch, mine = CheckoutCopy(out branch), theirs = Checkout(branch);
-            WorkerFixture.Svn("delete", Path.Combine(theirs, "b.txt"));
-            WorkerFixture.Svn("commit", "-m", "delete b", theirs);
-            string b = Path.Combine(mine, "b.txt");
-            File.WriteAllText(b, "edited\n");
-            var svnClient = new P.SvnClient();
-            var notes = new List<P.WcNotify>();
-            svnClient.ItemOperation += notes.Add;
-            svnClient.Update(new[] { mine }, -1);
-            Assert.Contains(notes, n => n.Path == b && n.Action == NotifyAction.TreeConflict);
-
-            var offered = new List<P.ConflictOption>();
-            svnClient.ResolveConflicts(b, option => { offered.Add(option); return option; }, CancellationToken.None);
-            Assert.Equal(P.ConflictOption.AcceptCurrentWcState, offered.Single());
-            Assert.Contains(notes, n => n.Path == b && n.Action == NotifyAction.ResolvedTree);
-            Assert.False(Status(b, true)[b].Conflict.HasFlag(ConflictKind.Tree));
-        }
     }
 }

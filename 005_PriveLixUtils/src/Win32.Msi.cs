@@ -8,11 +8,9 @@ namespace PriveLix.Utils
     /// <summary>
     /// The Windows Installer calls of VersionRetriever (msi.dll). Under Mono on Linux there is no msi.dll: there they
     /// read the product registrations where Windows Installer keeps them in the registry (HKLM, packed GUIDs).
-    /// Belongs to PriveLix.Utils' Win32 (a part of that partial class; here until it moves there).
     /// </summary>
-    internal static partial class Win32
+    public static partial class Win32
     {
-        public const int ERROR_SUCCESS = 0;
         private const int ERROR_MORE_DATA = 234;
         private const int ERROR_NO_MORE_ITEMS = 259;
         private const int ERROR_UNKNOWN_PRODUCT = 1605;
@@ -27,14 +25,9 @@ namespace PriveLix.Utils
         [DllImport("msi.dll", CharSet = CharSet.Unicode, EntryPoint = "MsiGetProductInfoW")]
         private static extern int MsiGetProductInfoNative(string szProduct, string szProperty, StringBuilder lpValueBuf, ref int pcchValueBuf);
 
-        private static bool IsWindowsInstaller
-        {
-            get { return Environment.OSVersion.Platform == PlatformID.Win32NT; }
-        }
-
         public static int MsiEnumRelatedProducts(string upgradeCode, int reserved, int productIndex, StringBuilder productBuf)
         {
-            if (IsWindowsInstaller)
+            if (IsWindows)
                 return MsiEnumRelatedProductsNative(upgradeCode, reserved, productIndex, productBuf);
 
             using (RegistryKey key = Registry.LocalMachine.OpenSubKey(UpgradeCodesKey + PackGuid(upgradeCode)))
@@ -50,7 +43,7 @@ namespace PriveLix.Utils
 
         public static int MsiGetProductInfo(string product, string property, StringBuilder valueBuf, ref int valueBufLength)
         {
-            if (IsWindowsInstaller)
+            if (IsWindows)
                 return MsiGetProductInfoNative(product, property, valueBuf, ref valueBufLength);
 
             using (RegistryKey key = Registry.LocalMachine.OpenSubKey(ProductsKey + PackGuid(product) + @"\InstallProperties"))
