@@ -103,11 +103,13 @@ namespace PriveLix.Tests
         }
 
         // §4 #40: "Switch to other branch..." from the working-copy URL combo, then the URL the combo shows.
-        // Mistake: a branch that does not exist; the switch fails with svn's message and the dialog stays.
+        // Mistake: a branch that does not exist; the switch fails with svn's message and the dialog stays. The URL is
+        // then cut back to branches, and the branch is picked in the repository browser ("...").
         public void SwitchFromTheWorkingCopyUrlCombo()
         {
             string branch = RepoUrl + "/branches/b1";
             WorkerFixture.Svn("copy", "-m", "b1", RepoUrl + "/trunk", branch);
+            WorkerFixture.Svn("mkdir", "-m", "tags", RepoUrl + "/tags");
             List<string> messages = null;
             InVs((vs, output) =>
             {
@@ -122,7 +124,21 @@ namespace PriveLix.Tests
                     ok.PerformClick();
                     Until(() => messages.Count == 1, "the switch error");
                     Assert.True(d.Visible);
-                    url.Text = branch;
+                    url.Text = RepoUrl + "/branches";
+                    WhenShown<BrowseDialog>(b =>
+                    {
+                        TreeView tree = Find<TreeView>(b, "ctlTreeView");
+                        Until(() => tree.SelectedNode != null, "the repository's folders");
+                        TreeNode root = tree.Nodes.Cast<TreeNode>().Single();
+                        Assert.Equal(RepoUrl, root.Text);
+                        Assert.Equal(new[] { "branches", "tags", "trunk" }, root.Nodes.Cast<TreeNode>().Select(n => n.Text));
+                        Assert.Equal("branches", tree.SelectedNode.Text);
+                        tree.SelectedNode.Expand();
+                        tree.SelectedNode = tree.SelectedNode.Nodes.Cast<TreeNode>().Single(n => n.Text == "b1");
+                        Find<Button>(b, "btnOK").PerformClick();
+                    });
+                    Find<Button>(d, "btnBrowse").PerformClick();
+                    Assert.Equal(branch, url.Text);
                     ok.PerformClick();
                 });
                 string[] list = (string[])vs.Exec(Commands.WCRootComboGetList, null);

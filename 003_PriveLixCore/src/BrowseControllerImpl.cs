@@ -19,12 +19,9 @@ namespace PriveLix.Core
 
         private class NaturalComparer : IComparer<string>
         {
-            [DllImport("shlwapi.dll", CharSet = CharSet.Unicode, EntryPoint = "StrCmpLogical")]
-            private static extern int StrCmpLogical(String psz1, String psz2);
-
             public int Compare(string x, string y)
             {
-                return StrCmpLogical(x, y);
+                return Win32.StrCmpLogical(x, y);
             }
         }
 
@@ -145,12 +142,12 @@ namespace PriveLix.Core
 
         private static IEnumerable<String> SplitRelativePath(String path)
         {
-            return path.Split(new Char[] { Path.AltDirectorySeparatorChar }, StringSplitOptions.RemoveEmptyEntries);
+            return path.Split(new Char[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
         }
 
         private static String JoinRelativePaths(String relativePath, String component)
         {
-            return relativePath == "" ? component : relativePath + Path.AltDirectorySeparatorChar + component;
+            return relativePath == "" ? component : relativePath + '/' + component;
         }
 
         private static NodeData GetNodeData(IBrowseDialogNode node)

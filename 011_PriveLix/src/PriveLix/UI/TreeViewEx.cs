@@ -21,6 +21,8 @@ namespace PriveLix.UI
 
     private bool noHorizontalScroll;
 
+    private TreeNode selectedNode;
+
     [DllImport("uxtheme.dll", CharSet = CharSet.Unicode)]
     private static extern int SetWindowTheme(IntPtr hWnd, string pszSubAppName, string pszSubIdList);
 
@@ -65,6 +67,21 @@ namespace PriveLix.UI
       }
     }
 
+    /// <summary>
+    /// Still answers once the handle is gone (a closed dialog), as on Windows; Mono's TreeView forgets it then.
+    /// </summary>
+    public new TreeNode SelectedNode
+    {
+      get { return IsHandleCreated ? base.SelectedNode : this.selectedNode; }
+      set { base.SelectedNode = this.selectedNode = value; }
+    }
+
+    protected override void OnHandleDestroyed(EventArgs e)
+    {
+      this.selectedNode = base.SelectedNode;
+      base.OnHandleDestroyed(e);
+    }
+
     public void SetPlusIcon(TreeNode node, bool visible)
     {
       if (visible)
@@ -90,7 +107,7 @@ namespace PriveLix.UI
 
     private static void RemovePlaceholder(TreeNode node)
     {
-      if (node.Nodes.Count == 1 && node.Nodes[0].Tag == PlaceholderTag)
+      if (node.Nodes.Count > 0 && node.Nodes[0].Tag == PlaceholderTag)
       {
         node.Nodes.RemoveAt(0);
       }
