@@ -97,13 +97,15 @@ namespace PriveLix.Tests
             File.SetLastWriteTimeUtc(CoreAssembly, DateTime.UtcNow.AddDays(-31));
             string key = MadeUpKey();
             bool? okEnabled = null, stayedOpen = null;
-            string checkResult = null;
+            string checkResult = null, dialogStatus = null, screenStatus = null;
             InVs((vs, output) =>
             {
                 WhenShown<LicenseInformationDialog>(d =>
                 {
+                    dialogStatus = VisibleLine(Find<TabbedRichTextBox>(d, "tbLicenseInformation"), "Status:");
                     WhenShown<EnterLicenseDialog>(e =>
                     {
+                        screenStatus = VisibleLine(Find<TextBox>(e, "tbLicenseInfo"), "Status:");
                         e.Key = key;
                         okEnabled = e.OKEnabled;
                         checkResult = Find<LinkLabel>(e, "lbCheckResult").Text;
@@ -116,12 +118,27 @@ namespace PriveLix.Tests
                 });
                 vs.Exec(Commands.Registration, null);
 
+                string expired = "Expired on " + DateTime.UtcNow.AddDays(-31).Date.AddDays(30).ToShortDateString();
+                Assert.Equal("Status:\t" + expired, dialogStatus);
+                Assert.Equal("Status: " + expired, screenStatus);
                 Assert.False(okEnabled);
                 Assert.Equal("The license key is not valid.", checkResult);
                 Assert.True(stayedOpen);
                 Assert.Null(StoredLicense());
                 Assert.Empty(Tortoise());
             });
+        }
+
+        // The line of the box that starts with label when the whole line lies within the box's height; otherwise what
+        // keeps it from being read (asserted by the caller, as a failed assertion here would be lost in the dialog's loop).
+        static string VisibleLine(TextBoxBase box, string label)
+        {
+            int line = Array.FindIndex(box.Lines, l => l.StartsWith(label, StringComparison.Ordinal));
+            if (line < 0)
+                return "no " + label + " line in: " + box.Text;
+            int bottom = box.GetPositionFromCharIndex(box.GetFirstCharIndexFromLine(line)).Y + box.Font.Height;
+            return bottom <= box.ClientSize.Height ? box.Lines[line]
+                : String.Format("{0} (ends at {1}, box {2} high)", box.Lines[line], bottom, box.ClientSize.Height);
         }
 
         // As Coordinator.InitializeProtector builds it.

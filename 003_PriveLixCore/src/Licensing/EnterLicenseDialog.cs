@@ -20,7 +20,7 @@ namespace PriveLix.Core.Licensing
             this.protector = protector;
             this.Text = "Enter PriveLix License";
             this.KeyAreaVisible = true;
-            SetLicenseInformation(LicenseInformationFormatter.Format(protector.GetCurrentLicense(), DateTime.UtcNow));
+            SetLicenseInformation(LicenseInformationFormatter.Format(protector.GetCurrentLicense(), DateTime.UtcNow, true));
             this.KeyChanged += OnKeyChanged;
             OnKeyChanged(this, EventArgs.Empty);
         }

@@ -98,7 +98,7 @@ namespace PriveLix.Core.Licensing {
         }
 
         private void UpdateLicenseInformation() {
-            string licenseInformation = LicenseInformationFormatter.FormatTabbed( protector.GetCurrentLicense(), System.DateTime.UtcNow );
+            string licenseInformation = LicenseInformationFormatter.FormatTabbed( protector.GetCurrentLicense(), System.DateTime.UtcNow, true );
             this.tbLicenseInformation.Text = licenseInformation;
 
             this.UpdateCommunityLicenseWarning();
