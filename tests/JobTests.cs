@@ -222,21 +222,28 @@ namespace PriveLix.Tests
             Assert.Contains("build.log", WorkerFixture.Svn("propget", "svn:ignore", App));
         }
 
-        // §5b Quick diff: the changed line of an open document gets a marker; §4 #21 reverting that block brings
-        // back the committed text in the editor.
+        // §5b Quick diff: the line typed in an open document gets a marker, unsaved, and Next Change goes to it; §4 #21
+        // reverting that block brings back the committed text in the editor, and no change is left to go to.
         [Fact]
         public void QuickDiffMarkerAndRevertBlock()
         {
             string committed = File.ReadAllText(Foo);
-            File.WriteAllText(Foo, committed.Replace("int a;", "int changed;"));
             InVs((vs, output) =>
             {
-                HostTextBuffer buffer = vs.Editor.Open(Foo);
-                Until(() => buffer.Markers.Length > 0, "a quick diff marker");
+                Program.Do(vs, new[] { "--doc", Foo }, 0);
+                Program.Do(vs, new[] { "--type", Foo + ":3", "    int changed;" }, 0);
+                HostTextBuffer buffer = vs.Editor.Find(Foo);
+                Until(() => buffer.Markers.Length > 0 && vs.GetPathStatus(Foo) == PathStatus.Yellow, "a quick diff marker, Foo.cs yellow");
+                Program.Pump(1000); // the quick diff's work for the status change is done: only the edits below redo it
                 Assert.Equal(2, buffer.Markers.Single().ModifiedStart);
-                buffer.CaretLine = 2;
+                vs.Exec(Commands.QuickDiffNext, null);
+                Assert.Equal(2, buffer.CaretLine);
                 vs.Exec(Commands.QuickDiffRevert, null);
                 Assert.Equal(committed, buffer.Text);
+                Until(() => buffer.Markers.Length == 0, "no quick diff marker");
+                buffer.CaretLine = 0;
+                vs.Exec(Commands.QuickDiffNext, null);
+                Assert.Equal(0, buffer.CaretLine);
             });
         }
 

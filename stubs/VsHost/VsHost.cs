@@ -535,7 +535,9 @@ namespace VsHost
                 return null;
             if (VisualStudioHost.SamePath(project.ProjectFileName, path))
                 return new SelectedItemInfo(path, ItemType.Project, new HierarchyItem(project, null), 0);
-            return new SelectedItemInfo(path, Directory.Exists(path) ? ItemType.Directory : ItemType.File, new HierarchyItem(project, path), 0);
+            if (Directory.Exists(path))
+                return new SelectedItemInfo(path.TrimEnd(System.IO.Path.DirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar, ItemType.Directory, new HierarchyItem(project, path), 0);
+            return new SelectedItemInfo(path, ItemType.File, new HierarchyItem(project, path), 0);
         }
 
         public ProjectInfo GetSelectedProjectInfo() { return Selected.Length == 0 ? null : host.ProjectOf(Selected[0]); }
@@ -681,7 +683,6 @@ namespace VsHost
     {
         readonly HostTextManager manager;
         Encoding encoding;
-        bool suppressEvents;
         int version;
         readonly System.Runtime.CompilerServices.StrongBox<LineSpan> editedArea = new System.Runtime.CompilerServices.StrongBox<LineSpan>();
 
@@ -745,7 +746,8 @@ namespace VsHost
         // ITextBuffer
         public ITextView[] GetViews() { return new ITextView[] { View }; }
         public ILockedTextBuffer GetReadLock() { return this; }
-        public void SuppressTrackChanges(bool suppress) { suppressEvents = suppress; }
+        /// <summary>Hides VS's own track-changes margin, which this editor does not draw; the change events go on.</summary>
+        public void SuppressTrackChanges(bool suppress) { }
         public ITextDocument Document { get { return new LockedTextBufferDocument(this); } }
         public ITextBufferSnapshot GetCurrentSnapshot() { return new LockedTextBufferSnapshot(this, version, editedArea); }
 
@@ -783,8 +785,7 @@ namespace VsHost
             Text = Text.Substring(0, start) + origText + Text.Substring(Offset(stopLine, stopPos));
             version++;
             SetDirty(true);
-            if (!suppressEvents)
-                manager.OnChanged(this, startLine, startLine + LineBreak.Matches(origText).Count);
+            manager.OnChanged(this, startLine, startLine + LineBreak.Matches(origText).Count);
         }
 
         /// <summary>Typing in the editor: the lines from startLine to stopLine (exclusive) become the given text.</summary>
