@@ -117,6 +117,22 @@ namespace PriveLix.Tests
             Assert.Equal(new[] { "TortoiseProc.exe /command:unlock /path:" + Foo + " /notempfile" }, Tortoise());
         }
 
+        // Open in web interface from the code window: the working copy has no webviewer property, so the user is told
+        // to configure one.
+        [Fact]
+        public void OpenInWebInterfaceAsksForItsProperty()
+        {
+            List<string> messages = null;
+            InVs((vs, output) =>
+            {
+                messages = AnswerOk();
+                vs.Editor.Open(Foo).CaretLine = 2;
+                vs.Exec(Commands.CodeOpenWebInterface, null);
+                Until(() => messages.Count > 0, "message box");
+            });
+            Assert.StartsWith("Web interface properties are not configured\n", messages.Single());
+        }
+
         // Cleanup: greyed with no solution and on one not under version control; on a working copy the main menu offers
         // it and the solution's context menu hides it, unless the last operation was interrupted (its work queue holds an
         // item): then both offer it, and after the cleanup the subsystems restart and find the copy versioned again.

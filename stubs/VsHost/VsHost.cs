@@ -1107,7 +1107,11 @@ namespace VsHost
         public IDialogView CreateSelectSolutionView(ISelectSolutionViewModel viewModel) { if (SelectSolutionView == null) throw Wpf(); return SelectSolutionView(viewModel); }
         public void ShowOutdatedLicenseMessageBox(string linkHref) { throw Wpf(); }
         public ThemedMessageBoxResult ShowThemedMessageBox(IntPtr parentWindow, string mainInstruction, string text, ThemedMessageBoxConstants.Icon icon,
-            ThemedMessageBoxConstants.CommonButton commonButtons, ThemedMessageBoxButton[] customButtons = null, bool useLinks = false, bool canBeSuppressed = false) { throw Wpf(); }
+            ThemedMessageBoxConstants.CommonButton commonButtons, ThemedMessageBoxButton[] customButtons = null, bool useLinks = false, bool canBeSuppressed = false)
+        {
+            ShowMessageBox(mainInstruction + "\n" + text);
+            return new ThemedMessageBoxResult();
+        }
     }
 
     public class HostUIContextManager : IUIContextManager
