@@ -27,6 +27,7 @@ namespace PriveLix.Tests
         [Fact] public void AddSolutionToANewRepository() { jobs.AddSolutionToANewRepository(); }
         [Fact] public void GetSolutionFromSubversion() { jobs.GetSolutionFromSubversion(); }
         [Fact] public void SwitchFromTheWorkingCopyUrlCombo() { jobs.SwitchFromTheWorkingCopyUrlCombo(); }
+        [Fact] public void SwitchOverHttpsAsksToTrustTheCertificate() { jobs.SwitchOverHttpsAsksToTrustTheCertificate(); }
         [Fact] public void UpgradeWorkingCopyFormat() { jobs.UpgradeWorkingCopyFormat(); }
         [Fact] public void SetWorkingCopyRootByHand() { jobs.SetWorkingCopyRootByHand(); }
     }
@@ -148,6 +149,34 @@ namespace PriveLix.Tests
 
             Assert.Contains("/branches/none", messages.Single());
             Assert.Equal(branch, WorkerFixture.Svn("info", "--show-item", "url", Wc).Trim());
+        }
+
+        // The same switch in a working copy of the https server (tests/servers.sh), whose self-signed certificate svn
+        // does not trust: the user is asked whether to trust it for this session, and the switch goes on once trusted.
+        public void SwitchOverHttpsAsksToTrustTheCertificate()
+        {
+            string url = "https://127.0.0.1:8443/svn/repo/" + Guid.NewGuid().ToString("N"), wc = Path.Combine(Dir, "https-wc");
+            string trust = "--trust-server-cert-failures=unknown-ca,cn-mismatch";
+            WorkerFixture.Svn(trust, "import", "-m", "init", Path.Combine(Dir, "seed"), url + "/trunk");
+            WorkerFixture.Svn(trust, "copy", "--parents", "-m", "b1", url + "/trunk", url + "/branches/b1");
+            WorkerFixture.Svn(trust, "checkout", url + "/trunk", wc);
+            List<string> messages = null;
+            InVs((vs, output) =>
+            {
+                Until(() => ComboText(vs) == url + "/trunk", "the working-copy URL");
+                messages = AnswerMessages(text => true);
+                When(f => f.Name == "SwitchDialog", d =>
+                {
+                    Find<TextBox>(d, "txtUrl").Text = url + "/branches/b1";
+                    Find<Button>(d, "btnOK").PerformClick();
+                });
+                string[] list = (string[])vs.Exec(Commands.WCRootComboGetList, null);
+                vs.Exec(Commands.WCRootCombo, list.Last());
+                Until(() => ComboText(vs) == url + "/branches/b1", "the combo to show the branch");
+            }, Path.Combine(wc, "Demo", "Demo.sln"));
+
+            Assert.Contains(messages, m => m.StartsWith("The server certificate for ") && m.EndsWith("Do you want to trust it for this session?"));
+            Assert.Equal(url + "/branches/b1", WorkerFixture.Svn("info", "--show-item", "url", wc).Trim());
         }
 
         // A working copy as svn 1.7 left it (format 29, no inherited_props column; svn 1.14 makes only its own

@@ -73,7 +73,14 @@ namespace PriveLix.Core
 
         private SSLServerTrustCredentials OnAuthSSLServerTrust(string realm, SSLServerCertInfo certInfo, SSLServerTrustCredentials initialCreds)
         {
-            return new SSLServerTrustCredentials(initialCreds.Failures, false);
+            string prompt = String.Format("The server certificate for '{0}' could not be verified. Do you want to trust it for this session?", realm);
+
+            if (OnShowWarningMessageBox(prompt))
+            {
+                return new SSLServerTrustCredentials(initialCreds.Failures, false);
+            }
+
+            return null;
         }
 
         private string GetSolutionDir()

@@ -237,7 +237,14 @@ namespace PriveLix.Core
 
         private SSLServerTrustCredentials OnAuthSSLServerTrust(string realm, SSLServerCertInfo certInfo, SSLServerTrustCredentials initialCreds)
         {
-            return new SSLServerTrustCredentials(initialCreds.Failures, false);
+            string prompt = String.Format("The server certificate for '{0}' could not be verified. Do you want to trust it for this session?", realm);
+
+            if ((bool)threadSwitcher.Invoke(new ShowWarningMessageBoxHandler(dialog.ShowYesNoMessageBox), prompt))
+            {
+                return new SSLServerTrustCredentials(initialCreds.Failures, false);
+            }
+
+            return null;
         }
     }
 }

@@ -315,8 +315,16 @@ namespace PriveLix.Core
             return (SimpleCredentials)threadSwitcher.Invoke(_delegate, realm, initialCreds);
         }
 
+        private bool DoConfirmSSLServerTrust(String message)
+        {
+            return MessageBox.Show(this.context.VisualStudio.GetMainWindow(), message, "PriveLix", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes;
+        }
+
         private SSLServerTrustCredentials OnAuthSSLServerTrust(String realm, SSLServerCertInfo certInfo, SSLServerTrustCredentials initialCreds)
         {
+            string prompt = String.Format("The server certificate for '{0}' could not be verified. Do you want to trust it for this session?", realm);
+            if (!(bool)threadSwitcher.Invoke(new ShowWarningMessageBoxHandler(DoConfirmSSLServerTrust), prompt))
+                return null;
             return new SSLServerTrustCredentials(initialCreds.Failures, false/*do not trust permanently*/);
         }
 
