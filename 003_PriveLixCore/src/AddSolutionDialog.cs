@@ -464,6 +464,7 @@ namespace PriveLix.Core
 			{
 				this.NewRepositoryLocation = dlg.SelectedPath;
 			} 
+			dlg.Dispose();
 		}
 
 		/// <summary>
