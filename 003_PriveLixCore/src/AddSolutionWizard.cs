@@ -610,7 +610,7 @@ namespace PriveLix.Core
                 return false;
 
             string solutionName = dialog.SolutionName.Trim();
-            if (solutionName.Length == 0)
+            if (solutionName.Length == 0 || solutionName.IndexOfAny(System.IO.Path.GetInvalidPathChars()) >= 0)
                 return false;
 
             string solutionRoot = System.IO.Path.Combine(solutionLocation, solutionName);

@@ -405,6 +405,8 @@ namespace PriveLix.Core
         {
             var name = solutionName.Trim();
             var location = solutionLocation.Trim();
+            if (name.IndexOfAny(Path.GetInvalidPathChars()) >= 0 || location.IndexOfAny(Path.GetInvalidPathChars()) >= 0)
+                return string.Empty;
 
             var wcRoot = Path.Combine(location, name);
             return wcRoot;
