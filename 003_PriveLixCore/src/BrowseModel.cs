@@ -20,6 +20,7 @@ namespace PriveLix.Core
             if(session != null)
             {
                 session.Dispose();
+                session = null;
             }
             session = client.OpenRemoteSession(url);
             return session.GetRelativePath();
