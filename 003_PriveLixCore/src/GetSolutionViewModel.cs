@@ -232,7 +232,7 @@ namespace PriveLix.Core
             // Reset so the progress maximum from an earlier run does not carry over.
             this.lastTransferred = 0;
             this.statusViewModel = new OperationStatusViewModel("Get Solution from Subversion", this.Cancel);
-            this.statusView = this.context.UIFactory.CreateOperationStatusView(this.statusViewModel);
+            this.statusView = null;
 
             // The task starts before the modal view is shown; if it already finished, no view is
             // shown and awaiting it returns at once.
