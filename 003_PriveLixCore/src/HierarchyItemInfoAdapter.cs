@@ -20,6 +20,7 @@ namespace PriveLix.Core
 			if (this.hierarchyItemInfo != null)
 			{
 				this.hierarchyItemInfo.ChildDocumentNamesChanged -= OnChildDocumentNamesChanged;
+				this.hierarchyItemInfo.Dispose();
 				this.hierarchyItemInfo = null;
 			}
 		}
