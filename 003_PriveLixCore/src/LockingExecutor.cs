@@ -23,9 +23,14 @@ namespace PriveLix.Core
 
             using (ManagedSVN.Client client = new ManagedSVN.Client())
             {
-                string path = FileNameCaseResolver.CorrectPath(fileNames[0]);
-                ManagedSVN.Status status = FileStatusReceiver.GetStatus(client, path);
-                return status.IsLocked;
+                foreach (string fileName in fileNames)
+                {
+                    string path = FileNameCaseResolver.CorrectPath(fileName);
+                    ManagedSVN.Status status = FileStatusReceiver.GetStatus(client, path);
+                    if (!status.IsLocked)
+                        return false;
+                }
+                return true;
             }
         }
     }
