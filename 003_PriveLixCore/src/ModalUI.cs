@@ -61,8 +61,9 @@ namespace PriveLix.Core
                     SafeFinallyExecutor.Finally(new MethodInvoker(this.RunMessageLoopShowDialogFinally), exception);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Log.ReportException(ex);
             }
         }
 
