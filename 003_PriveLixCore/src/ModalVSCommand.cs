@@ -26,6 +26,7 @@ namespace PriveLix.Core
         {
             using (modalUI = new ModalUI(Context.VisualStudio, Context.Logger))
             {
+                endWaitingEvent.Close();
                 endWaitingEvent = new ManualResetEvent(false);
                 Context.StatusSubsystem.DisableAutomaticStatusUpdate();
                 try
