@@ -139,19 +139,20 @@ namespace PriveLix.Core
 
 		private void btnNewRepoBrowse_Click(object sender, System.EventArgs e)
 		{
-			FolderBrowserDialog dlg = new FolderBrowserDialog();
-
-			dlg.ShowNewFolderButton = true;
-			dlg.Description = "Please select folder where new Subversion repository will be created. This directory should be empty.";
-			try
+			using (FolderBrowserDialog dlg = new FolderBrowserDialog())
 			{
-				dlg.SelectedPath = FileUtils.GetLongestExistingPath(NewRepositoryLocation);
-			}
-			catch {}
+				dlg.ShowNewFolderButton = true;
+				dlg.Description = "Please select folder where new Subversion repository will be created. This directory should be empty.";
+				try
+				{
+					dlg.SelectedPath = FileUtils.GetLongestExistingPath(NewRepositoryLocation);
+				}
+				catch {}
 
-			if (dlg.ShowDialog(this) == DialogResult.OK)
-			{
-				NewRepositoryLocation = dlg.SelectedPath;
+				if (dlg.ShowDialog(this) == DialogResult.OK)
+				{
+					NewRepositoryLocation = dlg.SelectedPath;
+				}
 			}
 		}
 	}
