@@ -201,7 +201,7 @@ namespace PriveLix.Core {
         }
 
         public void SetStatusIconsStyle(StatusIconsStyle iconsStyle) {
-			var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(this.registryKey);
+			using (var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(this.registryKey))
             key.SetValue(StatusIconsStyleKeyName, (int)iconsStyle);
         }
 
@@ -210,7 +210,7 @@ namespace PriveLix.Core {
         }
 
 		public void SetPendingChangesDoubleClickAction(PendingChangesDoubleClickAction action) {
-			var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(registryKey);
+			using (var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(registryKey))
 			key.SetValue(PendingChangesDoubleClickActionKeyName, (int)action);
 		}
 
@@ -219,7 +219,7 @@ namespace PriveLix.Core {
 		}
 
 		public void SetNewProjectIgnores(string[] ignores) {
-			var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(this.registryKey);
+			using (var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(this.registryKey))
             key.SetValue(NewProjectIgnoresKeyName, ignores);
         }
 
