@@ -15,7 +15,12 @@ namespace PriveLix.Core {
 			this.dialog = null;
 		}
 
-		public void Dispose() {}
+		public void Dispose() {
+			if(dialog != null) {
+				dialog.Dispose();
+				dialog = null;
+			}
+		}
 
 		public void Exec() {
 			IVisualStudioStatusIcons iconsProvider = context.VisualStudio.VisualStudioStatusIcons;
@@ -45,6 +50,8 @@ namespace PriveLix.Core {
 			}
 			dialog.OkButtonClicked -= OnOkButtonClicked;
 			dialog.ShowTortoiseSetting -= OnShowTortoiseSetting;
+			dialog.Dispose();
+			dialog = null;
 		}
 
 		private void OnOkButtonClicked() {
