@@ -148,6 +148,8 @@ namespace PriveLix.Core
 		private static bool AllSourcesHitted( string[] sources, IEnumerable<string> targets )
 		{
 			string targetsRoot = new PathWood( targets ).GetMaxDominator();
+			if( targetsRoot == null && sources.Length > 0 )
+				return false;
 			foreach( string sourcePath in sources )
 			{
 				string mappedSourcePath = GetTargetPath( sourcePath, targetsRoot );
