@@ -165,6 +165,10 @@ namespace PriveLix.Core
                 }
                 text.Append(item.FullPath);
             }
+            if (filenames.Count == 0)
+            {
+                return;
+            }
             DataObject dataObject = new DataObject();
             dataObject.SetFileDropList(filenames);
             dataObject.SetText(text.ToString());
