@@ -277,7 +277,7 @@ namespace PriveLix.Core
                 case PendingChangesItemStatus.Conflicted:
                     return true;
                 case PendingChangesItemStatus.Ignored:
-                    return true;
+                    return false;
                 case PendingChangesItemStatus.Obstructed:
                     return true;
                 case PendingChangesItemStatus.External:

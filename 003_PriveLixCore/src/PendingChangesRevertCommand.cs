@@ -132,6 +132,7 @@ namespace PriveLix.Core
 			{
 				case WcStatusKind.None:
 				case WcStatusKind.Unversioned:
+				case WcStatusKind.Ignored:
 					return false;
 				case WcStatusKind.Normal:
 				case WcStatusKind.Added:
@@ -140,7 +141,6 @@ namespace PriveLix.Core
 				case WcStatusKind.Replaced:
 				case WcStatusKind.Modified:
 				case WcStatusKind.External:
-				case WcStatusKind.Ignored:
 				case WcStatusKind.Incomplete:
 				case WcStatusKind.Obstructed:
 				case WcStatusKind.Conflicted:

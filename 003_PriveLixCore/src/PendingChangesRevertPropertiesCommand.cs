@@ -77,6 +77,7 @@ namespace PriveLix.Core
 			{
 				case WcStatusKind.None:
 				case WcStatusKind.Unversioned:
+				case WcStatusKind.Ignored:
 					return false;
 				case WcStatusKind.Normal:
 				case WcStatusKind.Added:
@@ -86,7 +87,6 @@ namespace PriveLix.Core
 				case WcStatusKind.Modified:
 				case WcStatusKind.Merged:
 				case WcStatusKind.Conflicted:
-				case WcStatusKind.Ignored:
 				case WcStatusKind.Obstructed:
 				case WcStatusKind.External:
 				case WcStatusKind.Incomplete:
