@@ -25,11 +25,15 @@ namespace PriveLix.Core
 
 		public void Dispose()
 		{
+			Disconnect();
 			if (uiThreadControlSync != null)
 			{
 				uiThreadControlSync.Dispose();
 				uiThreadControlSync = null;
 			}
+			queueNotEmpty.Close();
+			immediateUpdate.Close();
+			stopThread.Close();
 		}
 
 		public void InvalidateBuffer(ITextBuffer textBuffer)
