@@ -37,16 +37,18 @@ namespace PriveLix.Core
 
         private void RunRepoConf(string arguments)
         {
-            var process = new Process();
-            process.StartInfo.FileName = exePath;
-            process.StartInfo.Arguments = arguments;
-            try
+            using (var process = new Process())
             {
-                process.Start();
-            }
-            catch (Exception e)
-            {
-                throw new Exception(string.Format("Cannot start '{0}': {1}", exePath, e.Message));
+                process.StartInfo.FileName = exePath;
+                process.StartInfo.Arguments = arguments;
+                try
+                {
+                    process.Start();
+                }
+                catch (Exception e)
+                {
+                    throw new Exception(string.Format("Cannot start '{0}': {1}", exePath, e.Message));
+                }
             }
         }
 
