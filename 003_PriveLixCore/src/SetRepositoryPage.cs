@@ -391,7 +391,8 @@ namespace PriveLix.Core
         /// </summary>
         private void btnNewRepoBrowse_Click(object sender, System.EventArgs e)
         {
-            FolderBrowserDialog dlg = new FolderBrowserDialog();
+            using (FolderBrowserDialog dlg = new FolderBrowserDialog())
+            {
 
             dlg.ShowNewFolderButton = true;
             dlg.Description = "Please select folder where new Subversion repository will be created. This directory should be empty.";
@@ -404,6 +405,7 @@ namespace PriveLix.Core
 			// On Cancel the typed location is left unchanged.
 			if (dlg.ShowDialog(this) == DialogResult.OK)
                 NewRepositoryLocation = dlg.SelectedPath;
+            }
         }
 
     }
