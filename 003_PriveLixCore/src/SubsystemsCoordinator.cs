@@ -161,7 +161,7 @@ namespace PriveLix.Core
 
         public void InvalidateWcUrls()
         {
-            if (this.WcRootPathState == WcPathState.Versioned)
+            if (this.WcRootPathState == WcPathState.Versioned && this.currentRoot != null)
             {
                 using (Client client = new Client())
                 {
