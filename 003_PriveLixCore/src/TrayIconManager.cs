@@ -73,8 +73,10 @@ namespace PriveLix.Core
          **/
 		private static System.Drawing.Icon LoadIconFromResource(Type type, string name)
 		{
-			Stream iconStream = type.Assembly.GetManifestResourceStream(name);
-			return new Icon(iconStream);
+			using (Stream iconStream = type.Assembly.GetManifestResourceStream(name))
+			{
+				return new Icon(iconStream);
+			}
 		}
 
 		private Icon GetIcon()
