@@ -17,6 +17,7 @@ namespace PriveLix.Core
     {
         private const string JOB_NAME = "PriveLix Version Download";
         private const string VERSION_URL = "https://www.privelix.example/beta/version.xml";
+        private bool pendingJob;
 
         public Updater()
         {
@@ -44,6 +45,7 @@ namespace PriveLix.Core
         public VersionInfo CompleteVersionDownload()
         {
             VersionInfo versionInfo = null;
+            pendingJob = false;
 
             IBackgroundCopyManager pObj = new BITS.BackgroundCopyManager() as IBackgroundCopyManager;
             IEnumBackgroundCopyJobs jobList;
@@ -88,6 +90,7 @@ namespace PriveLix.Core
                         else
                         {
                             job.Resume();
+                            pendingJob = true;
                         }
                     }
                     catch (Exception e)
@@ -104,7 +107,7 @@ namespace PriveLix.Core
         public VersionInfo GetVersionInfo()
         {
             VersionInfo versionInfo = CompleteVersionDownload();
-            if (versionInfo == null)
+            if (versionInfo == null && !pendingJob)
             {
                 InitiateVersionDownload();
             }
