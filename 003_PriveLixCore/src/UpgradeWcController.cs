@@ -193,8 +193,22 @@ namespace PriveLix.Core  {
             return (SimpleCredentials) threadSwitcher.Invoke(callback, realm, initialCreds);
         }
 
+        private delegate bool ConfirmSSLServerTrustDelegate(String realm);
+
+        private bool ConfirmSSLServerTrust(String realm) {
+            string message = String.Format(
+                "The server certificate for '{0}' could not be verified.\r\n\r\nAccept it for this session?", realm);
+            return MessageBox.Show(context.VisualStudio.GetMainWindow(), message, "PriveLix",
+                                   MessageBoxButtons.YesNo, MessageBoxIcon.Warning,
+                                   MessageBoxDefaultButton.Button2) == DialogResult.Yes;
+        }
+
         private SSLServerTrustCredentials OnAuthSSLServerTrust(String realm, SSLServerCertInfo certInfo,
                                                          SSLServerTrustCredentials initialCreds) {
+            ConfirmSSLServerTrustDelegate callback = ConfirmSSLServerTrust;
+            if (!(bool) threadSwitcher.Invoke(callback, realm)) {
+                return null;
+            }
             return new SSLServerTrustCredentials(initialCreds.Failures, false);
         }
 
