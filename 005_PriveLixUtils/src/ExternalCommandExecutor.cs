@@ -9,11 +9,14 @@ namespace PriveLix.Utils {
         }
 
         public void Run(string argument) {
-            Process.Start(this.exePath, argument);
+            using (Process process = Process.Start(this.exePath, argument)) {
+            }
         }
 
         public void RunSync(string argument) {
-            Process.Start(this.exePath, argument).WaitForExit();
+            using (Process process = Process.Start(this.exePath, argument)) {
+                process.WaitForExit();
+            }
         }
     }
 }
