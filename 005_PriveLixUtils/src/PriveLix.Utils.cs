@@ -98,7 +98,10 @@ namespace PriveLix.Utils
 
     public void Cancel()
     {
-      this.asyncState.Cancel();
+      if (this.asyncState != null)
+      {
+        this.asyncState.Cancel();
+      }
     }
 
     public bool Canceled
@@ -127,8 +130,11 @@ namespace PriveLix.Utils
     private void OnAfterOperation(AsyncOperationState state, Exception occurredException)
     {
       this.FireAfterOperationFinished(state.Operation, occurredException);
-      this.asyncState.Operation.Dispose();
-      this.asyncState = null;
+      state.Operation.Dispose();
+      if (this.asyncState == state)
+      {
+        this.asyncState = null;
+      }
     }
 
     private void FireBeforeOperationStarted(IAsyncOperation operation)
