@@ -12,8 +12,9 @@ namespace PriveLix.Utils
     {
         public async static Task WaitForExitAsync(this Process process, int timeout = Timeout.Infinite, CancellationToken cancellationToken = default(CancellationToken))
         {
-            if (!await new ProcessWaitHandle(process.SafeHandle).ToTask(timeout, cancellationToken))
-                throw new OperationCanceledException(cancellationToken);
+            using (var waitHandle = new ProcessWaitHandle(process.SafeHandle))
+                if (!await waitHandle.ToTask(timeout, cancellationToken))
+                    throw new OperationCanceledException(cancellationToken);
         }
     }
 }
