@@ -11,14 +11,16 @@ namespace PriveLix.TSVN {
 
         public void Run(string argument) {
             // Returns as soon as the process starts, without waiting for it to finish.
-            Process.Start(this.exePath, argument);
+            using (Process process = Process.Start(this.exePath, argument)) {
+            }
         }
 
         public void RunSync(string argument) {
-            Process testProcess = Process.Start(this.exePath, argument);
-            // Blocks the calling thread until the program exits; when called from the UI thread,
-            // the environment stops responding meanwhile.
-            testProcess.WaitForExit();
+            using (Process testProcess = Process.Start(this.exePath, argument)) {
+                // Blocks the calling thread until the program exits; when called from the UI thread,
+                // the environment stops responding meanwhile.
+                testProcess.WaitForExit();
+            }
         }
     }
 
