@@ -269,8 +269,9 @@ namespace PriveLix.VS {
             int hr = vsTextView.GetSelection(out rowAnchor, out colAnchor, out rowMove, out colMove);
             NativeMethods.ThrowOnFailure(hr);
 
-            startSel = new TextPosition(Math.Min(rowAnchor, rowMove), Math.Min(colAnchor, colMove));
-            stopSel = new TextPosition(Math.Max(rowAnchor, rowMove), Math.Max(colAnchor, colMove));
+            bool anchorFirst = rowAnchor < rowMove || (rowAnchor == rowMove && colAnchor <= colMove);
+            startSel = anchorFirst ? new TextPosition(rowAnchor, colAnchor) : new TextPosition(rowMove, colMove);
+            stopSel = anchorFirst ? new TextPosition(rowMove, colMove) : new TextPosition(rowAnchor, colAnchor);
         }
 
         public void EnsureLinesVisible(ITextView textView, int startLine, int endLine) {
