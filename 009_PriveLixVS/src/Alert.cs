@@ -51,13 +51,13 @@ namespace PriveLix.VS
                 switch (alert.Type)
                 {
                     case AlertType.Error:
-                        alert.Icon = KnownMonikers.StatusError;
+                        alert.SetCurrentValue(IconProperty, KnownMonikers.StatusError);
                         break;
                     case AlertType.Warning:
-                        alert.Icon = KnownMonikers.StatusWarning;
+                        alert.SetCurrentValue(IconProperty, KnownMonikers.StatusWarning);
                         break;
                     case AlertType.Information:
-                        alert.Icon = KnownMonikers.StatusInformation;
+                        alert.SetCurrentValue(IconProperty, KnownMonikers.StatusInformation);
                         break;
                     default:
                         throw new InvalidOperationException();
