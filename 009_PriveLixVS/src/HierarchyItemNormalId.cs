@@ -29,6 +29,8 @@ namespace PriveLix.VS
 				this.Hierarchy = (IVsHierarchy)Marshal.GetObjectForIUnknown(ptr);
 				this.ItemId = itemid;
 			}
+			if (ptr != IntPtr.Zero)
+				Marshal.Release(ptr);
 		}
 	}
 }
