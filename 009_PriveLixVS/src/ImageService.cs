@@ -111,8 +111,7 @@ namespace PriveLix.VS
             int dpi,
             Color backgroundColor)
         {
-            var imageAttributesFlags = _ImageAttributesFlags.IAF_RequiredFlags |
-                _ImageAttributesFlags.IAF_Dpi;
+            var imageAttributesFlags = _ImageAttributesFlags.IAF_RequiredFlags;
 
             if (dpi > 0)
                 imageAttributesFlags |= _ImageAttributesFlags.IAF_Dpi;
