@@ -146,7 +146,8 @@ namespace PriveLix.VS
         protected virtual void DrawGliph(Graphics g, Rectangle rect, Color bgColor)
         {
             rect.Width = 3;
-            g.FillRectangle(new SolidBrush(bgColor), rect);
+            using (SolidBrush brush = new SolidBrush(bgColor))
+                g.FillRectangle(brush, rect);
         }
 
         public int GetBehaviorFlags(out uint pdwFlags)
@@ -227,7 +228,8 @@ namespace PriveLix.VS
             // Keeps the full width but at most 3 pixels of height, giving a strip along the top: a
             // 16-pixel-high rectangle is painted 3 pixels high, while a 2-pixel-high one stays 2.
             rect.Height = Math.Min(rect.Height, 3);
-            g.FillRectangle(new SolidBrush(bgColor), rect);
+            using (SolidBrush brush = new SolidBrush(bgColor))
+                g.FillRectangle(brush, rect);
         }
     }
 
