@@ -35,9 +35,12 @@ namespace PriveLix.VS
             set { this.SetValue(GuidelineBrushProperty, value); }
         }
 
+        GuidelineAdorner guidelineAdorner;
+
         public LogMessageTextBox()
         {
             this.Loaded += OnLoaded;
+            this.Unloaded += OnUnloaded;
         }
 
         public event DependencyPropertyChangedEventHandler GuidelineColumnChanged;
@@ -52,7 +55,17 @@ namespace PriveLix.VS
 
         void OnLoaded(object sender, RoutedEventArgs e)
         {
-            GuidelineAdorner.Attach(this);
+            if (this.guidelineAdorner == null)
+                GuidelineAdorner.Attach(this);
+        }
+
+        void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            if (this.guidelineAdorner != null)
+            {
+                this.guidelineAdorner.Detach();
+                this.guidelineAdorner = null;
+            }
         }
 
 #pragma warning disable CA1812 // Internal class never instantiated
@@ -71,6 +84,7 @@ namespace PriveLix.VS
 
             readonly LogMessageTextBox textBox;
             readonly ScrollViewer scrollViewer;
+            AdornerLayer adornerLayer;
             double horizontalOffset = 0.0;
 
             public static bool Attach(LogMessageTextBox textBox)
@@ -84,10 +98,12 @@ namespace PriveLix.VS
                     && scrollViewer.Content is UIElement)
                 {
                     var adorners = AdornerLayer.GetAdornerLayer(scrollViewer.Content as Visual);
-                    adorners.Add(
-                        new GuidelineAdorner(
+                    var adorner = new GuidelineAdorner(
                             textBox,
-                            scrollViewer.Content as UIElement, scrollViewer));
+                            scrollViewer.Content as UIElement, scrollViewer);
+                    adorners.Add(adorner);
+                    adorner.adornerLayer = adorners;
+                    textBox.guidelineAdorner = adorner;
                     return true;
                 }
 
@@ -145,6 +161,14 @@ namespace PriveLix.VS
                         size));
 
                 return size;
+            }
+
+            public void Detach()
+            {
+                textBox.GuidelineColumnChanged -= OnGuidelineColumnChanged;
+                scrollViewer.ScrollChanged -= OnScrollViewScrollChanged;
+                if (adornerLayer != null)
+                    adornerLayer.Remove(this);
             }
 
             void OnScrollViewScrollChanged(object sender, ScrollChangedEventArgs e)
