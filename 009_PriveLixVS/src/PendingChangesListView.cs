@@ -368,7 +368,7 @@ namespace PriveLix.VS
       if (!listViewItem.Selected && ((modelItem.Style & PendingChangesItemStyle.GrayedText) != 0))
         return GrayTextColor;
 
-      return InactiveSelectionTextColor;
+      return listViewItem.Selected ? InactiveSelectionTextColor : ForeColor;
     }
 
     private string GetToolTipAtCursorPosition()
