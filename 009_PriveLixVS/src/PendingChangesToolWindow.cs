@@ -195,6 +195,7 @@ namespace PriveLix.VS
             ErrorHandler.ThrowOnFailure(hr);
 
             this.trackSelection = (IVsTrackSelectionEx)System.Runtime.InteropServices.Marshal.GetObjectForIUnknown(unkOwner);
+            System.Runtime.InteropServices.Marshal.Release(unkOwner);
 
             return VSConstants.S_OK;
         }
