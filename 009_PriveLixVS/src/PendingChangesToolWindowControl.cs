@@ -268,6 +268,7 @@ namespace PriveLix.VS {
                     components.Dispose();
                 }
                 commandStateUpdateTimer.Dispose();
+                uiHost.SettingsChanged -= OnUISettingsChanged;
             }
             base.Dispose(disposing);
         }
@@ -340,7 +341,11 @@ namespace PriveLix.VS {
             int result = serviceProvider.QueryService(ref guidService, ref riid, out ptr);
             NativeMethods.ThrowOnFailure(result);
 
-            this.trackSelection = (IVsTrackSelectionEx)System.Runtime.InteropServices.Marshal.GetObjectForIUnknown(ptr);
+            try {
+                this.trackSelection = (IVsTrackSelectionEx)System.Runtime.InteropServices.Marshal.GetObjectForIUnknown(ptr);
+            } finally {
+                System.Runtime.InteropServices.Marshal.Release(ptr);
+            }
             return NativeMethods.S_OK;
         }
 
