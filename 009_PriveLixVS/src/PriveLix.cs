@@ -280,7 +280,8 @@ namespace PriveLix.VS
 
     public int ReadUserOptions(IStream pOptionsStream, string pszKey)
     {
-      this.userPropertyStorage.BulkLoad(pOptionsStream);
+      if (this.userPropertyStorage != null)
+        this.userPropertyStorage.BulkLoad(pOptionsStream);
       return VSConstants.S_OK;
     }
 
@@ -318,7 +319,7 @@ namespace PriveLix.VS
 
     public int ReadSolutionProps(IVsHierarchy pHierarchy, string pszProjectName, string pszProjectMk, string pszKey, int fPreLoad, IPropertyBag pPropBag)
     {
-      if ((pHierarchy == null) && (solutionPersistanceKey.CompareTo(pszKey) == 0))
+      if ((pHierarchy == null) && (solutionPersistanceKey.CompareTo(pszKey) == 0) && (this.solutionPropertyStorage != null))
       {
         this.solutionPropertyStorage.BulkLoad(pPropBag);
       }
