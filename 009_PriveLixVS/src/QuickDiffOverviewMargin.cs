@@ -50,6 +50,7 @@ namespace PriveLix.VS
 			this.textBuffer = textManager.GetTextBufferAdapterForView(textView);
 			if (this.textBuffer == null)
 			{
+				this.textView.LayoutChanged -= this.OnLayoutChanged;
 				throw new NullReferenceException("TextBuffer is null.");
 			}
 			this.textBuffer.OnMarkersUpdated += this.OnMarkersUpdated;
@@ -291,7 +292,7 @@ namespace PriveLix.VS
 
 		public ITextViewMargin GetTextViewMargin(string marginName)
 		{
-			return marginName == "PriveLix QuickDiff Margin" ? this : null;
+			return marginName == QuickDiffOverviewMargin.MarginName ? this : null;
 		}
 
 		public void Dispose()
