@@ -140,7 +140,11 @@ namespace PriveLix.VS {
         NativeMethods.ThrowOnFailure(hr);
         // The raw IUnknown pointer is wrapped in a managed runtime callable wrapper so the COM
         // status bar can be called as IVsStatusbar.
-        return (IVsStatusbar)Marshal.GetObjectForIUnknown(pvsb);
+        try {
+          return (IVsStatusbar)Marshal.GetObjectForIUnknown(pvsb);
+        } finally {
+          Marshal.Release(pvsb);
+        }
       }
     }
     public IVsRegisterScciProvider RegisterScciProvider {
