@@ -30,7 +30,7 @@ namespace PriveLix.VS
 		private IVsWindowFrame GetSolutionExplorerFrame()
 		{
 			IVsWindowFrame windowFrame;
-			int hr = uiShell.FindToolWindow(0, ref solutionExplorerGuid, out windowFrame);
+			int hr = uiShell.FindToolWindow((uint)__VSFINDTOOLWIN.FTW_fForceCreate, ref solutionExplorerGuid, out windowFrame);
 			Microsoft.VisualStudio.VSIP.NativeMethods.ThrowOnFailure(hr);
 
 			return windowFrame;
