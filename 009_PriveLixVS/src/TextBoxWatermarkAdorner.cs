@@ -38,6 +38,7 @@ namespace PriveLix.VS
 
                     passwordBox.MouseEnter += OnMouseEnter;
                     passwordBox.MouseLeave += OnMouseLeave;
+                    passwordBox.IsEnabledChanged += OnIsEnabledChanged;
                     break;
             }
 
