@@ -51,8 +51,9 @@ namespace PriveLix.VS
                 out var currentColumn);
             ErrorHandler.ThrowOnFailure(hr);
 
-            var min = new TextPosition(Math.Min(anchorLine, currentLine), Math.Min(anchorColumn, currentColumn));
-            var max = new TextPosition(Math.Max(anchorLine, currentLine), Math.Max(anchorColumn, currentColumn));
+            var anchorFirst = anchorLine < currentLine || (anchorLine == currentLine && anchorColumn <= currentColumn);
+            var min = anchorFirst ? new TextPosition(anchorLine, anchorColumn) : new TextPosition(currentLine, currentColumn);
+            var max = anchorFirst ? new TextPosition(currentLine, currentColumn) : new TextPosition(anchorLine, anchorColumn);
 
             return new TextPositionSpan(min, max);
         }
