@@ -17,6 +17,7 @@ namespace PriveLix.VS
         private const int IDRETRY = 4;
         private const int IDYES = 6;
         private const int IDNO = 7;
+        private const int IDCLOSE = 8;
 
         public static ThemedMessageBoxResult Show(IntPtr parentWindow,
                                                   string mainInstruction,
@@ -78,6 +79,9 @@ namespace PriveLix.VS
                     break;
                 case IDRETRY:
                     result.Button = ThemedMessageBoxResult.CommonButton.Retry;
+                    break;
+                case IDCLOSE:
+                    result.Button = ThemedMessageBoxResult.CommonButton.Close;
                     break;
                 default:
                     result.ButtonIndex = buttonId - 10;

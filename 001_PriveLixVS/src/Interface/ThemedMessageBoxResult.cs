@@ -11,7 +11,8 @@ namespace PriveLix.VS.Interface
             Yes,
             No,
             Cancel,
-            Retry
+            Retry,
+            Close
         }
 
         public CommonButton? Button { get; set; }
