@@ -24,7 +24,7 @@ namespace PriveLix.VS {
 			// not enabled, while Prohibited sets only INVISIBLE.
 			switch (state.status) {
 				case CommandStatus.Disabled:
-					result = (uint)(OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED | OLECMDF.OLECMDF_DEFHIDEONCTXTMENU);
+					result = (uint)(OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_DEFHIDEONCTXTMENU);
 					break;
                 case CommandStatus.Hidden:
 					result = (uint)OLECMDF.OLECMDF_SUPPORTED;
