@@ -1127,7 +1127,8 @@ namespace PriveLix.VS
                 if (QueryAddNodes != null)
                     QueryAddNodes(this, new QueryAddNodesEventArgs(nodes));
                 pSummaryResult[0] = VSQUERYADDFILERESULTS.VSQUERYADDFILERESULTS_AddOK;
-                rgResults = new VSQUERYADDFILERESULTS[cFiles];
+                if (rgResults == null)
+                    rgResults = new VSQUERYADDFILERESULTS[cFiles];
                 for (int i = 0; i < cFiles; i++)
                 {
                     rgResults[i] = nodes[i].result ? VSQUERYADDFILERESULTS.VSQUERYADDFILERESULTS_AddOK : VSQUERYADDFILERESULTS.VSQUERYADDFILERESULTS_AddNotOK;
@@ -1170,7 +1171,8 @@ namespace PriveLix.VS
                 if (QueryAddNodes != null)
                     QueryAddNodes(this, new QueryAddNodesEventArgs(nodes));
                 pSummaryResult[0] = VSQUERYADDDIRECTORYRESULTS.VSQUERYADDDIRECTORYRESULTS_AddOK;
-                rgResults = new VSQUERYADDDIRECTORYRESULTS[cDirectories];
+                if (rgResults == null)
+                    rgResults = new VSQUERYADDDIRECTORYRESULTS[cDirectories];
                 for (int i = 0; i < cDirectories; i++)
                 {
                     rgResults[i] = nodes[i].result ? VSQUERYADDDIRECTORYRESULTS.VSQUERYADDDIRECTORYRESULTS_AddOK : VSQUERYADDDIRECTORYRESULTS.VSQUERYADDDIRECTORYRESULTS_AddNotOK;
@@ -1213,7 +1215,8 @@ namespace PriveLix.VS
                 }
                 ExecuteQueryRenameNodes(nodes);
                 pSummaryResult[0] = VSQUERYRENAMEFILERESULTS.VSQUERYRENAMEFILERESULTS_RenameOK;
-                rgResults = new VSQUERYRENAMEFILERESULTS[cFiles];
+                if (rgResults == null)
+                    rgResults = new VSQUERYRENAMEFILERESULTS[cFiles];
                 for (int i = 0; i < cFiles; i++)
                 {
                     rgResults[i] = nodes[i].result ? VSQUERYRENAMEFILERESULTS.VSQUERYRENAMEFILERESULTS_RenameOK : VSQUERYRENAMEFILERESULTS.VSQUERYRENAMEFILERESULTS_RenameNotOK;
@@ -1312,7 +1315,8 @@ namespace PriveLix.VS
                 if (QueryRemoveNodes != null)
                     QueryRemoveNodes(this, new QueryRemoveNodesEventArgs(nodes));
                 pSummaryResult[0] = VSQUERYREMOVEFILERESULTS.VSQUERYREMOVEFILERESULTS_RemoveOK;
-                rgResults = new VSQUERYREMOVEFILERESULTS[cFiles];
+                if (rgResults == null)
+                    rgResults = new VSQUERYREMOVEFILERESULTS[cFiles];
                 for (int i = 0; i < cFiles; i++)
                 {
                     rgResults[i] = nodes[i].result ? VSQUERYREMOVEFILERESULTS.VSQUERYREMOVEFILERESULTS_RemoveOK : VSQUERYREMOVEFILERESULTS.VSQUERYREMOVEFILERESULTS_RemoveNotOK;
@@ -1355,7 +1359,8 @@ namespace PriveLix.VS
                 if (QueryRemoveNodes != null)
                     QueryRemoveNodes(this, new QueryRemoveNodesEventArgs(nodes));
                 pSummaryResult[0] = VSQUERYREMOVEDIRECTORYRESULTS.VSQUERYREMOVEDIRECTORYRESULTS_RemoveOK;
-                rgResults = new VSQUERYREMOVEDIRECTORYRESULTS[cDirs];
+                if (rgResults == null)
+                    rgResults = new VSQUERYREMOVEDIRECTORYRESULTS[cDirs];
                 for (int i = 0; i < cDirs; i++)
                 {
                     rgResults[i] = nodes[i].result ? VSQUERYREMOVEDIRECTORYRESULTS.VSQUERYREMOVEDIRECTORYRESULTS_RemoveOK : VSQUERYREMOVEDIRECTORYRESULTS.VSQUERYREMOVEDIRECTORYRESULTS_RemoveNotOK;
@@ -2177,7 +2182,7 @@ namespace PriveLix.VS
 
             List<SolutionItemMatch> result = new List<SolutionItemMatch>();
 
-            if (path == GetSolutionFileName())
+            if (FileUtils.ArePathsEqual(path, GetSolutionFileName()))
             {
                 result.Add(new SolutionItemMatch(HierarchyItem.Root((IVsHierarchy)solution), false, ProjectMembership.MergeReference));
             }
