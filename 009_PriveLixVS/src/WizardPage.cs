@@ -12,7 +12,7 @@ namespace PriveLix.VS
             DependencyProperty.Register("Title", typeof(String), typeof(WizardPage));
 
         public static readonly DependencyProperty IndentProperty =
-            DependencyProperty.Register("IndentProperty", typeof(Int32), typeof(WizardPage));
+            DependencyProperty.Register("Indent", typeof(Int32), typeof(WizardPage));
 
         public static readonly DependencyProperty CancelButtonTextProperty =
             DependencyProperty.Register("CancelButtonText", typeof(String), typeof(WizardPage),
