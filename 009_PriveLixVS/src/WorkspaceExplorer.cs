@@ -47,7 +47,7 @@ namespace PriveLix.VS
                             cmdf |= (uint)(OLECMDF.OLECMDF_INVISIBLE);
                             break;
                         case CommandStatus.Disabled:
-                            cmdf |= (uint)(OLECMDF.OLECMDF_DEFHIDEONCTXTMENU | OLECMDF.OLECMDF_ENABLED);
+                            cmdf |= (uint)(OLECMDF.OLECMDF_DEFHIDEONCTXTMENU);
                             break;
                     }
 
