@@ -47,6 +47,7 @@ namespace PriveLix.VS
                 }
             }
 
+            wpfBuffer.GetWpfDataBuffer().Changed -= new EventHandler<TextContentChangedEventArgs>(OnSelectionChanged);
             wpfBuffer.GetWpfDataBuffer().Changed += new EventHandler<TextContentChangedEventArgs>(OnSelectionChanged);
             wpfBuffer.SetMarkers(currentMarkers, wpfBuffer.GetWpfDataBuffer().CurrentSnapshot);
             this.previousSnapshots[wpfBuffer] = wpfBuffer.GetWpfDataBuffer().CurrentSnapshot;
@@ -74,6 +75,7 @@ namespace PriveLix.VS
                 }
             }
 
+            wpfBuffer.GetWpfDataBuffer().Changed -= new EventHandler<TextContentChangedEventArgs>(OnSelectionChanged);
             wpfBuffer.GetWpfDataBuffer().Changed += new EventHandler<TextContentChangedEventArgs>(OnSelectionChanged);
             wpfBuffer.SetIncrementalMarkers(currentMarkers, wpfBuffer.GetWpfDataBuffer().CurrentSnapshot);
             this.previousSnapshots[wpfBuffer] = wpfBuffer.GetWpfDataBuffer().CurrentSnapshot;
