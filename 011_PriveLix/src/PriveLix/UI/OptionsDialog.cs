@@ -260,11 +260,11 @@ namespace PriveLix.UI {
       private void SelectIconsStyle(StatusIconsStyle iconsStyle) {
          switch (iconsStyle) {
             case StatusIconsStyle.TrafficLights:
-               rbTrafficLights.Select();
+               rbTrafficLights.Checked = true;
                break;
 
             case StatusIconsStyle.HighContrast:
-               rbHighContrast.Select();
+               rbHighContrast.Checked = true;
                break;
          }
          // The preview is refreshed here directly, because CheckedChanged does not fire when the
