@@ -78,7 +78,7 @@ namespace PriveLix.UI
       {
         // The size comes from ClientSize, so a 48x48 client area asks LoadImage for a 48x48 icon
         // rather than a default size.
-        this.iconHandle = Win32.LoadImage(User32DLL, GetSystemIconResourceId(this.systemIcon), Win32.IMAGE.ICON, this.ClientSize.Width, this.ClientSize.Height, Win32.LR.DEFAULTCOLOR | Win32.LR.SHARED);
+        this.iconHandle = Win32.LoadImage(User32DLL, GetSystemIconResourceId(this.systemIcon), Win32.IMAGE.ICON, this.ClientSize.Width, this.ClientSize.Height, Win32.LR.DEFAULTCOLOR);
       }
     }
 
