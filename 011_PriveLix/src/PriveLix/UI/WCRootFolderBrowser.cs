@@ -26,7 +26,7 @@ namespace PriveLix.UI {
             FolderBrowserDialog dlg = new FolderBrowserDialog();
             dlg.ShowNewFolderButton = false;
             dlg.Description = "Please select working copy root folder.";
-            string fullPath = Path.GetFullPath(GetNotNullString(wcRootPath));
+            string fullPath = GetNotNullString(wcRootPath).Length > 0 ? Path.GetFullPath(wcRootPath) : string.Empty;
             dlg.SelectedPath = fullPath;
             if (dlg.ShowDialog() != DialogResult.OK) {
                 return false;
