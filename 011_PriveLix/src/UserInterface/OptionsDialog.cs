@@ -175,10 +175,10 @@ namespace UserInterface
 			switch(iconsStyle)
 			{
 				case StatusIconsStyle.TrafficLights:
-					this.rbTrafficLights.Select();
+					this.rbTrafficLights.Checked = true;
 					break;
 				case StatusIconsStyle.HighContrast:
-					this.rbHighContrast.Select();
+					this.rbHighContrast.Checked = true;
 					break;
 			} 
 			
