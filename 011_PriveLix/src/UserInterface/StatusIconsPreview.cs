@@ -127,9 +127,19 @@ namespace PriveLix.UI
 		{
 			Icon[] icons = (iconsStyle == StatusIconsStyle.TrafficLights) ? this.trafficLightsIcons : this.highConstrastIcons;
 
-			this.picStatusNormal.Image = icons[0].ToBitmap();
-			this.picStatusModified.Image = icons[1].ToBitmap();
-			this.picStatusConflicted.Image = icons[2].ToBitmap();
+			ReplaceImage(this.picStatusNormal, icons[0].ToBitmap());
+			ReplaceImage(this.picStatusModified, icons[1].ToBitmap());
+			ReplaceImage(this.picStatusConflicted, icons[2].ToBitmap());
+		}
+
+		private static void ReplaceImage(PictureBox box, Image image)
+		{
+			Image old = box.Image;
+			box.Image = image;
+			if (old != null)
+			{
+				old.Dispose();
+			}
 		}
 		
 	}  // class StatusIconsPreview
