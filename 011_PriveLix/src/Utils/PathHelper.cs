@@ -23,7 +23,7 @@ namespace Utils
             basePath = Path.GetFullPath(basePath);
             // Paths on different roots have no relative form, so they are refused with an
             // ArgumentException.
-            if (Path.GetPathRoot(absolutePath) != Path.GetPathRoot(basePath)) {
+            if (!String.Equals(Path.GetPathRoot(absolutePath), Path.GetPathRoot(basePath), StringComparison.OrdinalIgnoreCase)) {
                 throw new ArgumentException("Working copy path resides in a different device than solution path");
             }
 
