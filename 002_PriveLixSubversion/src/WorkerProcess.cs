@@ -445,7 +445,12 @@ namespace PriveLix.Subversion
 		{
 			try
 			{
-				return this.reader.ReadBytes(len);
+				byte[] ret = this.reader.ReadBytes(len);
+				if (ret.Length < len)
+				{
+					throw new EndOfStreamException();
+				}
+				return ret;
 			}
 			catch(Exception ex)
 			{

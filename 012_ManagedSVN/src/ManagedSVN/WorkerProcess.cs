@@ -532,6 +532,10 @@ namespace ManagedSVN
                 // The length comes from the worker's own prefix, which ReadString has already
                 // checked to be positive.
                 byte[]  ret=reader.ReadBytes(len);
+                if(ret.Length<len)
+                {
+                    throw new EndOfStreamException();
+                }
                 GC.KeepAlive(this);
                 return ret;
             }
