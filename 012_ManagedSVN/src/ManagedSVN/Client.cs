@@ -106,9 +106,9 @@ namespace ManagedSVN
             m_LockedWorker = null;
         }
 
-        protected virtual void Dispose(bool A_0)
+        protected virtual void Dispose(bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 ReleaseLockedWorker();
             }

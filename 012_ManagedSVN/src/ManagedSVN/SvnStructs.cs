@@ -28,9 +28,9 @@ namespace ManagedSVN {
             GC.KeepAlive(this);
         }
 
-        protected virtual void Dispose(bool A_0)
+        protected virtual void Dispose(bool disposing)
         {
-            if (A_0) {
+            if (disposing) {
                 DisposeCancelEvent();
             }
         }

@@ -44,9 +44,9 @@ namespace msclr {
             return (((byte)(isValid)) != 0);
         }   
         
-        protected virtual void Dispose(bool A_0)
+        protected virtual void Dispose(bool disposing)
         {
-            if (A_0) {
+            if (disposing) {
                 ReleaseHandle();
             }
         }

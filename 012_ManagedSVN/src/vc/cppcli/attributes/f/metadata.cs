@@ -2,7 +2,7 @@ namespace vc.cppcli.attributes.f {
     using System;
     [AttributeUsage((AttributeTargets.Assembly), AllowMultiple=true)]
     internal class CppInlineNamespaceAttribute : Attribute {
-        public CppInlineNamespaceAttribute(string A_0) {
+        public CppInlineNamespaceAttribute(string name) {
         }
     }
 }
