@@ -261,10 +261,10 @@ namespace ManagedSVN
                 worker.WriteInt32(2);
                 worker.WriteString(m_configDir);
                 worker.WriteString(path);
-                worker.WriteInt32((recurse) ? ((int)(1)) : ((int)(0)));
-                worker.WriteInt32((getAll) ? ((int)(1)) : ((int)(0)));
-                worker.WriteInt32((noIgnore) ? ((int)(1)) : ((int)(0)));
-                worker.WriteInt32((ignoreExternals) ? ((int)(1)) : ((int)(0)));
+                worker.WriteInt32((recurse) ? 1 : 0);
+                worker.WriteInt32((getAll) ? 1 : 0);
+                worker.WriteInt32((noIgnore) ? 1 : 0);
+                worker.WriteInt32((ignoreExternals) ? 1 : 0);
                 // Flush pushes the whole request out before the first reply code is read.
                 worker.Flush();
 
@@ -951,8 +951,8 @@ namespace ManagedSVN
                 worker.WriteInt32(12);
                 worker.WriteString(m_configDir);
                 worker.WriteString(path);
-                worker.WriteInt32((recursive) ? ((int)(1)) : ((int)(0)));
-                worker.WriteInt32((addParents) ? ((int)(1)) : ((int)(0)));
+                worker.WriteInt32((recursive) ? 1 : 0);
+                worker.WriteInt32((addParents) ? 1 : 0);
                 worker.Flush();
 
                 while (true)
@@ -1199,7 +1199,7 @@ namespace ManagedSVN
                 worker.WriteHandle(worker_Handle);
                 worker.WriteString(url);
                 worker.WriteString(path);
-                worker.WriteInt32((ignoreExternals) ? ((int)(1)) : ((int)(0)));
+                worker.WriteInt32((ignoreExternals) ? 1 : 0);
                 worker.Flush();
 
                 while (true)
@@ -1967,7 +1967,7 @@ namespace ManagedSVN
                 // code, one request per line, then a closing request. A single handle spans all
                 // three stages.
                 worker.WriteInt32(6);
-                worker.WriteInt32((expand) ? ((int)(1)) : ((int)(0)));
+                worker.WriteInt32((expand) ? 1 : 0);
                 worker.WriteString(translationParams.Eol);
                 worker.WriteStringHashtable(translationParams.Keywords);
                 worker.Flush();
@@ -2442,7 +2442,7 @@ namespace ManagedSVN
                 worker.WriteString(m_configDir);
                 worker.WriteHandle(worker_Handle);
                 worker.WriteStringArray(fullNormalizedPaths);
-                worker.WriteInt32((recursive) ? ((int)(1)) : ((int)(0)));
+                worker.WriteInt32((recursive) ? 1 : 0);
                 worker.Flush();
 
                 while (true)
@@ -2617,7 +2617,7 @@ namespace ManagedSVN
                 worker.WriteInt32(11);
                 worker.WriteString(m_configDir);
                 worker.WriteString(path);
-                worker.WriteInt32((keepLocal) ? ((int)(1)) : ((int)(0)));
+                worker.WriteInt32((keepLocal) ? 1 : 0);
                 worker.Flush();
 
                 while (true)
@@ -2679,7 +2679,7 @@ namespace ManagedSVN
                 worker.WriteString(m_configDir);
                 worker.WriteString(src);
                 worker.WriteString(dst);
-                worker.WriteInt32((isMove) ? ((int)(1)) : ((int)(0)));
+                worker.WriteInt32((isMove) ? 1 : 0);
                 worker.Flush();
 
                 while (true)
@@ -2920,7 +2920,7 @@ namespace ManagedSVN
                     worker.WriteInt32(9);
                     worker.WriteString(creds.User);
                     worker.WriteString(creds.Pass);
-                    worker.WriteInt32((creds.MaySave) ? ((int)(1)) : ((int)(0)));
+                    worker.WriteInt32((creds.MaySave) ? 1 : 0);
                 }
 
                 worker.Flush();
@@ -2956,7 +2956,7 @@ namespace ManagedSVN
                 else
                 {
                     worker.WriteInt32(9);
-                    response = ((errorAndCreds.MaySave) ? ((int)(1)) : ((int)(0)));
+                    response = ((errorAndCreds.MaySave) ? 1 : 0);
                     worker.WriteInt32(response);
                     worker.WriteUInt32((uint)(errorAndCreds.Failures));
                 }

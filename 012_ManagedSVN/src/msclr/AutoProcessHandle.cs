@@ -15,33 +15,16 @@ namespace msclr {
         
         private void ReleaseHandle()
         {
-            Process current;
             Process owned = this.m_handle;
-            int hasHandle;
-            if (owned == null) {
-                hasHandle = 0;
-            } else {
-                hasHandle = 1;
-            }
-            if ((((byte)(hasHandle)) != 0)) {
-                current = owned;
-                if (current != null) {
-                    ((IDisposable)current).Dispose();
-                }
+            if (owned != null) {
+                owned.Dispose();
             }
             GC.KeepAlive(this);
         }
         
         private bool valid()
         {
-            int isValid;
-            if ((this.m_handle == null)
-                        == false) {
-                isValid = 1;
-            } else {
-                isValid = 0;
-            }
-            return (((byte)(isValid)) != 0);
+            return this.m_handle != null;
         }   
         
         protected virtual void Dispose(bool disposing)
