@@ -124,7 +124,7 @@ namespace PriveLix.Utils
         occurredException = ex;
       }
 
-      this.threadSwitcher.Invoke(new OnAfterOperationDelegate(this.OnAfterOperation), (object)state, (object)occurredException);
+      this.threadSwitcher.Invoke(new OnAfterOperationDelegate(this.OnAfterOperation), state, occurredException);
     }
 
     private void OnAfterOperation(AsyncOperationState state, Exception occurredException)

@@ -21,7 +21,7 @@ namespace PriveLix.VS {
 
     public void SetVariable(string prop, object value) {
       if (value == null) {
-        hashtable.Remove((object)prop);
+        hashtable.Remove(prop);
         return;
       }
       hashtable[(object)prop] = value;

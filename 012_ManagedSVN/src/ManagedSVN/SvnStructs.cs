@@ -39,7 +39,7 @@ namespace ManagedSVN {
         {
             System.Threading.EventWaitHandle handle = this.cancelEvent;
             if (handle != null) {
-                ((IDisposable)handle).Dispose();
+                handle.Dispose();
                 this.cancelEvent = null;
             }
         }

@@ -340,17 +340,17 @@ namespace ManagedSVN
             // Each member is set to null after disposal, so a second Dispose does nothing.
             if(writer!=null)
             {
-                ((IDisposable)writer).Dispose();
+                writer.Dispose();
                 writer=null;
             }
             if(reader!=null)
             {
-                ((IDisposable)reader).Dispose();
+                reader.Dispose();
                 reader=null;
             }
             if(proc!=null)
             {
-                ((IDisposable)proc).Dispose();
+                proc.Dispose();
                 proc=null;
             }
         }
