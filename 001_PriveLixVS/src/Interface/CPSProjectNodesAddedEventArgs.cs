@@ -25,4 +25,6 @@ namespace PriveLix.VS.Interface {
       }
     }
   }
+
+  public delegate void CPSProjectNodesAddedEventHandler(object sender, CPSProjectNodesAddedEventArgs e);
 }

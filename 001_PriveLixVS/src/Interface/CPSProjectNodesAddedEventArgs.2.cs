@@ -1,4 +1,0 @@
-namespace PriveLix.VS.Interface
-{
-	public delegate void CPSProjectNodesAddedEventHandler(object sender, CPSProjectNodesAddedEventArgs e);
-}
