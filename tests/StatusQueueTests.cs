@@ -8,7 +8,7 @@ using Xunit;
 
 namespace PriveLix.Tests
 {
-    // The rules of the newer, multi-root status updater (StatusUpdater.2.cs): the queue it drains on each pass, and the
+    // The rules of the newer, multi-root status updater (StatusUpdaterQueue.cs): the queue it drains on each pass, and the
     // status trees of the working-copy roots it keeps (MultiRootStatusHolder).
     public class StatusQueueTests
     {
