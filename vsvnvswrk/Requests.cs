@@ -14,7 +14,7 @@ namespace PriveLix.Worker
     /// </summary>
     static class Requests
     {
-        /// <summary>Request code -> handler; the codes are the numbers ManagedSVN's Client.2.cs writes.</summary>
+        /// <summary>Request code -> handler; the codes are the numbers ManagedSVN's Client.cs writes.</summary>
         public static Dictionary<int, Action> Table() => new Dictionary<int, Action>
         {
             [1] = PathState,

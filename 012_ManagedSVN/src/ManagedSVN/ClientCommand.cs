@@ -2,7 +2,7 @@ namespace ManagedSVN
 {
     /// <summary>
     /// Request codes of the worker that are not client requests proper: the pool's shutdown
-    /// and the file operations of IO. They continue the numbering Client.2.cs writes.
+    /// and the file operations of IO. They continue the numbering Client.cs writes.
     /// </summary>
     internal enum ClientCommand
     {
