@@ -1,4 +1,4 @@
-// Stands in for the native C++ headers that the C++/CLI interop layer (008_PriveLixVSInterop) points at:
+// Stands in for the native C++ headers that the C++/CLI interop layer (PriveLix.VS.Interop) points at:
 // the Windows SDK's COM types (IUnknown, GUID, VARIANT, IDataObject, HWND), the Visual Studio SDK's native
 // interfaces (which the interop layer includes in namespace VSIP) and the C++ library's std::map.
 // Managed code only passes pointers to them on; they have no members here. Compiled into PriveLix.VS.Interop.

@@ -1,5 +1,5 @@
 // Stand-in for Visual Studio (see VsHost.cs): its Main does the host's part and no more. It creates the PriveLix
-// Coordinator as the package does (009_PriveLixVS/src/PriveLix.cs), opens the solution named first on its command
+// Coordinator as the package does (PriveLix.VS/src/PriveLix.cs), opens the solution named first on its command
 // line (if one is named), then does in order what the rest names, raising the events VS raises, and pumps the window
 // messages between.
 //   VsHost.exe [Solution.sln] [action ...]
@@ -83,7 +83,7 @@ namespace VsHost
             }
         }
 
-        /// <summary>What the package does when VS loads it (009_PriveLixVS/src/PriveLix.cs InitializeCoordinator).</summary>
+        /// <summary>What the package does when VS loads it (PriveLix.VS/src/PriveLix.cs InitializeCoordinator).</summary>
         public static IDisposable CreatePackage(IVisualStudio visualStudio, IOutputWindow outputWindow)
         {
             return new PriveLix.Core.Coordinator(visualStudio, outputWindow);

@@ -1,5 +1,5 @@
 // Stand-in for Visual Studio, the host that loads PriveLix and that does not run on this machine.
-// It implements the host interface PriveLix.VS.Interface.IVisualStudio (in VS: 009_PriveLixVS/src/VisualStudio.cs)
+// It implements the host interface PriveLix.VS.Interface.IVisualStudio (in VS: PriveLix.VS/src/VisualStudio.cs)
 // and the interfaces it hands out over a solution file and its folders on disk: the solution and its projects
 // (read from the .sln; a project's items are its <... Include> entries, or every file under its folder for an
 // SDK-style project), the Solution Explorer selection (also Folder View's), open documents as text buffers over their files, the active
@@ -1058,7 +1058,7 @@ namespace VsHost
     }
 
     /// <summary>
-    /// The views VS makes for the newer code (009_PriveLixVS/src/UIFactory.cs) are WPF, which does not run here; its
+    /// The views VS makes for the newer code (PriveLix.VS/src/UIFactory.cs) are WPF, which does not run here; its
     /// message boxes show as WinForms message boxes.
     /// </summary>
     public class HostUIFactory : IUIFactory
