@@ -38,7 +38,7 @@ namespace PriveLix.Tests
                 Until(() => buffer.Markers.Length == 3, "three quick diff markers");
 
                 buffer.CaretLine = 1;
-                Assert.Equal(CommandStatus.Hidden, vs.QueryCommandStatus(Commands.QuickDiffCommit));
+                Assert.Equal(CommandStatus.Invisible, vs.QueryCommandStatus(Commands.QuickDiffCommit));
                 buffer.CaretLine = 2;
                 Assert.Equal(CommandStatus.Enabled, vs.QueryCommandStatus(Commands.QuickDiffCommit));
                 Assert.Equal("Co&mmit This Block...", vs.QueryCommandText(Commands.QuickDiffCommit));

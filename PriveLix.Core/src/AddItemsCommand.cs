@@ -25,7 +25,7 @@ namespace PriveLix.Core
         public override CommandStatus GetStatus()
         {
             if (base.GetStatus() != CommandStatus.Enabled)
-                return CommandStatus.Hidden;
+                return CommandStatus.Invisible;
 
             Target[] targets = targetProvider.GetTargets();
             return addItemsExecutor.GetCommandStatusForTargets(targets, Context.Coordinator, Context.StatusProvider);

@@ -54,7 +54,7 @@ namespace PriveLix.Core
                         }
                         return CommandStatus.Invisible;
                     }
-                    return CommandStatus.Visible;
+                    return CommandStatus.Enabled;
 
                 default:
                     #region Safeguard

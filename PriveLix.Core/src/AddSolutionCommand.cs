@@ -29,7 +29,7 @@ namespace PriveLix.Core
 
 		public override PriveLix.VS.Interface.CommandStatus GetStatus()
 		{
-			if (base.GetStatus() != CommandStatus.Normal)
+			if (base.GetStatus() != CommandStatus.Enabled)
 			{
 				return CommandStatus.Disabled;
 			}
@@ -41,7 +41,7 @@ namespace PriveLix.Core
 				case WcPathState.CleanupRequired:
 					return CommandStatus.Disabled;
 				case WcPathState.Unversioned:
-					return CommandStatus.Normal;
+					return CommandStatus.Enabled;
 				default:
 					throw new Exception("Unknown wc root path state");
 			}		

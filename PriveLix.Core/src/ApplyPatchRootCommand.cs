@@ -23,7 +23,7 @@ namespace PriveLix.Core
         public override CommandStatus GetStatus()
         {
             if (Context.WCRootInfoProvider.IntegralWcRootState is WcPathState.Unversioned)
-                return CommandStatus.Visible;
+                return CommandStatus.Enabled;
 
             return base.GetStatus();
         }

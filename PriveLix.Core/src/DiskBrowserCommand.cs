@@ -56,7 +56,7 @@ namespace PriveLix.Core
 		public override CommandStatus GetStatus()
 		{
 			if (base.GetStatus() != CommandStatus.Enabled)
-				return CommandStatus.Hidden;
+				return CommandStatus.Invisible;
 
 			Target[] targets = TargetProvider.GetTargets();
 			return VirtualSingleHelper.GetStatus(targets);

@@ -51,10 +51,10 @@ public class DiskBrowserRootCommand : VisualStudioCommand
     public override CommandStatus GetStatus()
     {
         if (isMainMenu)
-            return CommandStatus.Available;
+            return CommandStatus.Enabled;
         if (Context.WCRootInfoProvider.IntegralWcRootState == WcPathState.Versioned)
-            return CommandStatus.Available;
-        return CommandStatus.Unavailable;
+            return CommandStatus.Enabled;
+        return CommandStatus.Disabled;
     }
 
     #region Private Members

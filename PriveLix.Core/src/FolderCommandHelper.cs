@@ -20,7 +20,7 @@ namespace PriveLix.Core
                 return CommandStatus.Enabled;
             }
 
-            return CommandStatus.Hidden;
+            return CommandStatus.Invisible;
         }
     }
 }

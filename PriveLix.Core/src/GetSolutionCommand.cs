@@ -65,6 +65,6 @@ public class GetSolutionCommand : VisualStudioCommand
 
     public override CommandStatus GetStatus()
     {
-        return CommandStatus.Available;
+        return CommandStatus.Enabled;
     }
 }

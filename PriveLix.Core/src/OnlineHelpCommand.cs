@@ -15,7 +15,7 @@ namespace PriveLix.Core
 
         public override PriveLix.VS.Interface.CommandStatus GetStatus()
         {
-            return PriveLix.VS.Interface.CommandStatus.Visible;
+            return PriveLix.VS.Interface.CommandStatus.Enabled;
         }
 
         public override bool IsLicensed()

@@ -145,7 +145,7 @@ namespace PriveLix.Core
 
 		public override CommandStatus GetStatus()
 		{
-			if (base.GetStatus() != CommandStatus.Visible)
+			if (base.GetStatus() != CommandStatus.Enabled)
 			    return CommandStatus.Disabled;
 
 			var targets = TargetProvider.GetTargets();

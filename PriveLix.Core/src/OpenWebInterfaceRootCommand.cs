@@ -28,7 +28,7 @@ public class OpenWebInterfaceRootCommand : OpenWebInterfaceCommand
     public override CommandStatus GetStatus()
     {
         if (Context.WCRootInfoProvider.IntegralWcRootState == WcPathState.Versioned)
-            return CommandStatus.Available;
+            return CommandStatus.Enabled;
         return base.GetStatus();
     }
 }

@@ -16,7 +16,7 @@ namespace PriveLix.Core
 
         public override CommandStatus GetStatus ()
         {
-            return CommandStatus.kCommandStatusSupportedAndEnabled;
+            return CommandStatus.Enabled;
         }
     }
 }

@@ -14,9 +14,9 @@ namespace PriveLix.Core
         {
             if (TargetProvider.GetTargets().Length > 0)
             {
-                return CommandStatus.kCommandStatusSupportedAndEnabled;
+                return CommandStatus.Enabled;
             }
-            return CommandStatus.kCommandStatusSupportedAndInvisible;
+            return CommandStatus.Invisible;
         }
 
         protected override bool IsApplicableForTarget(Target target)

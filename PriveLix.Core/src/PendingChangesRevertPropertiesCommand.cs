@@ -24,8 +24,8 @@ namespace PriveLix.Core
 
         public override CommandStatus GetStatus()
         {
-            if (base.GetStatus() != CommandStatus.Supported)
-                return CommandStatus.Unsupported;
+            if (base.GetStatus() != CommandStatus.Enabled)
+                return CommandStatus.UnSupported;
 
             IList<IPendingChangesItem> selection = this.controller.GetSelection();
 
@@ -33,10 +33,10 @@ namespace PriveLix.Core
             {
                 PendingChangesItem item = (PendingChangesItem)selection[0];
                 if (item.IsFolder && IsVersionedStatus(item.RawStatus) && IsPropertyModifiedStatus(item.RawStatus))
-                    return CommandStatus.Supported;
+                    return CommandStatus.Enabled;
             }
 
-            return CommandStatus.Unsupported;
+            return CommandStatus.UnSupported;
         }
 
         private void ExecImpl()

@@ -16,14 +16,14 @@ internal class QuickDiffCommitCommand : TargettedCommand
     public override CommandStatus GetStatus()
     {
         var status = base.GetStatus();
-        if (status != CommandStatus.Available)
+        if (status != CommandStatus.Enabled)
             return status;
 
         // Also hide when the DiffPane has not yet been loaded and registered the handlers
         if (!commandExecutor.IsCommitSelectionAvailable)
-            return CommandStatus.Hidden;
+            return CommandStatus.Invisible;
 
-        return CommandStatus.Available;
+        return CommandStatus.Enabled;
     }
 
     public override void Exec()

@@ -19,7 +19,7 @@ namespace PriveLix.Core
 				return status;
 
 			if (!commandExecutor.IsRevertAvailable)
-				return CommandStatus.NotSupported;
+				return CommandStatus.UnSupported;
 				
 			return CommandStatus.Enabled;
 		}

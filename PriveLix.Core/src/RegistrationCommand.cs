@@ -30,7 +30,7 @@ namespace PriveLix.Core
 		/// <inheritdoc />
 		public override CommandStatus GetStatus()
 		{
-			return CommandStatus.Ok;
+			return CommandStatus.Enabled;
 		}
 
 		/// <inheritdoc />

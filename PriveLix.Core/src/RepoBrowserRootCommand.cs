@@ -48,10 +48,10 @@ public class RepoBrowserRootCommand : TortoiseSvnCommand
     public override CommandStatus GetStatus()
     {
         if (isMainMenu)
-            return CommandStatus.Available;
+            return CommandStatus.Enabled;
         if (Context.WCRootInfoProvider.IntegralWcRootState == WcPathState.Versioned)
-            return CommandStatus.Available;
-        return CommandStatus.Unavailable;
+            return CommandStatus.Enabled;
+        return CommandStatus.Disabled;
     }
 
     protected override bool IsApplicableForTarget(Target target)

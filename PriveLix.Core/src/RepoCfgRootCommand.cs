@@ -67,10 +67,10 @@ public class RepoCfgRootCommand : VisualStudioCommand
         if (Context.RepositoryConfigurator.IsInstalled)
         {
             if (isMainMenu)
-                return CommandStatus.Available;
+                return CommandStatus.Enabled;
             if (Context.WCRootInfoProvider.IntegralWcRootState == WcPathState.Versioned)
-                return CommandStatus.Available;
-            return CommandStatus.Unavailable;
+                return CommandStatus.Enabled;
+            return CommandStatus.Disabled;
         }
 
         return CommandStatus.Disabled;

@@ -20,7 +20,7 @@ public class ReportProblemCommand : VisualStudioCommand
 
     public override CommandStatus GetStatus()
     {
-        return CommandStatus.Available;
+        return CommandStatus.Enabled;
     }
 
     public override bool IsLicensed()

@@ -24,20 +24,20 @@ namespace PriveLix.Core
 
         public override CommandStatus GetStatus ()
         {
-            if (base.GetStatus () != CommandStatus.kCommandStatusSupportedAndEnabled)
+            if (base.GetStatus () != CommandStatus.Enabled)
             {
-                return CommandStatus.kCommandStatusNotSupported;
+                return CommandStatus.UnSupported;
             }
             switch (Context.Coordinator.WcRootPathState)
             {
                 case WcPathState.Unversioned:
-                    return CommandStatus.kCommandStatusSupportedAndEnabled;
+                    return CommandStatus.Enabled;
                 case WcPathState.Versioned:
-                    return CommandStatus.kCommandStatusSupportedAndEnabled;
+                    return CommandStatus.Enabled;
                 case WcPathState.CleanupRequired:
-                    return CommandStatus.kCommandStatusSupportedAndEnabled;
+                    return CommandStatus.Enabled;
                 case WcPathState.UpgradeRequired:
-                    return CommandStatus.kCommandStatusNotSupported;
+                    return CommandStatus.UnSupported;
                 default :
                     throw new System.Exception("Unknown wc root path state");
             }

@@ -31,7 +31,7 @@ public class ShowLogRootCommand : TortoiseSvnVirtualSingleCommand
     public override CommandStatus GetStatus()
     {
         if (Context.WCRootInfoProvider.IntegralWcRootState == WcPathState.Versioned)
-            return CommandStatus.Available;
+            return CommandStatus.Enabled;
         return base.GetStatus();
     }
 }

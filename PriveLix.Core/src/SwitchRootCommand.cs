@@ -29,7 +29,7 @@ public class SwitchRootCommand : TortoiseSvnSingleCommand
     public override CommandStatus GetStatus()
     {
         if (Context.WCRootInfoProvider.IntegralWcRootState == WcPathState.Versioned)
-            return CommandStatus.Available;
+            return CommandStatus.Enabled;
         return base.GetStatus();
     }
 

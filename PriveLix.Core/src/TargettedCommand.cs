@@ -26,10 +26,10 @@ namespace PriveLix.Core
 	    
 		public override CommandStatus GetStatus() 
         {
-		    if (base.GetStatus() != CommandStatus.Normal) return CommandStatus.Unsupported;
+		    if (base.GetStatus() != CommandStatus.Enabled) return CommandStatus.UnSupported;
             Target[] targets = TargetProvider.GetTargets();
-            if (targets.Length == 0) return CommandStatus.Unsupported;
-            if (targets.Length == 1 || IsMultiSelectionSupported()) return CommandStatus.Normal;
+            if (targets.Length == 0) return CommandStatus.UnSupported;
+            if (targets.Length == 1 || IsMultiSelectionSupported()) return CommandStatus.Enabled;
             return CommandStatus.Disabled;
 		}
 	}

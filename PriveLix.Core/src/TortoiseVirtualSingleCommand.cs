@@ -38,7 +38,7 @@ namespace PriveLix.Core {
 
         public override CommandStatus GetStatus() {
             if (base.GetStatus() != CommandStatus.Enabled) {
-                return CommandStatus.Ignored;
+                return CommandStatus.UnSupported;
             }
 
             Target[] targets = TargetProvider.GetTargets();

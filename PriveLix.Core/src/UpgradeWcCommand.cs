@@ -41,13 +41,13 @@ namespace PriveLix.Core
 		/// <inheritdoc />
 		public override CommandStatus GetStatus()
 		{
-			if( base.GetStatus() != CommandStatus.Ok )
+			if( base.GetStatus() != CommandStatus.Enabled )
 				return CommandStatus.Disabled;
 
 			switch( Context.Coordinator.WcRootPathState )
 			{
 				case WcPathState.UpgradeRequired:
-					return CommandStatus.Ok;
+					return CommandStatus.Enabled;
 				case WcPathState.Versioned:
 				case WcPathState.Unversioned:
 				case WcPathState.CleanupRequired:

@@ -8,9 +8,9 @@ namespace PriveLix.Core
     {
         public static CommandStatus GetStatus(Target[] targets)
         {
-            if (targets.Length == 0) return CommandStatus.Unsupported;
-            if (targets.Length == 1) return CommandStatus.Normal;
-            if (IsSingleMainElement(targets)) return CommandStatus.Normal;
+            if (targets.Length == 0) return CommandStatus.UnSupported;
+            if (targets.Length == 1) return CommandStatus.Enabled;
+            if (IsSingleMainElement(targets)) return CommandStatus.Enabled;
             return CommandStatus.Disabled;
         }
 

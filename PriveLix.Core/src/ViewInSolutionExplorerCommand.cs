@@ -31,7 +31,7 @@ namespace PriveLix.Core
             CommandStatus ret = base.GetStatus();
 
             if(ret != CommandStatus.Enabled)
-                return CommandStatus.Hidden;        // To get rid of noise
+                return CommandStatus.Invisible;        // To get rid of noise
 
             return ret;
         }

@@ -9,7 +9,7 @@ namespace PriveLix.Core {
 		public override void Exec() {}
 
 		public override CommandStatus GetStatus() {
-			return CommandStatus.Latched;
+			return CommandStatus.Enabled;
 		}
 
 		public override string GetText() {

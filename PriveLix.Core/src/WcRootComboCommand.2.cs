@@ -74,7 +74,7 @@ public class WcRootComboCommand : IVisualStudioCombobox
 
         // found version info
         if (context.WCRootInfoProvider.WCRootURL != null && context.WCRootInfoProvider.ReposRootURL != null)
-            return CommandStatus.Available;
+            return CommandStatus.Enabled;
 
         return CommandStatus.Disabled;
     }

@@ -206,7 +206,7 @@ namespace PriveLix.VS
       }
 
       Interface.CommandState state = this.visualStudio.QueryStatus(cmdID);
-      if (state.status == Interface.CommandStatus.Unrecognized)
+      if (state.status == Interface.CommandStatus.UnSupported)
         return NativeMethods.OLECMDERR_E_NOTSUPPORTED;
 
       prgCmds[0].cmdf = Utils.GetOleCommandFlags(state);

@@ -20,24 +20,24 @@ namespace PriveLix.VS {
 		public static uint GetOleCommandFlags(CommandState state) {
 			uint result = 0;
 
-			// A status that matches no case leaves result at zero. Hidden reports supported but
+			// A status that matches no case leaves result at zero. Invisible reports supported but
 			// not enabled, while Prohibited sets only INVISIBLE.
 			switch (state.status) {
 				case CommandStatus.Disabled:
 					result = (uint)(OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_DEFHIDEONCTXTMENU);
 					break;
-                case CommandStatus.Hidden:
+                case CommandStatus.Invisible:
 					result = (uint)OLECMDF.OLECMDF_SUPPORTED;
 					break;
                 case CommandStatus.Prohibited:
                     result = (uint)OLECMDF.OLECMDF_INVISIBLE;
                     break;
-				case CommandStatus.Normal:
+				case CommandStatus.Enabled:
 					result = (uint)(OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED);
 					break;
 			}
 
-			// The latched bit is added on top of any status, so Normal plus latched gives
+			// The latched bit is added on top of any status, so Enabled plus latched gives
 			// SUPPORTED | ENABLED | LATCHED.
 			if (state.isLatched) {
 				result |= (uint)OLECMDF.OLECMDF_LATCHED;

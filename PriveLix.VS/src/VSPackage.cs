@@ -242,7 +242,7 @@ namespace PriveLix.VS
             }
 
             var commandState = visualStudio.QueryStatus(commandId);
-            if (commandState.status == CommandStatus.Unsupported)
+            if (commandState.status == CommandStatus.UnSupported)
                 return (int)Microsoft.VisualStudio.OLE.Interop.Constants.OLECMDERR_E_NOTSUPPORTED;
 
             prgCmds[0].cmdf = Utils.GetOleCommandFlags(commandState);

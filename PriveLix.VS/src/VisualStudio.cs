@@ -1979,7 +1979,7 @@ namespace PriveLix.VS
         private void ExecEnabledCommand(int cmd)
         {
             CommandStatus status = QueryStatus(cmd).status;
-            if (status == CommandStatus.Enabled || status == CommandStatus.Supported)
+            if (status == CommandStatus.Enabled || status == CommandStatus.Enabled)
             {
                 Exec(cmd, IntPtr.Zero, IntPtr.Zero);
             }

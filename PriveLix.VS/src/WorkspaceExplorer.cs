@@ -29,7 +29,7 @@ namespace PriveLix.VS
                 if (pguidCmdGroup == Guids.CommandSet_guid)
                 {
                     var commandState = visualStudio.QueryStatus((int)nCmdID);
-                    if (commandState.status == CommandStatus.Unsupported)
+                    if (commandState.status == CommandStatus.UnSupported)
                     {
                         cmdf = 0;
                         customTitle = null;

@@ -30,7 +30,7 @@ namespace Controller
 			}
 			else
 			{
-				return CommandStatus.Unsupported;
+				return CommandStatus.UnSupported;
 			}
 		}
 

@@ -23,10 +23,6 @@ namespace VisualStudioIntegration
         Disabled = 1,
         Invisible = 2,
         UnSupported = 3,
-
-        // Other names the older commands use for the same states.
-        Hidden = Invisible,
-        Unsupported = UnSupported,
     }
 
     public delegate void CommandExecEventHandler(object sender, CommandEventArgs e);

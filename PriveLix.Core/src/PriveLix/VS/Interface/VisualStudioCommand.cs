@@ -18,7 +18,7 @@ namespace PriveLix.VS.Interface{
 		
         public virtual CommandStatus GetStatus() {
             if (!Context.VisualStudio.IsSolutionOpen()) return CommandStatus.Disabled;
-            return CommandStatus.Normal;
+            return CommandStatus.Enabled;
         }
 		
 		public virtual bool IsLatched()
