@@ -73,9 +73,7 @@ namespace PriveLix.Core
 
         private SSLServerTrustCredentials OnAuthSSLServerTrust(string realm, SSLServerCertInfo certInfo, SSLServerTrustCredentials initialCreds)
         {
-            string prompt = String.Format("The server certificate for '{0}' could not be verified. Do you want to trust it for this session?", realm);
-
-            if (OnShowWarningMessageBox(prompt))
+            if (OnShowWarningMessageBox(PromptCredentials.SSLServerTrustQuestion(realm)))
             {
                 return new SSLServerTrustCredentials(initialCreds.Failures, false);
             }

@@ -237,9 +237,7 @@ namespace PriveLix.Core
 
         private SSLServerTrustCredentials OnAuthSSLServerTrust(string realm, SSLServerCertInfo certInfo, SSLServerTrustCredentials initialCreds)
         {
-            string prompt = String.Format("The server certificate for '{0}' could not be verified. Do you want to trust it for this session?", realm);
-
-            if ((bool)threadSwitcher.Invoke(new ShowWarningMessageBoxHandler(dialog.ShowYesNoMessageBox), prompt))
+            if ((bool)threadSwitcher.Invoke(new ShowWarningMessageBoxHandler(dialog.ShowYesNoMessageBox), PromptCredentials.SSLServerTrustQuestion(realm)))
             {
                 return new SSLServerTrustCredentials(initialCreds.Failures, false);
             }

@@ -33,6 +33,15 @@ namespace PriveLix.Core
         }
 
         /// <summary>
+        /// The question the WinForms controllers ask before they trust, for this session only, a server
+        /// certificate that svn could not verify.
+        /// </summary>
+        public static string SSLServerTrustQuestion(string realm)
+        {
+            return String.Format("The server certificate for '{0}' could not be verified. Do you want to trust it for this session?", realm);
+        }
+
+        /// <summary>
         /// Prompt the user for trust of the specified server root.
         /// Throws an exception instead of returning null if
         /// the user canceles the operation.

@@ -322,8 +322,7 @@ namespace PriveLix.Core
 
         private SSLServerTrustCredentials OnAuthSSLServerTrust(String realm, SSLServerCertInfo certInfo, SSLServerTrustCredentials initialCreds)
         {
-            string prompt = String.Format("The server certificate for '{0}' could not be verified. Do you want to trust it for this session?", realm);
-            if (!(bool)threadSwitcher.Invoke(new ShowWarningMessageBoxHandler(DoConfirmSSLServerTrust), prompt))
+            if (!(bool)threadSwitcher.Invoke(new ShowWarningMessageBoxHandler(DoConfirmSSLServerTrust), PromptCredentials.SSLServerTrustQuestion(realm)))
                 return null;
             return new SSLServerTrustCredentials(initialCreds.Failures, false/*do not trust permanently*/);
         }

@@ -193,11 +193,7 @@ namespace PriveLix.Core  {
             return (SimpleCredentials) threadSwitcher.Invoke(callback, realm, initialCreds);
         }
 
-        private delegate bool ConfirmSSLServerTrustDelegate(String realm);
-
-        private bool ConfirmSSLServerTrust(String realm) {
-            string message = String.Format(
-                "The server certificate for '{0}' could not be verified.\r\n\r\nAccept it for this session?", realm);
+        private bool ConfirmSSLServerTrust(String message) {
             return MessageBox.Show(context.VisualStudio.GetMainWindow(), message, "PriveLix",
                                    MessageBoxButtons.YesNo, MessageBoxIcon.Warning,
                                    MessageBoxDefaultButton.Button2) == DialogResult.Yes;
@@ -205,8 +201,8 @@ namespace PriveLix.Core  {
 
         private SSLServerTrustCredentials OnAuthSSLServerTrust(String realm, SSLServerCertInfo certInfo,
                                                          SSLServerTrustCredentials initialCreds) {
-            ConfirmSSLServerTrustDelegate callback = ConfirmSSLServerTrust;
-            if (!(bool) threadSwitcher.Invoke(callback, realm)) {
+            ShowWarningMessageBoxHandler callback = ConfirmSSLServerTrust;
+            if (!(bool) threadSwitcher.Invoke(callback, PromptCredentials.SSLServerTrustQuestion(realm))) {
                 return null;
             }
             return new SSLServerTrustCredentials(initialCreds.Failures, false);
