@@ -76,6 +76,7 @@ namespace PriveLix.Tests
         [InlineData("ItemUpdate", "TortoiseProc.exe /command:update /path:{0} /notempfile")]
         [InlineData("ItemUpdateToRevision", "TortoiseProc.exe /command:update /path:{0} /notempfile /rev")]
         [InlineData("ItemCommit", "TortoiseProc.exe /command:commit /path:{0} /notempfile")]
+        [InlineData("ItemBlame", "TortoiseProc.exe /command:blame /path:{0} /notempfile")]
         [InlineData("CodeBlame", "TortoiseProc.exe /command:blame /path:{0} /notempfile /line:3")]
         [InlineData("ItemRepoBrowser", "TortoiseProc.exe /command:repobrowser /path:{0} /notempfile")]
         [InlineData("ItemGetLock", "TortoiseProc.exe /command:lock /path:{0} /notempfile")]
@@ -185,18 +186,22 @@ namespace PriveLix.Tests
             });
         }
 
-        // Pending Changes: the window lists the changed file; Revert from it (confirmed) reverts the file.
+        // Pending Changes: the window lists the changed file; Revert from it (confirmed) reverts the file, and the open
+        // document is reloaded.
         [Fact]
         public void PendingChangesListAndRevert()
         {
+            string original = File.ReadAllText(Foo);
             File.AppendAllText(Foo, "// changed\n");
             InVs((vs, output) =>
             {
+                var document = vs.Editor.Open(Foo);
                 vs.Exec(Commands.PendingChanges, null);
                 Until(() => vs.PendingChanges.Items.Any(i => i.FullPath == Foo), "Foo.cs in Pending Changes");
                 vs.PendingChanges.Select(Foo);
                 Click("OK");
                 vs.Exec(Commands.PendingChangesRevert, null);
+                Assert.Equal(original, document.Text);
             });
             Assert.Equal("", Status(Foo));
         }
