@@ -1,4 +1,6 @@
+using System;
 using System.Collections;
+using System.Runtime.Serialization;
 using Microsoft.VisualStudio.OLE.Interop;
 using PriveLix.VS.Interface;
 using PriveLix;
@@ -35,6 +37,7 @@ namespace PriveLix.VS {
       NativeMethods.DataStreamFromComStream dataStream = new NativeMethods.DataStreamFromComStream(stream);
       if (dataStream.Length > 0L) {
         BinaryFormatter formatter = new BinaryFormatter();
+        formatter.Binder = new StoredTypesBinder();
         // Method may return null
         hashtable = formatter.Deserialize(dataStream) as Hashtable;
         if (hashtable == null) hashtable = new Hashtable();
@@ -46,6 +49,17 @@ namespace PriveLix.VS {
       NativeMethods.DataStreamFromComStream dataStream = new NativeMethods.DataStreamFromComStream(stream);
       BinaryFormatter formatter = new BinaryFormatter();
       formatter.Serialize(dataStream, hashtable);
+    }
+
+    // The user options file comes with the solution: only the types the bag stores (the table, its string
+    // keys and the string arrays of WcURLStorage) are read from it.
+    private class StoredTypesBinder : SerializationBinder {
+      public override Type BindToType(string assemblyName, string typeName) {
+        Type type = Type.GetType(typeName + ", " + assemblyName);
+        if (type == typeof(Hashtable) || type == typeof(string) || type == typeof(string[]))
+          return type;
+        throw new SerializationException("Unexpected type in the user options: " + typeName);
+      }
     }
   }
 }
